@@ -1,0 +1,11 @@
+using Microsoft.Xna.Framework;
+
+namespace PowerRuntime
+{
+    public class EventLevelData
+    {
+        public string EventName, Stats, Name;
+
+        public Vector2 Pos;
+    }
+}

@@ -1,0 +1,11 @@
+using Microsoft.Xna.Framework;
+
+namespace PowerRuntime
+{
+    public class LevelInfo
+    {
+        public Rectangle CameraLock;
+        public Vector2 StartPos;
+
+    }
+}

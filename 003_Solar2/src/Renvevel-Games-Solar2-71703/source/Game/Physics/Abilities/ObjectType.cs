@@ -1,0 +1,9 @@
+namespace Solar2
+{
+    public enum ObjectType
+    {
+        Body,
+        Ship,
+        Turret,
+    }
+}

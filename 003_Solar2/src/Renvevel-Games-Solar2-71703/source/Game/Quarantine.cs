@@ -1,0 +1,12 @@
+namespace Solar2
+{
+    public enum QuarantineType
+    {
+        NoFreeAsteroids,
+        NoFreePlanets,
+        NoSolarSystems,
+        NoBlackHoles,
+        NoNomads,
+        Nothing,
+    }
+}

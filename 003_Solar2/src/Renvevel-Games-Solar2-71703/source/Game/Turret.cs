@@ -1,0 +1,12 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Solar2
+{
+    public enum TurretType
+    {
+        None,
+        Basic,
+        Missile,
+    }
+}

@@ -1,0 +1,90 @@
+using Microsoft.Xna.Framework;
+using SpriteSheetRuntime;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Solar2
+{
+    public class AssassinMission1 : Mission
+    {
+        Ship targetShip;
+        bool hasDied;
+
+
+        public AssassinMission1(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions)
+            : base(world, "m_assassin1", requiredPlayerBodyType, missionIndicator, requiredMissions)
+        {
+        }
+
+        public override void Begin()
+        {
+            api.ClearAllMessages();
+            api.AddStaticMessageToQueue((int)HUD2.MessageEvents.MissionStartHighPriority, 3, Power.Strung.Get("mission_assassin1_message1"), false, null);
+
+            Vector2 position = world.Camera.BeyondScreen(world.Camera.CameraCenter(), Power.Funk.RandAngle(), 500);
+
+            world.DespawnAllAroundPoint(position, 100);
+
+            targetShip = Capital.NewCapital(world.capitals, position); 
+
+            api.AddSimpleIndicator(targetShip, Color.White, 0.6f);
+
+            api.AddMissionObject(targetShip);
+            api.MonitorDestruction((int)HUD2.MessageEvents.MissionStartHighPriority, MissionSuccessful, targetShip);
+
+            hasDied = false;
+        }
+
+        public void MissionSuccessful(int eventID)
+        {
+            if (!hasDied)
+            {
+                if (api.WasDefaultGodMode())
+                {
+                    world.WorldObjectives.MissionCompletedForAchieve(Identifier);
+                }
+            }
+             
+           
+            api.EndMission(true);
+            api.AddTimedMessageToQueue((int)HUD2.MessageEvents.MissionStartHighPriority, 4, Power.Strung.Get("mission_assassin1_success"), 8, null);
+        }
+
+        public override void MissionFail(MissionFailReason reason)
+        {
+            switch (reason)
+            {
+                case MissionFailReason.Abort:
+                case MissionFailReason.ManualRespawn:
+                    api.EndMission(false);
+                    break;
+                default:
+                    break;
+                case MissionFailReason.PlayerControlChange:
+                    {
+                        if (world.Player.Control != null && !world.Player.isType(requiredPlayerBodyType))
+                        {
+                            api.EndMission(false);
+                        }
+                        break;
+                    }
+                case MissionFailReason.PlayerDestroyed:
+                    {
+                        hasDied = true;
+                        api.ClearAllMessages();
+                        api.AddStaticMessageToQueue((int)HUD2.MessageEvents.MissionStartHighPriority, 5, Power.Strung.Get("mission_assassin1_dead"), false, null);
+                    }
+                    break;
+            }
+        }
+
+
+        public override void Reset()
+        {
+            api.ClearAllMonitors();
+            api.RemoveMissionObject(targetShip);
+            api.RemoveSimpleIndicator(targetShip);
+            targetShip = null;
+            hasDied = false;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Solar2Runtime
+{
+    public class ObjectivesContent
+    {
+        public ObjectiveContentItem[] ObjectiveItems;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Solar2Runtime
+{
+    public class TutorialContent
+    {
+        public TutorialContentItem[] TutorialItems;
+    }
+}
