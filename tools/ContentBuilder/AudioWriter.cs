@@ -1,0 +1,9 @@
+namespace ContentBuilder
+{
+    public static class AudioWriter
+    {
+        public static void Write(string contentDir)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ContentBuilder
+{
+    public static class EffectWriter
+    {
+        public static void Write(string contentDir)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ContentBuilder
+{
+    public static class SheetWriter
+    {
+        public static void Write(string contentDir)
+        {
+        }
+    }
+}
