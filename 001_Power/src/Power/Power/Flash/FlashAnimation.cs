@@ -1,5 +1,3 @@
-using System;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using PowerRuntime;
 using SpriteSheetRuntime;
@@ -28,7 +26,7 @@ namespace Power
         }
 
         /// <summary>
-        /// True once the play-back head has reached the last frame of the root timeline.
+        /// True once the play-back head has played past the last frame of the root timeline.
         /// </summary>
         public bool AnimationFinished
         {
@@ -81,16 +79,17 @@ namespace Power
         }
 
         /// <summary>
-        /// Moves the play-back head. It stops on the last frame, and the animation is then finished.
+        /// Moves the play-back head. Once the last frame has been shown for its time the animation is finished,
+        /// and the head stays on the last frame.
         /// </summary>
         public void Update(float elapsed)
         {
             time += elapsed;
             currentFrame = (int)(time * framerate);
 
-            if (currentFrame >= timeline.TotalFrames - 1)
+            if (currentFrame >= timeline.TotalFrames)
             {
-                currentFrame = Math.Max(timeline.TotalFrames - 1, 0);
+                currentFrame = timeline.TotalFrames - 1;
                 animationFinished = true;
             }
         }
