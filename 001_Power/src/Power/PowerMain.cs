@@ -120,23 +120,7 @@ namespace Power
 
         public GraphicsAdapter GetCurrentAdapter()
         {
-            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromHandle(Window.Handle);
-            string deviceName = screen.DeviceName;
-            int nullIndex = screen.DeviceName.IndexOf('\0');
-            if (nullIndex != -1)
-            {
-                deviceName = screen.DeviceName.Substring(0, nullIndex);
-            }
-            var employeeQuery =
-                from a in GraphicsAdapter.Adapters
-                where a.DeviceName == deviceName
-                select a;
-            if (employeeQuery.Count() == 0)
-            {
-                return GraphicsAdapter.DefaultAdapter;
-            }
-
-            return employeeQuery.ToList()[0];
+            return GraphicsAdapter.DefaultAdapter;
         }
 
         public bool IsSupportedResolution(int width, int height)
@@ -464,7 +448,7 @@ namespace Power
             stopWatch.Reset();
         }
 
-        public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer)
+        public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer = null)
         {
             screen.ControllingPlayer = controllingPlayer;
             screen.Main = this;

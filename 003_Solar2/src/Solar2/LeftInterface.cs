@@ -99,7 +99,7 @@ namespace Solar2 {
 
             totalPlanetsNumberText = new Power.TextBox(largeFont, null, basicScale) { Position = new Microsoft.Xna.Framework.Vector2(140, 171), Color = Microsoft.Xna.Framework.Color.White };
 
-            specialAsteroidCountText = new Power.TextBox(smallFont, null, basicScale, 0f, Power.TextBoxAlign.right) { Position = Microsoft.Xna.Framework.Vector2.Zero, Color = Microsoft.Xna.Framework.Color.White };
+            specialAsteroidCountText = new Power.TextBox(smallFont, null, basicScale, 0f, Power.TextBoxAlign.Right) { Position = Microsoft.Xna.Framework.Vector2.Zero, Color = Microsoft.Xna.Framework.Color.White };
 
             systemTitleText.SetOutline(1f, MenuScreen.OutlineColor);
             massNumberText.SetOutline(1f, MenuScreen.OutlineColor);
@@ -515,7 +515,7 @@ namespace Solar2 {
                     specialAsteroidCountText.TextBuilder.Remove(0, specialAsteroidCountText.TextBuilder.Length);
                     specialAsteroidCountText.TextBuilder.ConcatFormat("{0}x", number);
 
-                    specialAsteroidCountText.SetAlign(Power.TextBoxAlign.left);
+                    specialAsteroidCountText.SetAlign(Power.TextBoxAlign.Left);
                     specialAsteroidCountText.Position = textPosition;
                     specialAsteroidCountText.Alpha = localAlpha;
                     specialAsteroidCountText.Draw(spriteBatch);
