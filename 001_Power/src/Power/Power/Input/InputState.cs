@@ -13,7 +13,7 @@ namespace Power
     {
         #region Fields
 
-        public const int MaxInputs = 4;
+        const int MaxInputs = 4;
 
         public readonly KeyboardState[] CurrentKeyboardStates;
         public readonly GamePadState[] CurrentGamePadStates;
