@@ -346,11 +346,12 @@ namespace ContentBuilder
         /// <summary>
         /// Writes the final cutscene's FlashAnimationContent for MonoGame's ReflectiveReader (public fields in declaration
         /// order, a base class's fields first; reference values prefixed by their reader index, value types raw): one layer
-        /// showing the cutscene sheet's graphic at the centre of the 1280x720 screen for three seconds.
+        /// showing the cutscene sheet's graphic at the centre of the 1280x720 screen for six seconds at 60 frames a second
+        /// (the cutscene sets up the new system behind it after five, then waits for the animation to finish).
         /// </summary>
         static void WriteCutsceneAnimation(string path)
         {
-            const int totalFrames = 180;
+            const int totalFrames = 360;
             string[] readers =
             {
                 ReflectiveReader("PowerRuntime.FlashAnimationContent"),
