@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using ContentBuilder;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -113,64 +110,38 @@ namespace Solar2.Tests
             VertexDeclaration IVertexType.VertexDeclaration => VertexDeclaration;
         }
 
-        static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
-        static Thread thread;
-        static Game game;
+        static readonly object writing = new object();
         static string contentDir;
 
         /// <summary>
-        /// Writes the effects, then runs the drawing on the one thread that owns the game's GraphicsDevice (MonoGame's GL
-        /// context and its UI-thread checks belong to it) into a black 64x64 render target, and returns its pixels.
+        /// Writes the effects, then runs the drawing on the graphics thread (MonoGame's GL context and its UI-thread checks
+        /// belong to it) into a black 64x64 render target, and returns its pixels.
         /// </summary>
         static Color[] OnGraphicsThread(Action<GraphicsDevice, ContentManager> draw)
         {
-            lock (work)
+            lock (writing)
             {
-                if (thread == null)
+                if (contentDir == null)
                 {
                     contentDir = Path.Combine(Path.GetTempPath(), "Solar2EffectTests" + Environment.ProcessId);
                     EffectWriter.Write(contentDir);
-                    thread = new Thread(() =>
-                    {
-                        game = new Game();
-                        new GraphicsDeviceManager(game);
-                        game.RunOneFrame();
-                        foreach (Action action in work.GetConsumingEnumerable())
-                            action();
-                    });
-                    thread.IsBackground = true;
-                    thread.Start();
                 }
             }
 
             Color[] pixels = new Color[64 * 64];
-            ExceptionDispatchInfo failure = null;
-            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            GraphicsThread.Run(game =>
             {
-                work.Add(() =>
+                GraphicsDevice device = game.GraphicsDevice;
+                using (ContentManager content = new ContentManager(game.Services, contentDir))
+                using (RenderTarget2D target = new RenderTarget2D(device, 64, 64))
                 {
-                    try
-                    {
-                        GraphicsDevice device = game.GraphicsDevice;
-                        using (ContentManager content = new ContentManager(game.Services, contentDir))
-                        using (RenderTarget2D target = new RenderTarget2D(device, 64, 64))
-                        {
-                            device.SetRenderTarget(target);
-                            device.Clear(Color.Black);
-                            draw(device, content);
-                            device.SetRenderTarget(null);
-                            target.GetData(pixels);
-                        }
-                    }
-                    catch (Exception e)
-                    {
-                        failure = ExceptionDispatchInfo.Capture(e);
-                    }
-                    done.Set();
-                });
-                done.Wait();
-            }
-            failure?.Throw();
+                    device.SetRenderTarget(target);
+                    device.Clear(Color.Black);
+                    draw(device, content);
+                    device.SetRenderTarget(null);
+                    target.GetData(pixels);
+                }
+            });
             return pixels;
         }
     }

@@ -9,22 +9,6 @@ namespace ContentBuilder
     /// </summary>
     public static class Program
     {
-        /// <summary>
-        /// The repository's root folder (the one holding Solar2.sln), found upwards from the tool's own folder.
-        /// </summary>
-        public static string RepoDir
-        {
-            get
-            {
-                DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-                while (!File.Exists(Path.Combine(dir.FullName, "Solar2.sln")))
-                {
-                    dir = dir.Parent;
-                }
-                return dir.FullName;
-            }
-        }
-
         public static int Main(string[] args)
         {
             if (args.Length != 1)

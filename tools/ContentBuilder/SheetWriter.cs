@@ -134,9 +134,13 @@ namespace ContentBuilder
 
         public static void Write(string contentDir)
         {
-            string enumsFile = Path.Combine(Program.RepoDir, "003_Solar2", "src", "Universal_Projects", "Core", "SERIES2",
-                "MasterMethodsAndStructs.cs");
-            Dictionary<string, string[]> enums = ReadEnums(File.ReadAllText(enumsFile));
+            // The game's file declaring the sheet enums, built into the tool.
+            Dictionary<string, string[]> enums;
+            using (StreamReader source = new StreamReader(
+                typeof(SheetWriter).Assembly.GetManifestResourceStream("MasterMethodsAndStructs.cs")))
+            {
+                enums = ReadEnums(source.ReadToEnd());
+            }
 
             WriteSheet(Path.Combine(contentDir, "Menus", "menus.xnb"), "menus", enums["MenuSheet"], MenuFrames);
             WriteSheet(Path.Combine(contentDir, "Gameplay", "gameplay.xnb"), "gameplay", enums["GameplaySheet"], GameplayFrames);
