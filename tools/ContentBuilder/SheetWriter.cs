@@ -79,7 +79,7 @@ namespace ContentBuilder
             new Frame("ai_shield*", 240, 240),
             // Asteroids: radius = 30 * scale.
             new Frame("asteroid*", 60, 60),
-            // Planets, stars and black holes: radius = 100 * scale (black hole 50 + 50 * scale at most).
+            // Planets and stars: radius = 100 * scale; black holes: 50 + 50 * scale, 100 at scale 1.
             new Frame("dynamic_*", 200, 200),
             new Frame("planet_glow", 200, 200),
             new Frame("star_particle", 200, 200),
