@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpriteSheetRuntime;
@@ -185,7 +184,7 @@ namespace Power {
             AddDepth(depthObject, sheetName,drawMethod, cameraMethod, null);
         }
 
-        public void AddDepth(IDrawableObject depthObject, string sheetName,DrawMethod drawMethod, CameraMethod cameraMethod, ShouldDraw shouldDraw) {
+        public void AddDepth(IDrawableObject depthObject, string sheetName = null, DrawMethod drawMethod = DrawMethod.NoSpriteBatch, CameraMethod cameraMethod = CameraMethod.NoCamera, ShouldDraw shouldDraw = null) {
             this.AddDepth(depthObject, this.culmativeDepth, sheetName, drawMethod,cameraMethod, shouldDraw);
             this.culmativeDepth++;
         }

@@ -386,6 +386,45 @@ namespace Power
         }
 
         /// <summary>
+        /// A factor that grows ever slower the more you have of something: 0 when amount is 0, then
+        /// the natural log of (1 + amount * equationFactor).  Never stops growing, but each extra amount
+        /// counts for less than the one before.  The equationFactor says how quickly it climbs.
+        /// </summary>
+        public static float FactorLog(float amount, float equationFactor)
+        {
+            return (float)Math.Log(1 + amount * equationFactor);
+        }
+
+        /// <summary>
+        /// A factor that goes from 0 (amount is 0) toward 1 as the amount grows, never quite reaching it:
+        /// 1 - 1 / (1 + amount * equationFactor).  It is halfway there when amount * equationFactor is 1.
+        /// </summary>
+        public static float FactorInverse(float amount, float equationFactor)
+        {
+            return 1 - 1 / (1 + amount * equationFactor);
+        }
+
+        /// <summary>
+        /// Moves a value from startValue by change along the FactorLog curve as x grows:
+        /// startValue at x = 0, startValue + change * ln(2) at x = xScale, and on it goes, ever slower.
+        /// Handy for something that keeps getting harder over time, say a missile speed.
+        /// </summary>
+        public static float FactorLogFunction(float x, float startValue, float change, float xScale)
+        {
+            return startValue + change * FactorLog(x, 1 / xScale);
+        }
+
+        /// <summary>
+        /// Moves a value from startValue toward startValue + change along the FactorInverse curve as x grows:
+        /// startValue at x = 0, halfway at x = xScale, and it never quite gets there.
+        /// Handy for a spawn time that shrinks (or grows) over time without passing a limit.
+        /// </summary>
+        public static float FactorInverseFunction(float x, float startValue, float change, float xScale)
+        {
+            return startValue + change * FactorInverse(x, 1 / xScale);
+        }
+
+        /// <summary>
         /// Same as above but a float version.  Always leads to a number between the min and max.
         /// </summary>
         /// <param name="min">Lowest Possible Number</param>

@@ -11,6 +11,16 @@ namespace Power
 	/// </summary>
 	public class Segment
 	{
+		/// <summary>
+		/// The parts of a Segment, in playing order; the values of its state field.
+		/// </summary>
+		public enum SegmentState
+		{
+			Intro,
+			Loop,
+			Outro
+		}
+
 		public int introFirst;
 		public int introLast;
 
