@@ -184,7 +184,7 @@ namespace Power {
             AddDepth(depthObject, sheetName,drawMethod, cameraMethod, null);
         }
 
-        public void AddDepth(IDrawableObject depthObject, string sheetName = null, DrawMethod drawMethod = DrawMethod.NoSpriteBatch, CameraMethod cameraMethod = CameraMethod.NoCamera, ShouldDraw shouldDraw = null) {
+        public void AddDepth(IDrawableObject depthObject, string sheetName,DrawMethod drawMethod, CameraMethod cameraMethod, ShouldDraw shouldDraw) {
             this.AddDepth(depthObject, this.culmativeDepth, sheetName, drawMethod,cameraMethod, shouldDraw);
             this.culmativeDepth++;
         }
