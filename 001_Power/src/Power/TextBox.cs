@@ -29,7 +29,7 @@ namespace Power
 
         public SpriteFont Font;
         public string Text;
-        public readonly StringBuilder TextBuilder = new StringBuilder();
+        public StringBuilder TextBuilder = new StringBuilder();
         public Vector2 Position = Vector2.Zero;
         public Vector2 Scale = Vector2.One;
         public Color Color = Color.White;
