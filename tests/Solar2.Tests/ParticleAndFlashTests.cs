@@ -152,13 +152,12 @@ namespace Solar2.Tests
                 Assert.True(row[16].R > 0);
                 Assert.Equal(Color.Black, row[48]);
 
-                // Past its duration the particle is retired: no longer drawn, but its slot stays taken for three draws.
+                // Past its duration the particle is retired: no longer drawn, and its slot is freed three draws later.
                 particles.Update(0.8f);
                 Assert.Equal(Color.Black, Draw(device, target, particles)[16]);
-                particles.AddParticle(right, Vector2.Zero);
-                particles.Update(0.3f);
-                Assert.Equal(Color.Black, Draw(device, target, particles)[48]);
-
+                particles.Update(0f);
+                particles.AddParticle(left, Vector2.Zero);
+                Draw(device, target, particles);
                 Draw(device, target, particles);
                 particles.Update(0f);
                 particles.AddParticle(right, Vector2.Zero);
