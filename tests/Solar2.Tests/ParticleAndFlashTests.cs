@@ -43,22 +43,20 @@ namespace Solar2.Tests
         }
 
         [Fact]
-        public void FlashAnimationPlaysToItsEndHoldsTheLastFrameAndReplaysAfterReset()
+        public void FlashAnimationFinishesAfterItsLastFrameAndReplaysAfterReset()
         {
             FlashAnimation animation = new FlashAnimation(Animation(Timeline(3, Obj(new FlashPolygonContent(), "p"))), 10);
 
+            // Three frames at ten a second: the last one is shown from 0.2 s to 0.3 s.
             animation.Update(0.25f);
-            Assert.Equal(2, animation.CurrentFrame);
             Assert.False(animation.AnimationFinished);
-
             animation.Update(0.1f);
             Assert.True(animation.AnimationFinished);
-            Assert.Equal(2, animation.CurrentFrame);
 
             animation.Reset();
             Assert.False(animation.AnimationFinished);
-            animation.Update(0.15f);
-            Assert.Equal(1, animation.CurrentFrame);
+            animation.Update(0.35f);
+            Assert.True(animation.AnimationFinished);
         }
 
         [Fact]

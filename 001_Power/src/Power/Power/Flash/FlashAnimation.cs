@@ -18,14 +18,6 @@ namespace Power
         private bool animationFinished;
 
         /// <summary>
-        /// The frame of the root timeline that is drawn.
-        /// </summary>
-        public int CurrentFrame
-        {
-            get { return currentFrame; }
-        }
-
-        /// <summary>
         /// True once the play-back head has played past the last frame of the root timeline.
         /// </summary>
         public bool AnimationFinished
