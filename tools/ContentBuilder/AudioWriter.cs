@@ -56,13 +56,8 @@ namespace ContentBuilder
             "music_finalcutscene", "music_bigbang", "music_bigcrunch", "music_constel", "music_geom"
         };
 
-        /// <summary>
-        /// Sound effects of the wave sheet: SolarAudio.CueExceptions and music_ambient, the cue wrapper Moosic
-        /// loops and SolarAudio.ScriptCues sets up; music_ambient has one instance, the others four.
-        /// </summary>
         const string SheetFolder = "AudioSoundEffect";
         const int SoundInstances = 4;
-
         const float WaveSeconds = 0.1f;
 
         public static void Write(string contentDir)
@@ -75,11 +70,11 @@ namespace ContentBuilder
             soundNames.AddRange(MenuCues);
             soundNames.AddRange(IngameCues);
             XactWriter.Cue[] sounds = BankCues(soundNames);
-            XactWriter.WriteSoundBank(Path.Combine(xact, "Solar2Sounds.xsb"), "Solar2Sounds", "Solar2SoundWaves", sounds);
+            XactWriter.WriteSoundBank(Path.Combine(xact, "Solar2Sounds.xsb"), "Solar2SoundWaves", sounds);
             XactWriter.WriteWaveBank(Path.Combine(xact, "Solar2SoundWaves.xwb"), "Solar2SoundWaves", sounds.Length, WaveSeconds);
 
             XactWriter.Cue[] music = BankCues(new List<string>(MusicCues));
-            XactWriter.WriteSoundBank(Path.Combine(xact, "Solar2Music.xsb"), "Solar2Music", "Solar2MusicWaves", music);
+            XactWriter.WriteSoundBank(Path.Combine(xact, "Solar2Music.xsb"), "Solar2MusicWaves", music);
             XactWriter.WriteWaveBank(Path.Combine(xact, "Solar2MusicWaves.xwb"), "Solar2MusicWaves", music.Length, WaveSeconds);
 
             WriteWaveSheet(contentDir);
@@ -121,7 +116,8 @@ namespace ContentBuilder
         /// <summary>
         /// Writes AudioSoundEffect/audio.xml in the XNA intermediate layout WaveSheetContent.LoadFromXML reads
         /// (Asset: SheetName, AudioItems of Name, Link, NumInstances) and a silent SoundEffect beside it for each
-        /// item, linked by its asset name.
+        /// item, linked by its asset name. The sounds are SolarAudio.CueExceptions and music_ambient, the cue
+        /// wrapper Moosic loops and SolarAudio.ScriptCues sets up; music_ambient has one instance, the others four.
         /// </summary>
         static void WriteWaveSheet(string contentDir)
         {

@@ -49,8 +49,8 @@ namespace ContentBuilder
         const int SampleRate = 22050;
 
         /// <summary>
-        /// Writes the settings file with the categories (the first ones named in musicCategories are
-        /// background music) and the variables. Cue-instance variables are reserved and public, as XACT's
+        /// Writes the settings file with the categories (those in musicCategories are background music)
+        /// and the variables. Cue-instance variables are reserved and public, as XACT's
         /// own Distance and OrientationAngle are.
         /// </summary>
         public static void WriteSettings(string path, string[] categories, ICollection<string> musicCategories, Variable[] variables)
@@ -122,7 +122,7 @@ namespace ContentBuilder
         /// <summary>
         /// Writes a sound bank of simple cues whose waves are in the named wave bank.
         /// </summary>
-        public static void WriteSoundBank(string path, string name, string waveBankName, Cue[] cues)
+        public static void WriteSoundBank(string path, string waveBankName, Cue[] cues)
         {
             MemoryStream stream = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(stream);
