@@ -62,6 +62,7 @@ namespace Solar2
 		{
 			binSerializer = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 			binder = new BinarySerializationBinder();
+			binSerializer.SurrogateSelector = Vector2SerializationSurrogate.CreateSelector();
 
             Content.RootDirectory = "Solar2Content";
 
@@ -176,6 +177,15 @@ namespace Solar2
 			}
 
 			AddScreen(new SplashScreen());
+		}
+
+		/// <summary>
+		/// Wraps an exception to be thrown again later (from a message box's callback): its message is "inner" and the
+		/// stack trace of where it happened, which Program shows with the message of the wrapped exception.
+		/// </summary>
+		public static Exception BuildRethrowException(Exception e)
+		{
+			return new Exception("inner" + e.StackTrace, e);
 		}
 
 		public static void PlanetAchievementInit()
@@ -649,11 +659,11 @@ namespace Solar2
 				MissionData.UpdateHighestMissionCompletionRatio();
 			}
 			
-			if (!ObjectiveData.IsCompleted(SolarAchieve.iDontSuck))
+			if (!ObjectiveData.IsCompleted(Obj.iDontSuck))
 			{
 				if (CurrentSaveGame.godModeUnlocked)
 				{
-					ObjectiveData.SetCompleted(SolarAchieve.iDontSuck, true);
+					ObjectiveData.SetCompleted(Obj.iDontSuck, true);
 				}
 			}
 			CurrentSaveGame.CheckChallengeStatDefaults();
@@ -717,6 +727,34 @@ namespace Solar2
 
 			string resultTypeName = string.Format("{0}, {1}", typeName, assemblyName);
 			return Type.GetType(resultTypeName);
+		}
+	}
+
+	/// <summary>
+	/// Writes and reads a Vector2 (the saved bodies hold them) as its X and Y, as XNA's serializable Vector2 was written:
+	/// MonoGame's Vector2 is not marked serializable.
+	/// </summary>
+	class Vector2SerializationSurrogate : System.Runtime.Serialization.ISerializationSurrogate
+	{
+		public static System.Runtime.Serialization.SurrogateSelector CreateSelector()
+		{
+			System.Runtime.Serialization.SurrogateSelector selector = new System.Runtime.Serialization.SurrogateSelector();
+			selector.AddSurrogate(typeof(Vector2), new System.Runtime.Serialization.StreamingContext(System.Runtime.Serialization.StreamingContextStates.All),
+				new Vector2SerializationSurrogate());
+			return selector;
+		}
+
+		public void GetObjectData(object obj, System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+		{
+			Vector2 vector = (Vector2)obj;
+			info.AddValue("X", vector.X);
+			info.AddValue("Y", vector.Y);
+		}
+
+		public object SetObjectData(object obj, System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context,
+			System.Runtime.Serialization.ISurrogateSelector selector)
+		{
+			return new Vector2(info.GetSingle("X"), info.GetSingle("Y"));
 		}
 	}
 }

@@ -1,7 +1,6 @@
 #region Using Statements
 using System;
 using System.IO;
-using System.Windows.Forms;
 #endregion
 
 namespace Solar2
@@ -43,7 +42,10 @@ namespace Solar2
 
 				try
 				{
-					MessageBox.Show(full, Solar2.Main.FullName + " Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					using (ExceptionCatcher.ExceptionCatcher catcher = new ExceptionCatcher.ExceptionCatcher(e.InnerException != null && e.Message.StartsWith("inner") ? e.InnerException : e, Solar2.Main.FullName + " Error"))
+					{
+						catcher.Run();
+					}
 				}
 				catch
 				{
