@@ -5,7 +5,7 @@ namespace Solar2
 {
 	/// <summary>
 	/// Everything Solar 2 keeps between runs: completed missions and objectives, stats and challenge records,
-	/// the bodies played as, the saved systems, the player's own system, the physics and god mode settings and the options.
+	/// the bodies played as, the saved systems, the player's own system, the god mode settings and the options.
 	/// Main writes it with a BinaryFormatter (BeforeSerialize first) and reads it back (AfterDeSerialize after).
 	/// </summary>
 	[Serializable]
@@ -29,14 +29,7 @@ namespace Solar2
 		public bool interfaceVisible;
 		public SavedOptions savedOptions;
 
-		// Physics and god mode settings (GameStats and World), taken in BeforeSerialize, given back in AfterDeSerialize
-		public float physics_gravFactor;
-		public float physics_playerSpeedFactor;
-		public float physics_lifeCreationTimeFactor;
-		public float physics_collisionDamageFactor;
-		public float physics_extraShipsFactor;
-		public float physics_extraTurretsFactor;
-		public float physics_shipSpeedFactor;
+		// God mode settings (World's), taken in BeforeSerialize, given back in AfterDeSerialize
 		public StarColorMode god_starColorMode;
 		public SpawnMode god_spawnMode;
 		public bool god_fireOnAction;
@@ -123,34 +116,20 @@ namespace Solar2
 		}
 
 		/// <summary>
-		/// Takes the physics and god mode settings the game is playing with into the save game.
+		/// Takes the god mode settings the game is playing with (star colours, spawn mode, fire on action) into the save game.
 		/// </summary>
 		public void BeforeSerialize()
 		{
-			physics_gravFactor = GameStats.Adjust_Grav_Factor.Value;
-			physics_playerSpeedFactor = GameStats.Adjust_PlayerSpeed_Factor.Value;
-			physics_lifeCreationTimeFactor = GameStats.Adjust_LifeCreationTime_Factor.Value;
-			physics_collisionDamageFactor = GameStats.Adjust_CollisionDamage_Factor.Value;
-			physics_extraShipsFactor = GameStats.Adjust_ExtraShips_Factor.Value;
-			physics_extraTurretsFactor = GameStats.Adjust_ExtraTurrets_Factor.Value;
-			physics_shipSpeedFactor = GameStats.Adjust_ShipSpeed_Factor.Value;
 			god_starColorMode = World.StarColorMode;
 			god_spawnMode = World.SpawnMode;
 			god_fireOnAction = World.FireOnAction;
 		}
 
 		/// <summary>
-		/// Gives the physics and god mode settings of a loaded save game back to the game.
+		/// Gives the god mode settings of a loaded save game back to the game.
 		/// </summary>
 		public void AfterDeSerialize()
 		{
-			GameStats.Adjust_Grav_Factor.Value = physics_gravFactor;
-			GameStats.Adjust_PlayerSpeed_Factor.Value = physics_playerSpeedFactor;
-			GameStats.Adjust_LifeCreationTime_Factor.Value = physics_lifeCreationTimeFactor;
-			GameStats.Adjust_CollisionDamage_Factor.Value = physics_collisionDamageFactor;
-			GameStats.Adjust_ExtraShips_Factor.Value = physics_extraShipsFactor;
-			GameStats.Adjust_ExtraTurrets_Factor.Value = physics_extraTurretsFactor;
-			GameStats.Adjust_ShipSpeed_Factor.Value = physics_shipSpeedFactor;
 			World.StarColorMode = god_starColorMode;
 			World.SpawnMode = god_spawnMode;
 			World.FireOnAction = god_fireOnAction;
