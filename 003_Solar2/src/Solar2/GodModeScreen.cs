@@ -4,10 +4,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using PowerRuntime.FuncLib;
-using PowerRuntime.Flexibility;
 using Power;
-using PowerRuntime.Input;
 
 namespace Solar2
 {

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Collections.Generic;
 using System.Threading;
 using System.Xml.Serialization;
-using Xbox;
 using Power;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;

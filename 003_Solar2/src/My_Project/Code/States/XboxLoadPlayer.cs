@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Xbox;
 using Power;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
