@@ -55,7 +55,7 @@ namespace Solar2
 
             if (anim == null)
             {
-                anim = world.Graphics.GetAnim("gameplay", Graphic.capitalshipidle);
+                anim = world.Graphics.GetAnim("gameplay", (int)GameplaySheet.ai_capital);
             }
 
             controller.NewSimpleAnimation(anim.TotalFrames, true, 60);
@@ -72,7 +72,7 @@ namespace Solar2
 
             if (anim == null)
             {
-                anim = world.Graphics.GetAnim("gameplay", Graphic.capitalshipidle);
+                anim = world.Graphics.GetAnim("gameplay", (int)GameplaySheet.ai_capital);
             }
 
             controller.NewSimpleAnimation(anim.TotalFrames, true);

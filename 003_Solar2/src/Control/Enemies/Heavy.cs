@@ -49,7 +49,7 @@ namespace Solar2
 
             if (anim == null)
             {
-                anim = world.Graphics.GetAnim("gameplay", Graphic.heavyshipidle);
+                anim = world.Graphics.GetAnim("gameplay", (int)GameplaySheet.ai_heavy);
             }
 
             controller.NewSimpleAnimation(anim.TotalFrames, true, 30);
@@ -66,7 +66,7 @@ namespace Solar2
 
             if (anim == null)
             {
-                anim = world.Graphics.GetAnim("gameplay", Graphic.heavyshipidle);
+                anim = world.Graphics.GetAnim("gameplay", (int)GameplaySheet.ai_heavy);
             }
 
             controller.NewSimpleAnimation(anim.TotalFrames, true, 30);

@@ -172,7 +172,7 @@ namespace Solar2
             if (Solar2.Main.MouseControls)
             {
                 s.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, (Main as Main).GetMenuMatrix(this));
-                s.Draw(menuSheet.Texture, mousePosition, menuSheet.GetAnimRect((int)Images.Mouse),
+                s.Draw(menuSheet.Texture, mousePosition, menuSheet.GetAnimRect((int)MenuSheet.menu_mousecursor),
                         Color.White * alpha, 0.0f, Vector2.Zero, 1.0f / PowerMain.ScaleFactor, SpriteEffects.None, 1.0f);
                 s.End();
             }

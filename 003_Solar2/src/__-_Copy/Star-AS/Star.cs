@@ -55,12 +55,12 @@ namespace Solar2
 		{
 			switch (Funk.R.Next(6))
 			{
-				case 0: return (int)Tex.Star1;
-				case 1: return (int)Tex.Star1;
-				case 2: return (int)Tex.Star1;
-				case 3: return (int)Tex.Star1;
-				case 4: return (int)Tex.Star1;
-				case 5: return (int)Tex.Star1;
+				case 0: return (int)GameplaySheet.star_particle;
+				case 1: return (int)GameplaySheet.star_particle;
+				case 2: return (int)GameplaySheet.star_particle;
+				case 3: return (int)GameplaySheet.star_particle;
+				case 4: return (int)GameplaySheet.star_particle;
+				case 5: return (int)GameplaySheet.star_particle;
 				default: throw new Exception("DSfasdfsafda");
 			}
 		}
@@ -558,7 +558,7 @@ namespace Solar2
 		{
 			//core star glow
 			Color glown = Color.Lerp(glowColor.Value, Color.White, 0.3f) * 0.85f;
-			spriteBatch.Draw(spritesheet.Texture, localPosition, spritesheet.GetAnimRect((int)Tex.StarGlow), glown, 0f, spritesheet.GetAnimOrigin((int)Tex.StarGlow), localScale * 2f, SpriteEffects.None, 1f);
+			spriteBatch.Draw(spritesheet.Texture, localPosition, spritesheet.GetAnimRect((int)GameplaySheet.sun_glow), glown, 0f, spritesheet.GetAnimOrigin((int)GameplaySheet.sun_glow), localScale * 2f, SpriteEffects.None, 1f);
 
 			//stars on top
 			for (int i = 0; i < starGraphics.Length; i++)

@@ -640,7 +640,7 @@ namespace Solar2
             float rotation = rotationRelativeToPlayer - MathHelper.PiOver2 + (rotationRange.Value * MathHelper.Pi) * .6f - MathHelper.ToRadians(54);
             float lightScale = MathHelper.Lerp(1, 1.2f, scale.Value);
             float colorPercent = MathHelper.Lerp(.5f, .7f, beat.Value);
-            spriteBatch.Draw(spriteSheet.Texture, position, spriteSheet.GetAnimRect((int)AnimID.ConcertLight), color.Value * colorPercent, rotation, spriteSheet.GetAnimOrigin((int)AnimID.ConcertLight), lightScale, SpriteEffects.None, 1);
+            spriteBatch.Draw(spriteSheet.Texture, position, spriteSheet.GetAnimRect((int)GameplaySheet.concert_light), color.Value * colorPercent, rotation, spriteSheet.GetAnimOrigin((int)GameplaySheet.concert_light), lightScale, SpriteEffects.None, 1);
         }
     }
 }

@@ -74,7 +74,7 @@ namespace Solar2
 
 			// anim
 			if (anim == null)
-				anim = world.Graphics.GetAnim("gameplay", (int)AnimState.Ship_Missile);
+				anim = world.Graphics.GetAnim("gameplay", (int)GameplaySheet.ai_missile);
 
 			controller.NewSimpleAnimation(anim.TotalFrames, true);
 			isNomad = true;
@@ -214,7 +214,7 @@ namespace Solar2
 				world.Particles.CreateCircularShipPlume(position, D * 0.4f, new Color(255, 20, 20), 50, 0f, 150f, 1f);
 				world.Particles.CreateCircularShipPlume(position, D * 0.4f, new Color(255, 200, 200), 10, 0f, 20f, 1.5f);
 				world.Particles.StarAbsorbParticles.NewSimpleParticle(
-					world.Graphics.GetAnim("gameplay", (int)AnimState.Particle_Spark_Orangish),
+					world.Graphics.GetAnim("gameplay", (int)GameplaySheet.sun_glow),
 					null, position, Vector2.Zero, 0, 0.1f, Color.White, 0.9f, 0, 0f, 1.1f, SpriteEffects.None
 				);
 

@@ -50,7 +50,7 @@ namespace Solar2
 
 			if (anim == null)
 			{
-				anim = world.Graphics.GetAnim("gameplay", (int)SpriteTypes.DefaultAura);
+				anim = world.Graphics.GetAnim("gameplay", (int)GameplaySheet.ai_aura);
 			}
 			controller.NewSimpleAnimation(anim.TotalFrames, true, 60);
 			world.combatShips.Add(this);
@@ -66,7 +66,7 @@ namespace Solar2
 
 			if (anim == null)
 			{
-				anim = world.Graphics.GetAnim("gameplay", (int)SpriteTypes.DefaultAura);
+				anim = world.Graphics.GetAnim("gameplay", (int)GameplaySheet.ai_aura);
 			}
 			controller.NewSimpleAnimation(anim.TotalFrames, true, 60);
 			world.combatShips.Add(this);
