@@ -25,8 +25,8 @@ namespace Solar2
             this.container = container;
             shipType = ShipType.Capital;
 
-            states.AddState((int)ShipState.idle, null, new StateDelegate(StandardIdleUpdate), null);
-            states.AddState((int)ShipState.attacking, null, new StateDelegate(AttackingUpdate), null);
+            states.AddState((int)State.Idle, null, new StateDelegate(StandardIdleUpdate), null);
+            states.AddState((int)State.Attacking, null, new StateDelegate(AttackingUpdate), null);
 
             sightRange = 600f;
             attackRange = 350f;
@@ -60,7 +60,7 @@ namespace Solar2
 
             controller.NewSimpleAnimation(anim.TotalFrames, true, 60);
             world.combatShips.Add(this);
-            states.ChangeToState((int)ShipState.idle);
+            states.ChangeToState((int)State.Idle);
         }
 
         public void Activate(Vector2 position)
@@ -197,11 +197,11 @@ namespace Solar2
 
             // If we were just scathed by a ship
             if ((obj != null) && (obj.objectType == ObjectType.Ship) &&
-                states.ActiveState != (int)ShipState.attacking &&
+                states.ActiveState != (int)State.Attacking &&
                 !this.FriendlyShip(obj as Ship))
             {
                 target = obj;
-                states.ChangeToState((int)ShipState.attacking);
+                states.ChangeToState((int)State.Attacking);
                 return;
             }
         }
@@ -210,11 +210,11 @@ namespace Solar2
 
         public override void CheckAttack(Ship other, float distSquared)
         {
-            if ((states.ActiveState == (int)ShipState.attacking && target.objectType == ObjectType.Ship) || distSquared > sightRange*sightRange)
+            if ((states.ActiveState == (int)State.Attacking && target.objectType == ObjectType.Ship) || distSquared > sightRange*sightRange)
                 return;
 
             target = other;
-            states.ChangeToState((int)ShipState.attacking);
+            states.ChangeToState((int)State.Attacking);
         }
 
 

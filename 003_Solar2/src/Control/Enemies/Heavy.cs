@@ -20,8 +20,8 @@ namespace Solar2
             this.container = container;
             shipType = ShipType.Heavy;
 
-            states.AddState((int)ShipState.idle, null, new StateDelegate(StandardIdleUpdate), null);
-            states.AddState((int)ShipState.attacking, null, new StateDelegate(AttackingUpdate), null);
+            states.AddState((int)State.Idle, null, new StateDelegate(StandardIdleUpdate), null);
+            states.AddState((int)State.Attacking, null, new StateDelegate(AttackingUpdate), null);
 
             sightRange = 600f;
             attackRange = 200f;
@@ -54,7 +54,7 @@ namespace Solar2
 
             controller.NewSimpleAnimation(anim.TotalFrames, true, 30);
             world.combatShips.Add(this);
-            states.ChangeToState((int)ShipState.idle);
+            states.ChangeToState((int)State.Idle);
         }
 
         public void Activate(Vector2 position)
@@ -114,7 +114,7 @@ namespace Solar2
 
         public override void CheckNearbyBodies()
         {
-            bool gettingTarget = ((states.ActiveState == (int)ShipState.idle) || ((states.ActiveState == (int)ShipState.attacking) && (target.objectType == ObjectType.Ship)))
+            bool gettingTarget = ((states.ActiveState == (int)State.Idle) || ((states.ActiveState == (int)State.Attacking) && (target.objectType == ObjectType.Ship)))
                                    && distToHome < maxRange * maxRange;
 
             for (int i = 0; i < nearbyBodies.Count; i++)
@@ -142,12 +142,12 @@ namespace Solar2
                     if (isNomad || !(this.FriendlyBody(body) || life.IsIgnoringBody(body)))
                     {
                         target = body;
-                        states.ChangeToState((int)ShipState.attacking);
+                        states.ChangeToState((int)State.Attacking);
                     }
                 }
 
                 // Target getting closer based checks - to attack something that is still in the sight range but is now closer
-                if (states.ActiveState == (int)ShipState.attacking && target.objectType == ObjectType.Body && dist < distToTarget * 0.2f)
+                if (states.ActiveState == (int)State.Attacking && target.objectType == ObjectType.Body && dist < distToTarget * 0.2f)
                 {
                     target = body;
                 }
@@ -244,11 +244,11 @@ namespace Solar2
 
             // If we were just scathed by a huge
             if ((obj != null) && (obj.objectType == ObjectType.Ship) &&
-                states.ActiveState != (int)ShipState.attacking &&
+                states.ActiveState != (int)State.Attacking &&
                 !this.FriendlyShip(obj as Ship))
             {
                 target = obj;
-                states.ChangeToState((int)ShipState.attacking);
+                states.ChangeToState((int)State.Attacking);
                 return;
             }
 
@@ -257,10 +257,10 @@ namespace Solar2
             {
                 Turret turret = obj as Turret;
                 bool wasAttackingALife = (target != null) && (target.objectType == ObjectType.Body) && ((target as Body).bodyType == BodyType.Planet) && ((target as Planet).life.isLife);
-                if (states.ActiveState == (int)ShipState.idle || ((states.ActiveState == (int)ShipState.attacking) && (!wasAttackingALife)))
+                if (states.ActiveState == (int)State.Idle || ((states.ActiveState == (int)State.Attacking) && (!wasAttackingALife)))
                 {
                     target = turret.life.body;
-                    states.ChangeToState((int)ShipState.attacking);
+                    states.ChangeToState((int)State.Attacking);
                 }
             }
         }
@@ -269,14 +269,14 @@ namespace Solar2
 
         public override void CheckAttack(Ship other, float distSquared)
         {
-            if (states.ActiveState == (int)ShipState.attacking)
+            if (states.ActiveState == (int)State.Attacking)
                 return;
 
             if (distSquared > sightRange * sightRange)
                 return;
 
             target = other;
-            states.ChangeToState((int)ShipState.attacking);
+            states.ChangeToState((int)State.Attacking);
         }
 
         public override void Destroy(bool gameplayActive)

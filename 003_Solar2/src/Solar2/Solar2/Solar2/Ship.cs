@@ -46,7 +46,7 @@ namespace Solar2
 		public float distToHome = float.MaxValue;
 
 		// STATE
-		protected enum State { Idle, Attacking };
+		public enum State { Idle, Attacking };
 		public StateManager states = new StateManager();
 
 		// COLLISION

@@ -594,7 +594,7 @@ namespace Solar2
             {
                 if (ships[i].isActive == true)
                 {
-                    if (ships[i].states.ActiveState == ShipStateType.Default)
+                    if (ships[i].states.ActiveState == (int)Ship.State.Idle)
                     {
                         if (Funk.Chance(percentageChanceOfSend))
                         {
@@ -607,7 +607,7 @@ namespace Solar2
                                     if (!ships[i].FriendlyShip((Ship)target))
                                     {
                                         ships[i].target = target;
-                                        ships[i].states.ChangeToState(ShipStateType.Attacking);
+                                        ships[i].states.ChangeToState((int)Ship.State.Attacking);
                                     }
                                     else
                                     {

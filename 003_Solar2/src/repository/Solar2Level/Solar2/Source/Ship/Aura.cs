@@ -22,8 +22,8 @@ namespace Solar2
 
 			this.shipType = ShipType.Aura;
 
-			states.AddState((int)Ship.ShipStates.Idle, null, StandardIdleUpdate, null);
-			states.AddState((int)Ship.ShipStates.Attacking, null, AttackingUpdate, null);
+			states.AddState((int)Ship.State.Idle, null, StandardIdleUpdate, null);
+			states.AddState((int)Ship.State.Attacking, null, AttackingUpdate, null);
 
 			this.sightRange = 600f;
 			this.attackRange = 250f;
@@ -54,7 +54,7 @@ namespace Solar2
 			}
 			controller.NewSimpleAnimation(anim.TotalFrames, true, 60);
 			world.combatShips.Add(this);
-			states.ChangeToState((int)Ship.ShipStates.Idle);
+			states.ChangeToState((int)Ship.State.Idle);
 		}
 
 		public void Activate(Vector2 position)
@@ -213,24 +213,24 @@ namespace Solar2
 					this.life.OwnShipDestroyedEvent(obj);
 				}
 			}
-			else if (obj != null && obj.objectType == ObjectType.Ship && states.ActiveState != (int)ShipStates.Attacking)
+			else if (obj != null && obj.objectType == ObjectType.Ship && states.ActiveState != (int)State.Attacking)
 			{
 				if (!this.FriendlyShip(obj as Ship))
 				{
 					this.target = obj;
-					this.states.ChangeToState((int)ShipStates.Attacking);
+					this.states.ChangeToState((int)State.Attacking);
 				}
 			}
 		}
 
 		public override void CheckAttack(Ship other, float distSquared)
 		{
-			if ((states.ActiveState == (int)ShipStates.Attacking && target.objectType == ObjectType.Ship) || distSquared > sightRange * sightRange)
+			if ((states.ActiveState == (int)State.Attacking && target.objectType == ObjectType.Ship) || distSquared > sightRange * sightRange)
 			{
 				return;
 			}
 			target = other;
-			states.ChangeToState((int)Ship.ShipStates.Attacking);
+			states.ChangeToState((int)Ship.State.Attacking);
 			attackTime = 0f;
 		}
 		
