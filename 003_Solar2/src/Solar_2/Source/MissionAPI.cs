@@ -962,7 +962,7 @@ namespace Solar2
         #endregion
 
         #region Message Methods
-        public TextBox AddStaticMessageToQueue(int msgID, int entityIconIndex, string msg, bool timeOutEventually, MessageEvent callbackOnTransitionOff)
+        public TextBox AddStaticMessageToQueue(int msgID, int entityIconIndex, string msg, bool timeOutEventually = false, MessageEvent callbackOnTransitionOff = null)
         {
             Message message = new Message(MessageType.Static, msgID, entityIconIndex, msg, timeOutEventually, callbackOnTransitionOff);
             messages.Add(message);
@@ -970,7 +970,7 @@ namespace Solar2
             return messageTextBox;
         }
 
-        public TextBox AddTimedMessageToQueue(int msgID, int entityIconIndex, string msg, float upTime, MessageEvent callbackOnTransitionOff)
+        public TextBox AddTimedMessageToQueue(int msgID, int entityIconIndex, string msg, float upTime, MessageEvent callbackOnTransitionOff = null)
         {
             Message message = new Message(MessageType.Timed, msgID, entityIconIndex, msg, false, callbackOnTransitionOff, upTime);
             messages.Add(message);
@@ -978,7 +978,7 @@ namespace Solar2
             return messageTextBox;
         }
 
-        public TextBox AddInputMessageToQueue(int msgID, int entityIconIndex, string msg, bool timeOutEventually, MessageEvent callbackOnInput)
+        public TextBox AddInputMessageToQueue(int msgID, int entityIconIndex, string msg, bool timeOutEventually, MessageEvent callbackOnInput = null)
         {
             Message message = new Message(MessageType.PressToContinue, msgID, entityIconIndex, msg, timeOutEventually, callbackOnInput);
             messages.Add(message);

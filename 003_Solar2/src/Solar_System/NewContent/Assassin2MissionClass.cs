@@ -18,7 +18,7 @@ namespace Solar2
         public override void Begin()
         {
             api.ClearAllMessages();
-            api.AddStaticMessageToQueue((int)HUD2.MessageEvents.MissionStartHighPriority, 4, Power.Strung.Get("mission_assassin2_message1"), false, null);
+            api.AddStaticMessageToQueue(0, 4, Power.Strung.Get("mission_assassin2_message1"), false, null);
 
             Vector2 position = world.Camera.BeyondScreen(world.Camera.CameraCenter(), Power.Funk.RandAngle(), 500);
 
@@ -29,7 +29,7 @@ namespace Solar2
             api.AddSimpleIndicator(targetShip, Color.White, 0.6f);
 
             api.AddMissionObject(targetShip);
-            api.MonitorDestruction((int)HUD2.MessageEvents.MissionStartHighPriority, MissionSuccessful, targetShip);
+            api.MonitorDestruction(0, MissionSuccessful, targetShip);
 
             hasDied = false;
         }
@@ -45,7 +45,7 @@ namespace Solar2
             }
 
             api.EndMission(true);
-            api.AddTimedMessageToQueue((int)HUD2.MessageEvents.MissionStartHighPriority, 2, Power.Strung.Get("mission_assassin2_success"), 8, null);
+            api.AddTimedMessageToQueue(0, 2, Power.Strung.Get("mission_assassin2_success"), 8, null);
         }
 
         public override void MissionFail(MissionFailReason reason)
@@ -70,7 +70,7 @@ namespace Solar2
                     {
                         hasDied = true;
                         api.ClearAllMessages();
-                        api.AddStaticMessageToQueue((int)HUD2.MessageEvents.MissionStartHighPriority, 3, Power.Strung.Get("mission_assassin2_dead"), false, null);
+                        api.AddStaticMessageToQueue(0, 3, Power.Strung.Get("mission_assassin2_dead"), false, null);
                     }
                     break;
             }

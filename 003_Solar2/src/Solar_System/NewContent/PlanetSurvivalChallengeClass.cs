@@ -77,15 +77,15 @@ namespace Solar2
 
         protected override void InitPhysicsOptions()
         {
-            Power.GameStats.Adjust_ExtraShips_Factor.SetOverride(true, 10);
-            Power.GameStats.Adjust_ExtraTurrets_Factor.SetOverride(true, 10);
-            Power.GameStats.Adjust_LifeCreationTime_Factor.SetOverride(true, 0.1f);
+            Solar2.GameStats.Adjust_ExtraShips_Factor.SetOverride(true, 10);
+            Solar2.GameStats.Adjust_ExtraTurrets_Factor.SetOverride(true, 10);
+            Solar2.GameStats.Adjust_LifeCreationTime_Factor.SetOverride(true, 0.1f);
         }
 
         protected override void InitChallenge()
         {
             api.ClearAllMessages();
-            api.AddTimedMessageToQueue((int)HUD2.MessageEvents.MissionStartHighPriority, -1, MissionData.GetDescription(Identifier), 8, null);
+            api.AddTimedMessageToQueue(0, -1, MissionData.GetDescription(Identifier), 8, null);
 
             world.DespawnAllOffscreen(400);
 

@@ -79,16 +79,16 @@ namespace Solar2
 
         protected override void InitPhysicsOptions()
         {
-            Power.GameStats.Adjust_ExtraShips_Factor.SetOverride(true, 10);
-            Power.GameStats.Adjust_ExtraTurrets_Factor.SetOverride(true, 6);
-            Power.GameStats.Adjust_LifeCreationTime_Factor.SetOverride(true, 0.1f);
-            Power.GameStats.Adjust_Grav_Factor.SetOverride(true, 0.05f);
+            Solar2.GameStats.Adjust_ExtraShips_Factor.SetOverride(true, 10);
+            Solar2.GameStats.Adjust_ExtraTurrets_Factor.SetOverride(true, 6);
+            Solar2.GameStats.Adjust_LifeCreationTime_Factor.SetOverride(true, 0.1f);
+            Solar2.GameStats.Adjust_Grav_Factor.SetOverride(true, 0.05f);
         }
 
         protected override void InitChallenge()
         {
             api.ClearAllMessages();
-            api.AddTimedMessageToQueue((int)HUD2.MessageEvents.MissionStartHighPriority, -1, MissionData.GetDescription(Identifier), 8, null);
+            api.AddTimedMessageToQueue(0, -1, MissionData.GetDescription(Identifier), 8, null);
 
             world.DespawnAllOffscreen(400);
 
@@ -115,7 +115,7 @@ namespace Solar2
             {
                 if (body.moonOrbits[i].moon.bodyType == BodyType.Star)
                 {
-                    api.MonitorDestruction((int)HUD2.MessageEvents.MissionStartHighPriority, EnemyDefeated, body.moonOrbits[i].moon);
+                    api.MonitorDestruction(0, EnemyDefeated, body.moonOrbits[i].moon);
 
                     api.AddMissionObject(body.moonOrbits[i].moon);
                     api.AddSimpleIndicator(body.moonOrbits[i].moon, Color.White, 0.7f);

@@ -25,7 +25,7 @@ namespace Solar2
             if (asteroid == body)
             {
                 api.EndMission(true);
-                api.AddTimedMessageToQueue((int)MessageCategories.Mission, 1, Strung.Get("mission_bestfriend_success"), 8f, null);
+                api.AddTimedMessageToQueue(0, 1, Strung.Get("mission_bestfriend_success"), 8f, null);
             }
         }
         public override void Update(float elapsed)
@@ -40,8 +40,8 @@ namespace Solar2
         public override void Begin()
         {
             api.ClearAllMessages();
-            api.AddInputMessageToQueue((int)MessageCategories.Mission, 8, Strung.Get("mission_bestfriend_message1"), true, null);
-            api.AddStaticMessageToQueue((int)MessageCategories.Mission, 1, Strung.Get("mission_bestfriend_message2"), false, null);
+            api.AddInputMessageToQueue(0, 8, Strung.Get("mission_bestfriend_message1"), true, null);
+            api.AddStaticMessageToQueue(0, 1, Strung.Get("mission_bestfriend_message2"), false, null);
             Vector2 start = this.world.Camera.BeyondScreen(api.SafePlayerPosition(), Funk.RandAngle(), 3000f);
             this.world.DespawnAllAroundPoint(start, 2000f);
             api.AddQuarantine(QuarantineType.NoSolarSystems, start, 2000f);
@@ -58,7 +58,7 @@ namespace Solar2
         private void AsteroidDead(int eventID)
         {
             api.EndMission(false);
-            api.AddTimedMessageToQueue((int)MessageCategories.Mission, 6, Strung.Get("mission_bestfriend_fail2"), 8f, null);
+            api.AddTimedMessageToQueue(0, 6, Strung.Get("mission_bestfriend_fail2"), 8f, null);
         }
         public override void MissionFail(MissionFailReason reason)
         {
@@ -78,7 +78,7 @@ namespace Solar2
                     else if (num == MissionFailReason.PlayerDestroyed)
                     {
                         api.EndMission(false, true);
-                        api.AddTimedMessageToQueue((int)MessageCategories.Mission, 6, Strung.Get("mission_bestfriend_dead"), 8f, null);
+                        api.AddTimedMessageToQueue(0, 6, Strung.Get("mission_bestfriend_dead"), 8f, null);
                     }
                 }
                 else

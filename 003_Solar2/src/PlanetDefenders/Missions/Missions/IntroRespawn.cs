@@ -12,7 +12,7 @@ namespace Solar2
         public override void Begin()
         {
             api.ClearAllMessages();
-            api.AddInputMessageToQueue(0, (int)Control.Accelerate, Strung.Get("mission_introrespawn_message1"), true, FinalSuccessMessage);
+            api.AddInputMessageToQueue(0, (int)MenuSheet.entity_happy, Strung.Get("mission_introrespawn_message1"), true, FinalSuccessMessage);
         }
 
         public override void MissionFail(MissionFailReason reason)

@@ -396,7 +396,7 @@ namespace Solar2
         public override void Begin()
         {
             api.ClearAllMessages();
-            api.AddInputMessageToQueue(0, (int)Control.Accelerate, Strung.Get("mission_planetdodger_message1"), true, StartTheShow);
+            api.AddInputMessageToQueue(0, (int)MenuSheet.entity_happy, Strung.Get("mission_planetdodger_message1"), true, StartTheShow);
         }
         private void StartTheShow(int eventID)
         {

@@ -46,7 +46,7 @@ namespace Solar2
 						if (!hasDied && !hadLife && api.WasDefaultGodMode()) world.WorldObjectives.TryTripObjective("o_gentle");
 
 						api.EndMission(true);
-						api.AddTimedMessageToQueue(TutorialMessagePriority.Critical, 8, Strung.Get("mission_orbitfixer_success"), 8f);
+						api.AddTimedMessageToQueue(0, 8, Strung.Get("mission_orbitfixer_success"), 8f);
 						return;
 					}
 				}
@@ -62,7 +62,7 @@ namespace Solar2
 		public override void Begin()
 		{
 			api.ClearAllMessages();
-			api.AddStaticMessageToQueue(TutorialMessagePriority.Critical, 6, Strung.Get("mission_orbitfixer_message1"), false);
+			api.AddStaticMessageToQueue(0, 6, Strung.Get("mission_orbitfixer_message1"), false);
 
 			Vector2 spawn = world.Camera.BeyondScreen(api.SafePlayerPosition(), Funk.RandAngle(), 3500f);
 			world.DespawnAllAroundPoint(spawn, 2500f);
@@ -95,7 +95,7 @@ namespace Solar2
 		private void SomethingDestroyed(int eventID)
 		{
 			api.EndMission(false);
-			api.AddTimedMessageToQueue(TutorialMessagePriority.Critical, 6, Strung.Get("mission_orbitfixer_fail"), 8f);
+			api.AddTimedMessageToQueue(0, 6, Strung.Get("mission_orbitfixer_fail"), 8f);
 		}
 
 

@@ -43,7 +43,7 @@ namespace Solar2
 			if (planetHit)
 			{
 				api.EndMission(false);
-				api.AddTimedMessageToQueue(TutorialMessagePriority.Critical, 5, Strung.Get("mission_untouchableplanet_fail"), 8f);
+				api.AddTimedMessageToQueue(0, 5, Strung.Get("mission_untouchableplanet_fail"), 8f);
 			}
 		}
 
@@ -51,8 +51,8 @@ namespace Solar2
 		{
 			api.ClearAllMessages();
 
-			api.AddInputMessageToQueue(TutorialMessagePriority.Critical, 1, Strung.Get("mission_untouchableplanet_message1"), true, SpawnPosition);
-			api.AddStaticMessageToQueue(TutorialMessagePriority.Critical, 4, Strung.Get("mission_untouchableplanet_message2"));
+			api.AddInputMessageToQueue(0, 1, Strung.Get("mission_untouchableplanet_message1"), true, SpawnPosition);
+			api.AddStaticMessageToQueue(0, 4, Strung.Get("mission_untouchableplanet_message2"));
 		}
 
 		private void SpawnPosition(int msgID)
@@ -79,7 +79,7 @@ namespace Solar2
 			if (api.WasDefaultGodMode()) world.WorldObjectives.ImLateCheck(time);
 
 			api.EndMission(true);
-			api.AddTimedMessageToQueue(TutorialMessagePriority.Critical, 8, Strung.Get("mission_untouchableplanet_success"), 8f);
+			api.AddTimedMessageToQueue(0, 8, Strung.Get("mission_untouchableplanet_success"), 8f);
 		}
 
 		public override void MissionFail(MissionFailReason reason)
@@ -96,7 +96,7 @@ namespace Solar2
 					break;
 				case MissionFailReason.PlayerDestroyed:
 					api.EndMission(false, true);
-					api.AddTimedMessageToQueue(TutorialMessagePriority.Critical, 5, Strung.Get("mission_untouchableplanet_fail"), 8f);
+					api.AddTimedMessageToQueue(0, 5, Strung.Get("mission_untouchableplanet_fail"), 8f);
 					break;
 			}
 		}

@@ -27,8 +27,8 @@ namespace Solar2
 
 			string message2 = Strung.Get(Main.XboxControls ? "mission_introplanet_message2x" : "mission_introplanet_message2");
 
-			api.AddInputMessageToQueue(0, (int)Messages.MessageBoxType.SpecialSpacebar, Strung.Get("mission_introplanet_message1"), true, null);
-			api.AddInputMessageToQueue(0, (int)Messages.MessageBoxType.SpecialPlay0, message2, true, FinalSuccessMessage);
+			api.AddInputMessageToQueue(0, (int)MenuSheet.entity_happy, Strung.Get("mission_introplanet_message1"), true, null);
+			api.AddInputMessageToQueue(0, (int)MenuSheet.entity_normal, message2, true, FinalSuccessMessage);
 		}
 
 		public override void MissionFail(MissionFailReason reason)
