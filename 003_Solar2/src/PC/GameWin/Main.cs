@@ -649,11 +649,11 @@ namespace Solar2
 				MissionData.UpdateHighestMissionCompletionRatio();
 			}
 			
-			if (!ObjectiveData.IsCompleted(SolarAchieve.iDontSuck))
+			if (!ObjectiveData.IsCompleted("o_iDontSuck"))
 			{
 				if (CurrentSaveGame.godModeUnlocked)
 				{
-					ObjectiveData.SetCompleted(SolarAchieve.iDontSuck, true);
+					ObjectiveData.SetCompleted("o_iDontSuck", true);
 				}
 			}
 			CurrentSaveGame.CheckChallengeStatDefaults();

@@ -342,7 +342,7 @@ namespace Solar2
 					return;
 				}
 			}
-			else if (obj.objectType == ObjectType.Asteroid)
+			else if (obj.objectType == ObjectType.Body)
 			{
 				if (!absorbed)
 				{

@@ -297,7 +297,7 @@ namespace Solar2
                 if (wasActive && !isActive && ship.isActive && !ship.isNomad && ship.life != null && world.Player.isControl(ship.life.body))
                     world.WorldObjectives.BodyDestroyedByPlayerLife(this);
             }
-            else if (obj.objectType == ObjectType.Asteroid)
+            else if (obj.objectType == ObjectType.Body)
             {
                 if (blocked)
                     return;

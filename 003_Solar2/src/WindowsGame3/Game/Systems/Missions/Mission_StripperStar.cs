@@ -98,7 +98,7 @@ namespace Solar2
 
         public override void BlackHoleSucked(BlackHole blackHole, GameObject sucked)
         {
-            if (blackHole == body && sucked.objectType == GameObjectType.Body && taggedPlanets.Contains(sucked as Body))
+            if (blackHole == body && sucked.objectType == ObjectType.Body && taggedPlanets.Contains(sucked as Body))
             {
                 taggedPlanets.Remove(sucked as Body);
                 absorbCount +=1;
@@ -111,7 +111,7 @@ namespace Solar2
                     api.AddTimedMessageToQueue(0, 4, Strung.Get("mission_stripperstar_success"), 8);
                 }
             }
-            else if (blackHole == body && sucked.objectType == GameObjectType.Body && sucked == world.Player.Control)
+            else if (blackHole == body && sucked.objectType == ObjectType.Body && sucked == world.Player.Control)
             {
                 api.EndMission(false, true);
                 api.AddTimedMessageToQueue(0, 2, Strung.Get("mission_stripperstar_fail_suck"), 8);

@@ -65,9 +65,9 @@ namespace Solar2
 
 		public void PlayerLifeDestroyedShip(int totalKills)
 		{
-			if (!ObjectiveData.IsCompleted(Objectives.o_supremacy) && totalKills >= shipsDestroyedByPlayerLifePlanetAmount)
+			if (!ObjectiveData.IsCompleted("o_supremacy") && totalKills >= shipsDestroyedByPlayerLifePlanetAmount)
 			{
-				TryTripObjective(Objectives.o_supremacy);
+				TryTripObjective("o_supremacy");
 			}
 		}
 
@@ -81,7 +81,7 @@ namespace Solar2
 
 			if (control.bodyType == BodyType.Planet)
 			{
-				if (!ObjectiveData.IsCompleted(Objectives.o_asteroidNursery) && control.moonOrbits.Count >= asteroidNursery)
+				if (!ObjectiveData.IsCompleted("o_asteroidNursery") && control.moonOrbits.Count >= asteroidNursery)
 				{
 					int a = 0;
 					foreach (Orbit orbit in control.moonOrbits)
@@ -94,7 +94,7 @@ namespace Solar2
 
 					if (a >= asteroidNursery)
 					{
-						TryTripObjective(Objectives.o_asteroidNursery);
+						TryTripObjective("o_asteroidNursery");
 					}
 				}
 
@@ -106,12 +106,12 @@ namespace Solar2
 			else 
 			if (control.bodyType == BodyType.MultiStar)
 			{
-				if (!ObjectiveData.IsCompleted(Objectives.o_elite) && control.moonOrbits.Count >= elite)
+				if (!ObjectiveData.IsCompleted("o_elite") && control.moonOrbits.Count >= elite)
 				{
 					MultiStar ms = control as MultiStar;
 					if (ms.StarCount() >= elite)
 					{
-						TryTripObjective(Objectives.o_elite);
+						TryTripObjective("o_elite");
 					}
 				}
 
@@ -121,9 +121,9 @@ namespace Solar2
 				{
 					StatsData.SetInteger("s_largestMultiStarSystem", starCount);
 				}
-				if (starCount >= grindStar && !ObjectiveData.IsCompleted(Objectives.o_grindStar))
+				if (starCount >= grindStar && !ObjectiveData.IsCompleted("o_grindStar"))
 				{
-					TryTripObjective(Objectives.o_grindStar);
+					TryTripObjective("o_grindStar");
 				}
 			}
 		}
@@ -147,7 +147,7 @@ namespace Solar2
 		{
 			if (flyingBlindActive)
 			{
-				TryTripObjective(Objectives.o_flyingBlind);
+				TryTripObjective("o_flyingBlind");
 			}
 
 			if (speedCycleActive)
@@ -175,7 +175,7 @@ namespace Solar2
 
 				if (currentSpeedCycleTime <= speedCycleTime)
 				{
-					TryTripObjective(Objectives.o_speedCycle);
+					TryTripObjective("o_speedCycle");
 				}
 
 				speedCycleActive = false;
@@ -219,7 +219,7 @@ namespace Solar2
 
 			if (time <= imLateTime)
 			{
-				TryTripObjective(Objectives.o_imLate);
+				TryTripObjective("o_imLate");
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace Solar2
 			
 			if (time <= hoboStarTime)
 			{
-				TryTripObjective(Objectives.o_hoboStar);
+				TryTripObjective("o_hoboStar");
 			}
 		}
 
@@ -260,22 +260,22 @@ namespace Solar2
 				return;
 			}
 			
-			if (mlist.Contains(Missions.m_assassin1) && mlist.Contains(Missions.m_assassin2) && mlist.Contains(Missions.m_assassin3))
+			if (mlist.Contains(Mis.assassin1) && mlist.Contains(Mis.assassin2) && mlist.Contains(Mis.assassin3))
 			{
-				TryTripObjective(Objectives.o_ninja);
+				TryTripObjective("o_ninja");
 			}
 		}
 
 		public void MissionCompletedChallenge()
 		{
-			if (!ObjectiveData.IsCompleted(Objectives.o_challengeNovice) && MissionTrees.ChallengeAllMissionsCompleted())
+			if (!ObjectiveData.IsCompleted("o_challengeNovice") && MissionTrees.ChallengeAllMissionsCompleted())
 			{
-				TryTripObjective(Objectives.o_challengeNovice);
+				TryTripObjective("o_challengeNovice");
 			}
 
-			if (!ObjectiveData.IsCompleted(Objectives.o_challengePro) && ChallengeAllMissionsHardCompleted())
+			if (!ObjectiveData.IsCompleted("o_challengePro") && ChallengeAllMissionsHardCompleted())
 			{
-				TryTripObjective(Objectives.o_challengePro);
+				TryTripObjective("o_challengePro");
 			}
 		}
 
@@ -361,7 +361,7 @@ namespace Solar2
 
 			if (world.Player.isType(BodyType.Star) || world.Player.isType(BodyType.MultiStar))
 			{
-				if (!ObjectiveData.IsCompleted(Objectives.o_superClock) && world.Player.Control.PlanetsInOrbit() >= 10)
+				if (!ObjectiveData.IsCompleted("o_superClock") && world.Player.Control.PlanetsInOrbit() >= 10)
 				{
 					bool check = true;
 					for (int i = 0; i < world.Player.Control.moonOrbits.Count; i++)
@@ -374,7 +374,7 @@ namespace Solar2
 					}
 					if (check)	
 					{
-						TryTripObjective(Objectives.o_superClock);
+						TryTripObjective("o_superClock");
 					}
 				}
 			}

@@ -7,7 +7,7 @@ namespace Solar2
 	public class IntroPlanet : SideMission
 	{
 		public IntroPlanet(World world, BodyType requiredPlayerBodyType, string[] requiredMissions) :
-			base(world, Missions.m_introPlanet, requiredPlayerBodyType, requiredMissions)
+			base(world, Mis.introPlanet, requiredPlayerBodyType, requiredMissions)
 		{
 		}
 
