@@ -127,5 +127,7 @@ namespace Solar2
         PlayerDestroyed,
         PlayerControlChange,
         ManualRespawn,
+        RespawnSystemElapsed,
+        MissionDependency,
     }
 }

@@ -603,7 +603,7 @@ namespace Solar2
             switch (bodyType)
             {
                 case BodyType.Asteroid:
-                    minion = Asteroid.NewAsteroid(world.asteroids, position, darkMatterAsteroid ? AsteroidType.DarkMatter : AsteroidType.Energy);
+                    minion = Asteroid.NewAsteroid(world.asteroids, position, darkMatterAsteroid ? AsteroidType.DarkMatter : AsteroidType.Normal);
                     break;
                 case BodyType.Planet:
                     minion = Planet.NewPlanet(world.planets, position, (float)Create.RandPlanetMass());

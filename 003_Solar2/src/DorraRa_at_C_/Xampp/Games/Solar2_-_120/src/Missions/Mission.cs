@@ -74,7 +74,7 @@ namespace Solar2
                 if (!world.Player.isType(BodyType.Star) && !world.Player.isType(BodyType.MultiStar))
                     return false;
             }
-            else if (requiredPlayerBodyType != BodyType.Any)
+            else if (requiredPlayerBodyType != BodyType.None)
             {
                 if (!world.Player.isType(requiredPlayerBodyType))
                     return false;
