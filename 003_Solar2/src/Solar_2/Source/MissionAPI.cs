@@ -691,7 +691,7 @@ namespace Solar2
         /// End the mission and will save result to GameStats
         /// </summary>
         /// <param name="missionPassed"></param>
-        public void EndMission(bool missionPassed)
+        public void EndMission(bool missionPassed = false)
         {
             EndMission(missionPassed, false);
         }

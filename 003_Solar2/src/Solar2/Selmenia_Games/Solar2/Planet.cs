@@ -477,7 +477,7 @@ namespace Solar2
             return body;
         }
 
-        public static Planet NewPlanet(PooledDepthContainer<Planet> container, Vector2 position, float mass, Color color1, Color color2, int overlayIdentifier, int textureIdentifier, float textureRotation)
+        public static Planet NewPlanet(PooledDepthContainer<Planet> container, Vector2 position, float mass, Color color1, Color color2, int overlayIdentifier, int textureIdentifier = 0, float textureRotation = 0f)
         {
             if (container.IsPoolEmpty())
             {
