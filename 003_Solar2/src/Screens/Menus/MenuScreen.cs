@@ -103,7 +103,7 @@ namespace Solar2
             description.WrapText();
         }
         public void InitializeStandardMenu<T>(Vector2 menuPos, List<T> menuItems, 
-            Dictionary<int, float> spacers) where T : MenuItem
+            Dictionary<int, float> spacers = null) where T : MenuItem
         {
             // find the maximum width and height of all the menu items provided
             int itemWidth = MenuItem.WidestWidth(menuItems);

@@ -584,7 +584,7 @@ namespace Solar2
                 world.DespawnAllAroundPoint(currentSpawnPoint, 1000);
                 world.God.Seeds.AddQuarantine(QuarantineType.Nothing, currentSpawnPoint, 1000);
 
-                SetControl(world.SavedBodies.LoadIngameSavedBody(savedPlayer, currentSpawnPoint, isExact: true));
+                SetControl(world.SavedBodies.LoadIngameSavedBody(savedPlayer, currentSpawnPoint, clear: true));
                 savedPlayer = null;
             }
             else
@@ -612,7 +612,7 @@ namespace Solar2
                 world.DespawnAllAroundPoint(currentSpawnPoint, 1000);
                 world.God.Seeds.AddQuarantine(QuarantineType.Nothing, currentSpawnPoint, 1000);
 
-                SetControl(world.SavedBodies.LoadIngameSavedBody(savedBodyRespawn, currentSpawnPoint, isExact: false));
+                SetControl(world.SavedBodies.LoadIngameSavedBody(savedBodyRespawn, currentSpawnPoint, clear: false));
                 savedBodyRespawn = null;
             }
         }

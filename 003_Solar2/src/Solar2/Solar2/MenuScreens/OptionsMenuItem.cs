@@ -55,7 +55,7 @@ namespace Solar2
 			this.Description = descriptionText;
 		}
 		
-		public OptionsMenuItem(Power.AudioManager audioManager, SpriteFont font, string optionText, string descriptionText, SliderRatioCallback sliderCallback, float sliderInitialValue, float sliderMin, float sliderMax, float sliderStep, int digits)
+		public OptionsMenuItem(Power.AudioManager audioManager, SpriteFont font, string optionText, string descriptionText, SliderRatioCallback sliderCallback, float sliderInitialValue, float sliderMin, float sliderMax, float sliderStep, int digits = 0)
 			: this(audioManager, null, font, optionText)
 		{
 			slider = new SliderBox(Vector2.Zero, 200,20,sliderCallback, sliderInitialValue, sliderMin, sliderMax, sliderStep, digits);
