@@ -171,7 +171,7 @@ namespace Power {
         /// </summary>
         /// <param name="depthObject">the depth object to add to the manager</param>
         /// <param name="drawMethod">the draw method to pass in to the manager</param>
-        public void AddDepth(IDrawableObject depthObject, string sheetName,DrawMethod drawMethod) {
+        public void AddDepth(IDrawableObject depthObject, string sheetName = null,DrawMethod drawMethod = DrawMethod.NoSpriteBatch) {
             AddDepth(depthObject, sheetName,drawMethod, CameraMethod.Camera, null);
         }
 
