@@ -55,7 +55,7 @@ namespace Solar2
                 api.EndMission(false);
                 return;
             }
-            popup = world.RightInterface.AddBasicPopup(RightInterface.RightPanelType.BasicList,
+            popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_target,
                 Strung.Get("mission_missileavoider1_popup"));
             popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
             popup.UnderBox.TextBuilder.ConcatFormat("{0}/{1}", missileAmount, missileAmount);

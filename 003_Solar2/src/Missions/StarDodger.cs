@@ -56,7 +56,7 @@ namespace Solar2
         {
             api.ClearAllMessages();
             api.AddStaticMessageToQueue(0, 8, Strung.Get("mission_stardodger_message1"));
-            popup = world.RightInterface.AddBasicPopup(RightInterface.RightPanelType.Timer, Strung.Get("missions_timeremaining"));
+            popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_timer, Strung.Get("missions_timeremaining"));
             popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
             popup.UnderBox.TextBuilder.ConcatFormat("{0}", (int)timeLeft);
         }

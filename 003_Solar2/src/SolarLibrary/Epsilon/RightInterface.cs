@@ -191,7 +191,7 @@ namespace Solar2
         }
 
         // Additional popups
-        public RightPopup AddBasicPopup(int iconIndex, string overMessage, string underMessage, float totalTime)
+        public RightPopup AddBasicPopup(int iconIndex, string overMessage, string underMessage = null, float totalTime = 0f)
         {
             if (popupPool.IsPoolEmpty())
             {

@@ -304,14 +304,14 @@ namespace Solar2
                 Color = Color.LightGray,
             };
             pressToContinueTextBox = new TextBox
-                (world.epsilon.Main.FontsContent[Fonts.venus_10_1.ToString()],
+                (world.epsilon.Main.FontsContent[Fonts.venus_10.ToString()],
                 Strung.Get(Main.XboxControls ? "interface_missionapi_presscontinue_xbox" : "interface_missionapi_presscontinue_pc"),
                 Vector2.One, 1000f, TextBoxAlign.Right)
             {
                 Position = new Vector2(85f, timeOutTime),
                 Color = new Color(150, 150, 150),
             };
-            yesOrNoTextBox = new TextBox(world.epsilon.Main.FontsContent[Fonts.venus_10_1.ToString()], 
+            yesOrNoTextBox = new TextBox(world.epsilon.Main.FontsContent[Fonts.venus_10.ToString()], 
                 Strung.Get(Main.XboxControls ? "interface_missionapi_yesorno_xbox" : "interface_missionapi_yesorno_pc"),
                 Vector2.One, 1000f, TextBoxAlign.Right)
             {

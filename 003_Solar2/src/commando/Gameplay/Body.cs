@@ -11,6 +11,8 @@ namespace Solar2
     public class Body : GameObject
     {
         const float FireOutwardsForce = 800f;
+        /// <summary>Dark matter a planet or star must hold to count as a dark matter body (a star past it turns dark).</summary>
+        public const int DarkMatterToBeSpecial = 20;
 
         public Shield shield;
 
