@@ -126,7 +126,7 @@ namespace Power
         /// <param name="magnitude">
         /// Magnitude of the vector
         /// </param>
-        public static Vector2 Polar(float angle, float magnitude)
+        public static Vector2 Polar(this float angle, float magnitude)
         {
             return new Vector2()
             {
@@ -354,7 +354,7 @@ namespace Power
         /// 
         /// This version returns the value to you without modifying your variable at all.
         /// </summary>
-        public static float FIMultiplier(float frictionFactor, float elapsedTime)
+        public static float FIMultiplier(this float frictionFactor, float elapsedTime)
         {
             return (float)Math.Exp(-elapsedTime / frictionFactor);
         }
@@ -534,7 +534,7 @@ namespace Power
         /// <summary>
         /// Returns the angle, in radians, of the specified vector.
         /// </summary>
-        public static float VectorToAngle(Vector2 vector)
+        public static float VectorToAngle(this Vector2 vector)
         {
             return (float)Math.Atan2(vector.Y, vector.X);
         }

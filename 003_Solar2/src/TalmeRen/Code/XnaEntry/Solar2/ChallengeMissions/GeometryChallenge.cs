@@ -53,7 +53,7 @@ namespace Solar2
       for (int i = 0; i < concertLights.Capacity; i++)
       {
         int row = (int)Math.Floor(i / 2f);
-        float startRotation = ((float)(row / 4f) * Angle.TwoPI) + (float)Angle.ToRadians(45);
+        float startRotation = ((float)(row / 4f) * MathHelper.TwoPi) + (float)MathHelper.ToRadians(45);
         concertLights.Add(new ConcertLight(startRotation));
       }
 
@@ -352,11 +352,11 @@ namespace Solar2
       Vector2 locationNormal = LocationToNormal(location);
       locationVector += locationNormal;
 
-      float firingAngle = locationNormal.VectorToAngle() + firingDirection * (Angle.TwoPI * 0.25f);
+      float firingAngle = locationNormal.VectorToAngle() + firingDirection * (MathHelper.TwoPi * 0.25f);
       var strikerLocation = world.Camera.BeyondScreen(locationVector, firingAngle, 300);
       var striker = Striker.NewStriker(world.strikers, strikerLocation);
 
-      var missile = Missile.NewMissile(world.missiles, locationVector + Funk.Polar(firingAngle + Angle.Pi, 5), firingAngle + Angle.Pi, 5, null, striker);
+      var missile = Missile.NewMissile(world.missiles, locationVector + Funk.Polar(firingAngle + MathHelper.Pi, 5), firingAngle + MathHelper.Pi, 5, null, striker);
       missile.SetFuelTime(fuelTime);
       missile.SetSurpressExplosion();
 
@@ -375,21 +375,21 @@ namespace Solar2
       Vector2 locationNormal = LocationToNormal(location);
       locationVector += locationNormal;
 
-      float firingAngle = locationNormal.VectorToAngle() + firingDirection * (Angle.TwoPI * 0.25f);
+      float firingAngle = locationNormal.VectorToAngle() + firingDirection * (MathHelper.TwoPi * 0.25f);
 
       Body ret = null;
       switch (type)
       {
         case BodyType.Asteroid:
-          ret = Asteroid.NewAsteroid(world.asteroids, locationVector + Funk.Polar(firingAngle + Angle.Pi, pushOffAmount == -1 ? 20 : pushOffAmount), AsteroidType.Normal);
+          ret = Asteroid.NewAsteroid(world.asteroids, locationVector + Funk.Polar(firingAngle + MathHelper.Pi, pushOffAmount == -1 ? 20 : pushOffAmount), AsteroidType.Normal);
           ret.velocity = Funk.Polar(firingAngle, speed);
           break;
         case BodyType.Planet:
-          ret = Planet.NewPlanet(world.planets, locationVector + Funk.Polar(firingAngle + Angle.Pi, pushOffAmount == -1 ? 20 : pushOffAmount), mass);
+          ret = Planet.NewPlanet(world.planets, locationVector + Funk.Polar(firingAngle + MathHelper.Pi, pushOffAmount == -1 ? 20 : pushOffAmount), mass);
           ret.velocity = Funk.Polar(firingAngle, speed);
           break;
         case BodyType.Star:
-          ret = Star.NewStar(world.stars, locationVector + Funk.Polar(firingAngle + Angle.Pi, pushOffAmount == -1 ? 50 : pushOffAmount), mass);
+          ret = Star.NewStar(world.stars, locationVector + Funk.Polar(firingAngle + MathHelper.Pi, pushOffAmount == -1 ? 50 : pushOffAmount), mass);
           ret.velocity = Funk.Polar(firingAngle, speed);
           break;
       }
