@@ -119,7 +119,7 @@ namespace Solar2
 			container.ReturnObject(this);
 		}
 
-		public void AddSpecials(int darkMatterCount, int alienArtifactCount)
+		public void AddSpecials(int darkMatterCount, int alienArtifactCount = 0)
 		{
 			for (int i = 0; i < darkMatterCount; i++) specials.Add(AsteroidType.DarkMatter);
 			for (int i = 0; i < alienArtifactCount; i++) specials.Add(AsteroidType.AlienArtifact);

@@ -32,7 +32,7 @@ namespace Power
 			NewParticle(anim, 0, ParticleAnimationType.None, null, position, velocity, rotation, 0, time, color *startAlpha, color * endAlpha, new Vector2( startScale ), new Vector2( endScale ), mirror );
 		}
 
-		public void NewSimpleParticle( Anim anim, IRelativePosition relativePosition, Vector2 position, Vector2 velocity, float rotation, float time, Color color, float startAlpha, float endAlpha, float startScale, float endScale, SpriteEffects mirror )
+		public void NewSimpleParticle( Anim anim, IRelativePosition relativePosition, Vector2 position, Vector2 velocity, float rotation, float time, Color color, float startAlpha, float endAlpha, float startScale, float endScale, SpriteEffects mirror = SpriteEffects.None )
 		{
 			NewParticle(anim, 0, ParticleAnimationType.None, relativePosition, position, velocity, rotation, 0, time, color *startAlpha, color * endAlpha, new Vector2( startScale ), new Vector2( endScale ), mirror );
 		}

@@ -157,7 +157,7 @@ namespace Solar2
             this.color = baseColor1;
         }
 
-        public void AddSpecials(int darkMatterCount, int alienArtifactCount)
+        public void AddSpecials(int darkMatterCount, int alienArtifactCount = 0)
         {
             for (int i = 0; i < darkMatterCount; i++)
                 specials.Add(AsteroidType.DarkMatter);
