@@ -1,3 +1,4 @@
+using Power;
 using Microsoft.Xna.Framework;
 
 namespace Solar2
