@@ -304,14 +304,14 @@ namespace Solar2
                 Color = Color.LightGray,
             };
             pressToContinueTextBox = new TextBox
-                (world.epsilon.Main.FontsContent[Fonts.venus_10_1.ToString()],
+                (world.epsilon.Main.FontsContent[Fonts.venus_10.ToString()],
                 Strung.Get(Main.XboxControls ? "interface_missionapi_presscontinue_xbox" : "interface_missionapi_presscontinue_pc"),
                 Vector2.One, 1000f, TextBoxAlign.Right)
             {
                 Position = new Vector2(85f, timeOutTime),
                 Color = new Color(150, 150, 150),
             };
-            yesOrNoTextBox = new TextBox(world.epsilon.Main.FontsContent[Fonts.venus_10_1.ToString()], 
+            yesOrNoTextBox = new TextBox(world.epsilon.Main.FontsContent[Fonts.venus_10.ToString()], 
                 Strung.Get(Main.XboxControls ? "interface_missionapi_yesorno_xbox" : "interface_missionapi_yesorno_pc"),
                 Vector2.One, 1000f, TextBoxAlign.Right)
             {
@@ -691,7 +691,7 @@ namespace Solar2
         /// End the mission and will save result to GameStats
         /// </summary>
         /// <param name="missionPassed"></param>
-        public void EndMission(bool missionPassed)
+        public void EndMission(bool missionPassed = false)
         {
             EndMission(missionPassed, false);
         }
@@ -962,7 +962,7 @@ namespace Solar2
         #endregion
 
         #region Message Methods
-        public TextBox AddStaticMessageToQueue(int msgID, int entityIconIndex, string msg, bool timeOutEventually, MessageEvent callbackOnTransitionOff)
+        public TextBox AddStaticMessageToQueue(int msgID, int entityIconIndex, string msg, bool timeOutEventually = false, MessageEvent callbackOnTransitionOff = null)
         {
             Message message = new Message(MessageType.Static, msgID, entityIconIndex, msg, timeOutEventually, callbackOnTransitionOff);
             messages.Add(message);
@@ -970,7 +970,7 @@ namespace Solar2
             return messageTextBox;
         }
 
-        public TextBox AddTimedMessageToQueue(int msgID, int entityIconIndex, string msg, float upTime, MessageEvent callbackOnTransitionOff)
+        public TextBox AddTimedMessageToQueue(int msgID, int entityIconIndex, string msg, float upTime, MessageEvent callbackOnTransitionOff = null)
         {
             Message message = new Message(MessageType.Timed, msgID, entityIconIndex, msg, false, callbackOnTransitionOff, upTime);
             messages.Add(message);
@@ -978,7 +978,7 @@ namespace Solar2
             return messageTextBox;
         }
 
-        public TextBox AddInputMessageToQueue(int msgID, int entityIconIndex, string msg, bool timeOutEventually, MessageEvent callbackOnInput)
+        public TextBox AddInputMessageToQueue(int msgID, int entityIconIndex, string msg, bool timeOutEventually, MessageEvent callbackOnInput = null)
         {
             Message message = new Message(MessageType.PressToContinue, msgID, entityIconIndex, msg, timeOutEventually, callbackOnInput);
             messages.Add(message);

@@ -396,7 +396,7 @@ namespace Solar2
         public override void Begin()
         {
             api.ClearAllMessages();
-            api.AddInputMessageToQueue(0, (int)Control.Accelerate, Strung.Get("mission_planetdodger_message1"), true, StartTheShow);
+            api.AddInputMessageToQueue(0, (int)MenuSheet.entity_happy, Strung.Get("mission_planetdodger_message1"), true, StartTheShow);
         }
         private void StartTheShow(int eventID)
         {
@@ -640,7 +640,7 @@ namespace Solar2
             float rotation = rotationRelativeToPlayer - MathHelper.PiOver2 + (rotationRange.Value * MathHelper.Pi) * .6f - MathHelper.ToRadians(54);
             float lightScale = MathHelper.Lerp(1, 1.2f, scale.Value);
             float colorPercent = MathHelper.Lerp(.5f, .7f, beat.Value);
-            spriteBatch.Draw(spriteSheet.Texture, position, spriteSheet.GetAnimRect((int)AnimID.ConcertLight), color.Value * colorPercent, rotation, spriteSheet.GetAnimOrigin((int)AnimID.ConcertLight), lightScale, SpriteEffects.None, 1);
+            spriteBatch.Draw(spriteSheet.Texture, position, spriteSheet.GetAnimRect((int)GameplaySheet.concert_light), color.Value * colorPercent, rotation, spriteSheet.GetAnimOrigin((int)GameplaySheet.concert_light), lightScale, SpriteEffects.None, 1);
         }
     }
 }

@@ -157,7 +157,7 @@ namespace Solar2
             this.color = baseColor1;
         }
 
-        public void AddSpecials(int darkMatterCount, int alienArtifactCount)
+        public void AddSpecials(int darkMatterCount, int alienArtifactCount = 0)
         {
             for (int i = 0; i < darkMatterCount; i++)
                 specials.Add(AsteroidType.DarkMatter);
@@ -297,7 +297,7 @@ namespace Solar2
                 if (wasActive && !isActive && ship.isActive && !ship.isNomad && ship.life != null && world.Player.isControl(ship.life.body))
                     world.WorldObjectives.BodyDestroyedByPlayerLife(this);
             }
-            else if (obj.objectType == ObjectType.Asteroid)
+            else if (obj.objectType == ObjectType.Body)
             {
                 if (blocked)
                     return;
@@ -477,7 +477,7 @@ namespace Solar2
             return body;
         }
 
-        public static Planet NewPlanet(PooledDepthContainer<Planet> container, Vector2 position, float mass, Color color1, Color color2, int overlayIdentifier, int textureIdentifier, float textureRotation)
+        public static Planet NewPlanet(PooledDepthContainer<Planet> container, Vector2 position, float mass, Color color1, Color color2, int overlayIdentifier, int textureIdentifier = 0, float textureRotation = 0f)
         {
             if (container.IsPoolEmpty())
             {

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -604,7 +603,7 @@ namespace Solar2
             switch (bodyType)
             {
                 case BodyType.Asteroid:
-                    minion = Asteroid.NewAsteroid(world.asteroids, position, darkMatterAsteroid ? AsteroidType.DarkMatter : AsteroidType.Energy);
+                    minion = Asteroid.NewAsteroid(world.asteroids, position, darkMatterAsteroid ? AsteroidType.DarkMatter : AsteroidType.Normal);
                     break;
                 case BodyType.Planet:
                     minion = Planet.NewPlanet(world.planets, position, (float)Create.RandPlanetMass());
