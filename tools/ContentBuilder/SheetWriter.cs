@@ -151,8 +151,10 @@ namespace ContentBuilder
             WriteCutsceneAnimation(Path.Combine(contentDir, "Cutscenes", "cutscene_animation.xnb"));
 
             // The splash screen is drawn centred at 2/3 scale on the 1280x720 screen; the nebula samples a 2048 texture.
+            // The nebula is a backdrop laid over the whole sky (additively, then alpha blended): left blank (clear), since
+            // opaque white there would hide every body drawn on it.
             WriteTexture(Path.Combine(contentDir, "splash_screen.xnb"), 1920, 1080, WhitePixel);
-            WriteTexture(Path.Combine(contentDir, "nebula_full.xnb"), 2048, 2048, WhitePixel);
+            WriteTexture(Path.Combine(contentDir, "nebula_full.xnb"), 2048, 2048, ClearPixel);
 
             // The GPU particles multiply the texture by their fading colour: a soft dot, as in the particle sample.
             foreach (string particle in new string[] { "ai_bullet", "body_dust", "explosion_particle", "fragment",
@@ -333,6 +335,11 @@ namespace ContentBuilder
         static uint WhitePixel(int x, int y, int width, int height)
         {
             return 0xFFFFFFFF;
+        }
+
+        static uint ClearPixel(int x, int y, int width, int height)
+        {
+            return 0;
         }
 
         /// <summary>
