@@ -131,6 +131,7 @@ namespace Solar2
         {
             BoundsX.Sort();                     //Update our list of bounds so that they are still in order ascending order
             finalCollisions.Clear();            //Set the number of collisions to 0
+            openExtents.Clear();
 
             for (int i = 0; i < BoundsX.Count; i++)
             {
