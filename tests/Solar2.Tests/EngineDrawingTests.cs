@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Power;
@@ -10,7 +9,7 @@ namespace Solar2.Tests
     /// <summary>
     /// The GraphicsManager's draw methods and the debug line renderer, on a real GraphicsDevice.
     /// </summary>
-    public class EngineDrawingTests : IDisposable
+    public class EngineDrawingTests
     {
         class SelfBatched : IDrawableObject
         {
@@ -32,49 +31,38 @@ namespace Solar2.Tests
             }
         }
 
-        Game game = new Game();
-        GraphicsDevice device;
-
-        public EngineDrawingTests()
-        {
-            new GraphicsDeviceManager(game);
-            ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
-            device = game.GraphicsDevice;
-        }
-
-        public void Dispose()
-        {
-            game.Dispose();
-        }
-
         [Fact]
         public void ManagerLeavesSelfBatchedLayersAloneAndDrawsDebugLines()
         {
-            DebugShapeRenderer.Initialize(device);
-            RenderTarget2D target = new RenderTarget2D(device, 16, 16);
-            SelfBatched interfaceLayer = new SelfBatched(), nebula = new SelfBatched();
-            GraphicsManager graphics = new GraphicsManager();
-            graphics.AddDepth(new Lines(), null, DrawMethod.BeforeParticles, CameraMethod.AffectedByCamera_NonHalf);
-            graphics.AddDepth(interfaceLayer, null, DrawMethod.PausedWorld, CameraMethod.NotAffectedByCamera);
-            graphics.AddDepth(nebula);
+            GraphicsThread.Run(game =>
+            {
+                GraphicsDevice device = game.GraphicsDevice;
+                DebugShapeRenderer.Initialize(device);
+                RenderTarget2D target = new RenderTarget2D(device, 16, 16);
+                SelfBatched interfaceLayer = new SelfBatched(), nebula = new SelfBatched();
+                GraphicsManager graphics = new GraphicsManager();
+                graphics.AddDepth(new Lines(), null, DrawMethod.BeforeParticles, CameraMethod.AffectedByCamera_NonHalf);
+                graphics.AddDepth(interfaceLayer, null, DrawMethod.PausedWorld, CameraMethod.NotAffectedByCamera);
+                graphics.AddDepth(nebula);
 
-            device.SetRenderTarget(target);
-            device.Clear(Color.Black);
-            graphics.Draw(new SpriteBatch(device), Matrix.Identity, Matrix.Identity);
-            device.SetRenderTarget(null);
+                device.SetRenderTarget(target);
+                device.Clear(Color.Black);
+                graphics.Draw(new SpriteBatch(device), Matrix.Identity, Matrix.Identity);
+                device.SetRenderTarget(null);
 
-            Assert.True(interfaceLayer.drawn && nebula.drawn);
-            Color[] pixels = new Color[256];
-            target.GetData(pixels);
-            Assert.Equal(Color.White, pixels[8 * 16 + 8]);
-            Assert.Equal(Color.Black, pixels[2 * 16 + 8]);
+                Assert.True(interfaceLayer.drawn && nebula.drawn);
+                Color[] pixels = new Color[256];
+                target.GetData(pixels);
+                Assert.Equal(Color.White, pixels[8 * 16 + 8]);
+                Assert.Equal(Color.Black, pixels[2 * 16 + 8]);
 
-            device.SetRenderTarget(target);
-            device.Clear(Color.Black);
-            DebugShapeRenderer.Draw(1 / 60f, Matrix.Identity, Matrix.Identity);
-            device.SetRenderTarget(null);
-            target.GetData(pixels);
-            Assert.Equal(Color.Black, pixels[8 * 16 + 8]);
+                device.SetRenderTarget(target);
+                device.Clear(Color.Black);
+                DebugShapeRenderer.Draw(1 / 60f, Matrix.Identity, Matrix.Identity);
+                device.SetRenderTarget(null);
+                target.GetData(pixels);
+                Assert.Equal(Color.Black, pixels[8 * 16 + 8]);
+            });
         }
     }
 }

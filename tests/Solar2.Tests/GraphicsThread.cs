@@ -3,24 +3,40 @@ using System.Collections.Concurrent;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Power;
 
 namespace Solar2.Tests
 {
     /// <summary>
-    /// The one thread that owns the tests' Game and its GraphicsDevice. MonoGame takes the first thread that touches it for
-    /// its UI thread and creates and uses the GL context there only, so every test that needs the device runs its work here.
+    /// The tests' one Game: a PowerMain whose frames the tests step themselves.
+    /// </summary>
+    public class SteppedMain : PowerMain
+    {
+        /// <summary>
+        /// Runs PowerMain.Update for one frame of the given length.
+        /// </summary>
+        public void Step(double seconds)
+        {
+            Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(seconds)));
+        }
+    }
+
+    /// <summary>
+    /// The one thread that owns the tests' Game, its window and its GraphicsDevice. MonoGame takes the first thread that
+    /// touches it for its UI thread and uses SDL and the GL context there only, and disposing a Game shuts SDL down for
+    /// every window, so the process has this one Game, never disposed, and every test that needs it runs its work here.
     /// </summary>
     public static class GraphicsThread
     {
         static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
         static Thread thread;
-        static Game game;
+        static SteppedMain game;
 
         /// <summary>
-        /// Runs the action on the graphics thread with the game (made on first use, one frame run so that its device
-        /// exists) and waits for it; an exception it throws is thrown again here.
+        /// Runs the action on the graphics thread with the game (made on first use with its device; its content is not
+        /// loaded) and waits for it; an exception it throws is thrown again here.
         /// </summary>
-        public static void Run(Action<Game> action)
+        public static void Run(Action<SteppedMain> action)
         {
             lock (work)
             {
@@ -45,9 +61,8 @@ namespace Solar2.Tests
                     {
                         if (game == null)
                         {
-                            game = new Game();
-                            new GraphicsDeviceManager(game);
-                            game.RunOneFrame();
+                            game = new SteppedMain();
+                            ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
                         }
                         action(game);
                     }

@@ -7,19 +7,11 @@ using Xunit;
 namespace Solar2.Tests
 {
     /// <summary>
-    /// PowerMain's screen list and the InputState it reads. PowerMain is a Game, so these
-    /// run under Xvfb; they share one class so that only one Game exists at a time.
+    /// PowerMain's screen list and the InputState it reads. PowerMain is the tests' one Game and InputState.Update reads
+    /// SDL, so both run on the graphics thread, under Xvfb.
     /// </summary>
     public class ScreenAndInputTests
     {
-        class SteppedMain : PowerMain
-        {
-            public void Step(double seconds)
-            {
-                Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(seconds)));
-            }
-        }
-
         class Screen : Power.GameScreen
         {
             public Screen(double transitionSeconds, bool isPopup)
@@ -32,10 +24,25 @@ namespace Solar2.Tests
             public override void Draw(GameTime gameTime) { }
         }
 
+        /// <summary>
+        /// Runs the test on the graphics thread's PowerMain, its screen list emptied first.
+        /// </summary>
+        static void WithMain(Action<SteppedMain> test)
+        {
+            GraphicsThread.Run(main =>
+            {
+                foreach (Power.GameScreen screen in main.GetScreens())
+                {
+                    main.RemoveScreen(screen);
+                }
+                test(main);
+            });
+        }
+
         [Fact]
         public void ScreenTransitionsOnIsCoveredAndExits()
         {
-            using (SteppedMain main = new SteppedMain())
+            WithMain(main =>
             {
                 Screen bottom = new Screen(0.5, false);
                 main.AddScreen(bottom);
@@ -63,13 +70,13 @@ namespace Solar2.Tests
                 main.Step(0.25);
                 Assert.Equal(new Power.GameScreen[] { bottom }, main.GetScreens());
                 Assert.Equal(ScreenState.TransitionOn, bottom.ScreenState);
-            }
+            });
         }
 
         [Fact]
         public void PopupKeepsScreenBelowDrawnButTakesItsFocus()
         {
-            using (SteppedMain main = new SteppedMain())
+            WithMain(main =>
             {
                 Screen bottom = new Screen(0.5, false);
                 main.AddScreen(bottom);
@@ -85,65 +92,62 @@ namespace Solar2.Tests
                 // Without a transition-off time the screen goes at once.
                 popup.ExitScreen();
                 Assert.Equal(new Power.GameScreen[] { bottom }, main.GetScreens());
-            }
-        }
-
-        [Fact]
-        public void KeyPressIsNewOnlyOnItsFirstUpdate()
-        {
-            InputState input = new InputState();
-            PlayerIndex player;
-            input.CurrentKeyboardStates[2] = new KeyboardState(Keys.Enter);
-            Assert.True(input.IsMenuSelect(null, out player));
-            Assert.Equal(PlayerIndex.Three, player);
-            Assert.False(input.IsMenuSelect(PlayerIndex.One, out player));
-
-            // Update moves the states to last frame (no key is down on the test display).
-            input.Update();
-            input.CurrentKeyboardStates[2] = new KeyboardState(Keys.Enter);
-            Assert.False(input.IsMenuSelect(null, out player));
+            });
         }
 
         [Fact]
         public void MenuActionsReadKeysAndPadButtons()
         {
-            InputState input = new InputState();
-            PlayerIndex player;
-            input.CurrentKeyboardStates[0] = new KeyboardState(Keys.Up, Keys.Left, Keys.Escape);
-            input.CurrentGamePadStates[1] = new GamePadState(Vector2.Zero, Vector2.Zero, 0f, 0f, Buttons.DPadDown | Buttons.B);
+            GraphicsThread.Run(main =>
+            {
+                InputState input = new InputState();
+                PlayerIndex player;
+                input.CurrentKeyboardStates[0] = new KeyboardState(Keys.Up, Keys.Left, Keys.Escape);
+                input.CurrentGamePadStates[1] = new GamePadState(Vector2.Zero, Vector2.Zero, 0f, 0f, Buttons.DPadDown | Buttons.B);
+                input.CurrentKeyboardStates[2] = new KeyboardState(Keys.Enter);
 
-            Assert.True(input.IsMenuUp(PlayerIndex.One));
-            Assert.False(input.IsMenuUp(PlayerIndex.Two));
-            Assert.True(input.IsMenuDown(PlayerIndex.Two));
-            Assert.True(input.IsPauseGame(PlayerIndex.One));
-            Assert.True(input.IsMenuCancel(PlayerIndex.Two, out player));
-            Assert.True(input.IsMenuLeft(PlayerIndex.One));
+                Assert.True(input.IsMenuUp(PlayerIndex.One));
+                Assert.False(input.IsMenuUp(PlayerIndex.Two));
+                Assert.True(input.IsMenuDown(PlayerIndex.Two));
+                Assert.True(input.IsPauseGame(PlayerIndex.One));
+                Assert.True(input.IsMenuCancel(PlayerIndex.Two, out player));
+                Assert.True(input.IsMenuLeft(PlayerIndex.One));
+                Assert.True(input.IsMenuSelect(null, out player));
+                Assert.Equal(PlayerIndex.Three, player);
+                Assert.False(input.IsMenuSelect(PlayerIndex.One, out player));
 
-            // Held down: no longer a new press, still down for sliders.
-            input.Update();
-            input.CurrentKeyboardStates[0] = new KeyboardState(Keys.Left);
-            Assert.False(input.IsMenuLeft(PlayerIndex.One));
-            Assert.True(input.IsMenuLeftDown(PlayerIndex.One));
-            Assert.False(input.IsMenuRightDown(PlayerIndex.One));
+                // Held down (Update moves the states to last frame; no key is down on the test display): no longer a new
+                // press, still down for sliders.
+                input.Update();
+                input.CurrentKeyboardStates[0] = new KeyboardState(Keys.Left);
+                input.CurrentKeyboardStates[2] = new KeyboardState(Keys.Enter);
+                Assert.False(input.IsMenuSelect(null, out player));
+                Assert.False(input.IsMenuLeft(PlayerIndex.One));
+                Assert.True(input.IsMenuLeftDown(PlayerIndex.One));
+                Assert.False(input.IsMenuRightDown(PlayerIndex.One));
+            });
         }
 
         [Fact]
         public void MouseClickCountsOnceAndWheelReportsItsTurn()
         {
-            InputState input = new InputState();
-            MouseState pressed = new MouseState(10, 20, 240, ButtonState.Pressed, ButtonState.Released,
-                ButtonState.Pressed, ButtonState.Released, ButtonState.Released);
-            input.CurrentMouseState = pressed;
-            Assert.True(input.IsLeftMouseClick());
-            Assert.True(input.IsRightMouseClick());
-            Assert.False(input.IsMiddleMouseClick());
-            Assert.Equal(240, input.ScrollWheelTicks());
-            Assert.Equal(new Vector2(10, 20), input.MousePosition());
+            GraphicsThread.Run(main =>
+            {
+                InputState input = new InputState();
+                MouseState pressed = new MouseState(10, 20, 240, ButtonState.Pressed, ButtonState.Released,
+                    ButtonState.Pressed, ButtonState.Released, ButtonState.Released);
+                input.CurrentMouseState = pressed;
+                Assert.True(input.IsLeftMouseClick());
+                Assert.True(input.IsRightMouseClick());
+                Assert.False(input.IsMiddleMouseClick());
+                Assert.Equal(240, input.ScrollWheelTicks());
+                Assert.Equal(new Vector2(10, 20), input.MousePosition());
 
-            input.Update();
-            input.CurrentMouseState = pressed;
-            Assert.False(input.IsLeftMouseClick());
-            Assert.Equal(0, input.ScrollWheelTicks());
+                input.Update();
+                input.CurrentMouseState = pressed;
+                Assert.False(input.IsLeftMouseClick());
+                Assert.Equal(0, input.ScrollWheelTicks());
+            });
         }
 
         [Fact]
