@@ -659,11 +659,11 @@ namespace Solar2
 				MissionData.UpdateHighestMissionCompletionRatio();
 			}
 			
-			if (!ObjectiveData.IsCompleted(Obj.iDontSuck))
+			if (!ObjectiveData.IsCompleted("o_iDontSuck"))
 			{
 				if (CurrentSaveGame.godModeUnlocked)
 				{
-					ObjectiveData.SetCompleted(Obj.iDontSuck, true);
+					ObjectiveData.SetCompleted("o_iDontSuck", true);
 				}
 			}
 			CurrentSaveGame.CheckChallengeStatDefaults();
