@@ -33,7 +33,7 @@ namespace EasyStorage
             if (deviceRequested)
             {
                 deviceRequested = false;
-                folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create),
                     Assembly.GetEntryAssembly().GetName().Name);
                 Directory.CreateDirectory(folder);
             }

@@ -1,69 +1,86 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Runtime.Serialization;
-using System.Runtime.Serialization.Formatters;
-using System.Runtime.Serialization.Formatters.Binary;
+using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Solar2.Tests
 {
     /// <summary>
-    /// The save game as Main writes and reads it, the challenge records it starts with, and the mission
-    /// trees that unlock god mode from the completed missions.
+    /// The save game as Main writes and reads it, display.txt and controls.txt as Main reads them, the challenge
+    /// records a save game starts with, and the mission trees that unlock god mode. Main is a Game: it is made on
+    /// the graphics thread, under Xvfb.
     /// </summary>
     public class SaveGameTests
     {
+        static readonly string saveFolder = Path.GetFullPath("UserData");
+
         static SaveGameTests()
         {
+            // The save device keeps its files in the user's data folder: here, a folder beside the tests
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", saveFolder);
             MissionData.LoadMissionsContent();
+            ObjectiveData.LoadObjectivesContent();
+            StatsData.LoadStatsContent();
             MissionTrees.InitMissionTrees();
         }
 
         /// <summary>
-        /// Main's BinaryFormatter as its constructor sets it up: its binder and its Vector2 surrogate.
+        /// Starts from a first run's save game: no mission or objective completed.
         /// </summary>
-        static BinaryFormatter MainSerializer()
+        static void LoadDefaultSaveGame()
         {
-            Assembly game = typeof(Main).Assembly;
-            BinaryFormatter formatter = new BinaryFormatter();
-            formatter.AssemblyFormat = FormatterAssemblyStyle.Simple;
-            formatter.Binder = (SerializationBinder)Activator.CreateInstance(game.GetType("Solar2.BinarySerializationBinder"), true);
-            formatter.SurrogateSelector = (ISurrogateSelector)game.GetType("Solar2.Vector2SerializationSurrogate").GetMethod("CreateSelector").Invoke(null, null);
-            return formatter;
+            Main.CurrentSaveGame = SaveGame.CreateDefault();
+            MissionData.LoadMissionsFromSavegame();
+            ObjectiveData.LoadObjectivesFromSavegame();
         }
 
         [Fact]
-        public void SaveGameComesBackAsItWasWritten()
+        public void SaveGameComesBackAsMainWroteIt()
         {
-            SaveGame save = SaveGame.CreateDefault();
-            save.completeMissions.Add("m_assassin1");
-            save.completeMissionsWithCheats.Add("c_atom");
-            save.completeObjectives.Add("o_ninja");
-            save.bodiesPlayedAs.Add(BodyType.Star);
-            save.highestMissionCompletionRatio = 0.5;
-            save.stat_c_atom_time = 21000;
-            save.SavedOptions().musicVolume = 0.25f;
-            save.SavedOptions().resolutionOption = ResolutionOption.R1280x720;
-            save.systemSlots[3] = new SavedBody { type = BodyType.Star, mass = 2000f };
-            save.systemSlots[3].moons.Add(new SavedBody { type = BodyType.Planet, relativePosition = new Vector2(30f, -40f) });
-            World.SpawnMode = SpawnMode.HoldDown;
+            LoadDefaultSaveGame();
+            if (Directory.Exists(saveFolder))
+            {
+                Directory.Delete(saveFolder, true);
+            }
+            GraphicsThread.Run(game =>
+            {
+                using (Main main = new Main())
+                {
+                    MissionData.SetCompleted("m_assassin1", true, false);
+                    MissionData.SetCompleted("c_atom", true, true);
+                    ObjectiveData.SetCompleted("o_ninja", true);
+                    StatsData.SetInteger("s_atom", 21000);
+                    StatsData.SetInteger("s_time", 3600);
+                    Main.CurrentSaveGame.bodiesPlayedAs.Add(BodyType.Star);
+                    Main.CurrentSaveGame.SavedOptions().musicVolume = 0.25f;
+                    Main.CurrentSaveGame.systemSlots[3] = new SavedBody { type = BodyType.Star, mass = 2000f };
+                    Main.CurrentSaveGame.systemSlots[3].moons.Add(new SavedBody { type = BodyType.Planet, relativePosition = new Vector2(30f, -40f) });
+                    main.CurrentResolution = ResolutionOption.R1280x720;
+                    World.SpawnMode = SpawnMode.HoldDown;
 
-            MemoryStream stream = new MemoryStream();
-            save.BeforeSerialize();
-            MainSerializer().Serialize(stream, save);
-            World.SpawnMode = SpawnMode.Off;
-            stream.Position = 0;
-            SaveGame loaded = (SaveGame)MainSerializer().Deserialize(stream);
-            loaded.AfterDeSerialize();
+                    main.SaveTheGame();
+
+                    Main.CurrentSaveGame = SaveGame.CreateDefault();
+                    World.SpawnMode = SpawnMode.Off;
+                    string file = Directory.GetFiles(saveFolder, "solar_save_game", SearchOption.AllDirectories).Single();
+                    using (FileStream stream = File.OpenRead(file))
+                    {
+                        typeof(Main).GetMethod("DeserializeTest", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { stream });
+                    }
+                }
+            });
+            SaveGame loaded = Main.CurrentSaveGame;
 
             Assert.Equal(new[] { "m_assassin1" }, loaded.completeMissions);
             Assert.Equal(new[] { "c_atom" }, loaded.completeMissionsWithCheats);
             Assert.Equal(new[] { "o_ninja" }, loaded.completeObjectives);
             Assert.Equal(new[] { BodyType.Star }, loaded.bodiesPlayedAs);
-            Assert.Equal(0.5, loaded.highestMissionCompletionRatio);
+            Assert.Equal(1.0 / MissionTrees.StoryAllMissions.Count, loaded.highestMissionCompletionRatio, 5);
             Assert.Equal(21000, loaded.stat_c_atom_time);
+            Assert.Equal(3600, loaded.stat_time);
             Assert.Equal(0.25f, loaded.SavedOptions().musicVolume);
             Assert.Equal(ResolutionOption.R1280x720, loaded.SavedOptions().resolutionOption);
             Assert.Equal(Main.systemSlotLength, loaded.systemSlots.Length);
@@ -73,6 +90,33 @@ namespace Solar2.Tests
             Assert.Equal(SpawnMode.HoldDown, World.SpawnMode);
 
             World.SpawnMode = SpawnMode.Off;
+        }
+
+        [Fact]
+        public void DisplayAndControlsFilesSetUpMain()
+        {
+            File.WriteAllLines("display.txt", new[] { "// 30 frames a second, no vsync", "VSync: false", "FrameRate: 30" });
+            File.WriteAllLines("controls.txt", new[] { "Left=A" });
+            try
+            {
+                GraphicsThread.Run(game =>
+                {
+                    using (Main main = new Main())
+                    {
+                        Assert.False(main.graphicsDeviceManager.SynchronizeWithVerticalRetrace);
+                        Assert.Equal(TimeSpan.FromTicks(10000000 / 30), main.TargetElapsedTime);
+                        Assert.True(Main.isCustomControls);
+                        Assert.Equal(Keys.A, Main.customControls.Left);
+                    }
+                });
+            }
+            finally
+            {
+                File.Delete("display.txt");
+                File.Delete("controls.txt");
+                Main.isCustomControls = false;
+                Main.customControls = null;
+            }
         }
 
         [Fact]
@@ -94,6 +138,7 @@ namespace Solar2.Tests
         [Fact]
         public void GodModeUnlocksWithTheEndOfEveryTreeAndTheFinalBoss()
         {
+            LoadDefaultSaveGame();
             foreach (string mission in MissionTrees.StoryEndTierMissions)
             {
                 MissionData.SetCompleted(mission, true, false);
@@ -110,13 +155,6 @@ namespace Solar2.Tests
             bool didCheat;
             Assert.Equal(12f / MissionTrees.StoryAllMissions.Count, MissionTrees.StoryCompletionRatio(out didCheat), 5);
             Assert.False(didCheat);
-
-            foreach (string mission in MissionTrees.StoryEndTierMissions)
-            {
-                MissionData.SetCompleted(mission, false, false);
-            }
-            MissionData.SetCompleted("m_finalBoss", false, false);
-            MissionData.SetCompleted("m_finalBoss", false, true);
         }
     }
 }
