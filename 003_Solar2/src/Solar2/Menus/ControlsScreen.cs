@@ -16,7 +16,7 @@ namespace Solar2
         private Vector2 listPosition = new Vector2(140f, 150f);
         private const float keysColumn = 360f;
         private const float gamePadColumn = 880f;
-        private const float rowHeight = 22f;
+        private const float rowHeight = 19f;
 
         private List<TextBox> textBoxes = new List<TextBox>(60);
         private int rows;
@@ -75,6 +75,12 @@ namespace Solar2
                 AddRow(Strung.Get("controls_spawn4"), KeyList(custom.Spawn4), Buttons.DPadRight.ToString());
                 AddRow(Strung.Get("controls_spawn5"), KeyList(custom.Spawn5), Buttons.DPadDown.ToString());
             }
+
+            // Keys that controls.txt does not change
+            AddRow(Strung.Get("controls_planetnext"), KeyList(Keys.D5), "");
+            AddRow(Strung.Get("controls_planetprevious"), KeyList(Keys.D4), "");
+            AddRow(Strung.Get("controls_missionyes"), KeyList(Keys.Y), Buttons.X.ToString());
+            AddRow(Strung.Get("controls_missionno"), KeyList(Keys.N), Buttons.Y.ToString());
 
             // The keys Main reads
             AddRow(Strung.Get("controls_fullscreen"), KeyList(Keys.F4), "");
