@@ -47,6 +47,7 @@ namespace Solar2
             nameTextBox = new TextBox(font, null, textBoxSize, 0, TextBoxAlign.Left);
             nameTextBox.Position = new Vector2(10, 6);
             nameTextBox.Color = MenuScreen.SolarYellow;
+            TextBox = nameTextBox;
 
             bestBox = new TextBox(font, Strung.Get("challenges_best"), MenuScreen.GetSize(FontSize.Medium), 0, TextBoxAlign.Right);
             bestBox.Position = new Vector2(830, 6);
