@@ -8,12 +8,23 @@ using Power;
 namespace Solar2.Tests
 {
     /// <summary>
-    /// The tests' one Game: a PowerMain whose frames the tests step themselves.
+    /// The tests' one Game (MonoGame allows one a process): the game's Main, with a fixed time step so that the frames
+    /// the tests step are not smoothed, and its save device in a folder beside the tests.
     /// </summary>
-    public class SteppedMain : PowerMain
+    public class SteppedMain : Main
     {
+        static SteppedMain()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Path.GetFullPath("UserData"));
+        }
+
+        public SteppedMain()
+        {
+            IsFixedTimeStep = true;
+        }
+
         /// <summary>
-        /// Runs PowerMain.Update for one frame of the given length.
+        /// Runs Main.Update (and so PowerMain.Update) for one frame of the given length.
         /// </summary>
         public void Step(double seconds)
         {

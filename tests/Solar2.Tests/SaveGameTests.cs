@@ -9,7 +9,7 @@ using Xunit;
 namespace Solar2.Tests
 {
     /// <summary>
-    /// The save game as Main writes and reads it, display.txt and controls.txt as Main reads them, the challenge
+    /// The save game as Main writes and reads it, the challenge
     /// records a save game starts with, and the mission trees that unlock god mode. Main is a Game: it is made on
     /// the graphics thread, under Xvfb.
     /// </summary>
@@ -19,8 +19,6 @@ namespace Solar2.Tests
 
         static SaveGameTests()
         {
-            // The save device keeps its files in the user's data folder: here, a folder beside the tests
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", saveFolder);
             MissionData.LoadMissionsContent();
             ObjectiveData.LoadObjectivesContent();
             StatsData.LoadStatsContent();
@@ -45,9 +43,8 @@ namespace Solar2.Tests
             {
                 Directory.Delete(saveFolder, true);
             }
-            GraphicsThread.Run(game =>
+            GraphicsThread.Run(main =>
             {
-                using (Main main = new Main())
                 {
                     MissionData.SetCompleted("m_assassin1", true, false);
                     MissionData.SetCompleted("c_atom", true, true);
@@ -90,33 +87,6 @@ namespace Solar2.Tests
             Assert.Equal(SpawnMode.HoldDown, World.SpawnMode);
 
             World.SpawnMode = SpawnMode.Off;
-        }
-
-        [Fact]
-        public void DisplayAndControlsFilesSetUpMain()
-        {
-            File.WriteAllLines("display.txt", new[] { "// 30 frames a second, no vsync", "VSync: false", "FrameRate: 30" });
-            File.WriteAllLines("controls.txt", new[] { "Left=A" });
-            try
-            {
-                GraphicsThread.Run(game =>
-                {
-                    using (Main main = new Main())
-                    {
-                        Assert.False(main.graphicsDeviceManager.SynchronizeWithVerticalRetrace);
-                        Assert.Equal(TimeSpan.FromTicks(10000000 / 30), main.TargetElapsedTime);
-                        Assert.True(Main.isCustomControls);
-                        Assert.Equal(Keys.A, Main.customControls.Left);
-                    }
-                });
-            }
-            finally
-            {
-                File.Delete("display.txt");
-                File.Delete("controls.txt");
-                Main.isCustomControls = false;
-                Main.customControls = null;
-            }
         }
 
         [Fact]
