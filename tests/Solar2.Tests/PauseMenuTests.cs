@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Xunit;
+
+namespace Solar2.Tests
+{
+    /// <summary>
+    /// The pause menu's screens as the player uses them with the mouse. The font is made in code: every character is
+    /// 10 wide and lines are 20 high.
+    /// </summary>
+    public class PauseMenuTests
+    {
+        static SpriteFont MakeFont()
+        {
+            List<char> characters = new List<char>();
+            List<Rectangle> rectangles = new List<Rectangle>();
+            List<Vector3> kerning = new List<Vector3>();
+            for (char c = ' '; c <= '~'; c++)
+            {
+                characters.Add(c);
+                rectangles.Add(Rectangle.Empty);
+                kerning.Add(new Vector3(0, 10, 0));
+            }
+            return new SpriteFont(null, rectangles, rectangles, characters, 20, 0, kerning, null);
+        }
+
+        [Fact]
+        public void ChallengeRowIsLaidOutAndClickedWhereItIsDrawn()
+        {
+            bool started = false;
+            GraphicsThread.Run(game =>
+            {
+                // The challenge screens lay out each row as ChallengeSelectionScreen does
+                Epsilon epsilon = new Epsilon();
+                game.AddScreen(epsilon);
+                ChallengeSelectionPopup row = new ChallengeSelectionPopup(MakeFont(), epsilon, () => started = true);
+                row.Position = new Vector2(95, 180);
+                row.HitAreaOnSet(0, 0, 1090, 42);
+                game.RemoveScreen(epsilon);
+
+                Assert.Equal(42, row.HitArea.Height);
+                Assert.False(row.MouseClicked(new Vector2(300, 100), true));
+                Assert.True(row.MouseClicked(new Vector2(300, 200), true));
+            });
+            Assert.True(started);
+        }
+    }
+}
