@@ -3,6 +3,7 @@ namespace ExceptionCatcher
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Reflection;
     using System.Text;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Audio;
@@ -22,6 +23,7 @@ namespace ExceptionCatcher
         
         public ExceptionCatcher(Exception e, string titleInformation)
         {
+            ForgetCrashedGameContext();
             Content.RootDirectory = "Solar2Content";
             graphics = new GraphicsDeviceManager(this);
             graphics.PreferredBackBufferWidth = 1280;
@@ -39,6 +41,17 @@ namespace ExceptionCatcher
             // full stack trace
             errorMessage += "--- Stack Trace ---\n";
             errorMessage += e.StackTrace + "\n";
+        }
+
+        /// <summary>
+        /// MonoGame deletes the OpenGL context of a disposed graphics device at the next frame of a run loop. The game
+        /// that crashed was disposed without another frame and closed its display, so that deletion would fall to this
+        /// game's first frame, on a context of a display that is gone, and bring the process down: forget it instead.
+        /// </summary>
+        static void ForgetCrashedGameContext()
+        {
+            FieldInfo disposeContexts = typeof(GraphicsDevice).GetField("_disposeContexts", BindingFlags.NonPublic | BindingFlags.Static);
+            ((System.Collections.IList)disposeContexts.GetValue(null)).Clear();
         }
 
         protected override void LoadContent()
