@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
@@ -44,6 +46,31 @@ namespace Solar2.Tests
                 Assert.True(row.MouseClicked(new Vector2(300, 200), true));
             });
             Assert.True(started);
+        }
+
+        [Fact]
+        public void FirstRunSaveGameKeepsABodyToStartFrom()
+        {
+            // Exit saves the player's body only while the player controls one (not while respawning), so a first run's
+            // save game must come back from Main with a body for Epsilon to start from once the intro is done
+            SaveGame loaded = null;
+            GraphicsThread.Run(main =>
+            {
+                SaveGame current = Main.CurrentSaveGame;
+                Main.CurrentSaveGame = SaveGame.CreateDefault();
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    typeof(Main).GetMethod("SerializeTest", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { stream });
+                    stream.Position = 0;
+                    typeof(Main).GetMethod("DeserializeTest", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { stream });
+                }
+                loaded = Main.CurrentSaveGame;
+                Main.CurrentSaveGame = current;
+            });
+
+            Assert.Equal(BodyType.Asteroid, loaded.player.type);
+            Assert.Equal(AsteroidType.Normal, loaded.player.asteroidType);
+            Assert.Equal(255, new Color(loaded.player.color1).A);
         }
     }
 }

@@ -60,6 +60,8 @@ namespace Solar2
 
 		/// <summary>
 		/// The save game of a first run: nothing completed or played as, empty system slots, no challenge records.
+		/// The player's body is the asteroid the Big Bang leaves the player as: once the intro is done Epsilon starts
+		/// from it, and a save only replaces it while the player controls a body (not while respawning).
 		/// The options are made when first asked for (SavedOptions()).
 		/// </summary>
 		public static SaveGame CreateDefault()
@@ -70,6 +72,8 @@ namespace Solar2
 			saveGame.completeObjectives = new List<string>();
 			saveGame.bodiesPlayedAs = new List<BodyType>();
 			saveGame.systemSlots = new SavedBody[Main.systemSlotLength];
+			saveGame.player = new SavedBody { type = BodyType.Asteroid, mass = 2f, asteroidType = AsteroidType.Normal,
+				color1 = Asteroid.AsteroidColorOnType(AsteroidType.Normal).PackedValue };
 			saveGame.CheckChallengeStatDefaults();
 			return saveGame;
 		}
