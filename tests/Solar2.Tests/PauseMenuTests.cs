@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -8,25 +7,11 @@ using Xunit;
 namespace Solar2.Tests
 {
     /// <summary>
-    /// The pause menu's screens as the player uses them with the mouse. The font is made in code: every character is
-    /// 10 wide and lines are 20 high.
+    /// The pause menu's screens as the player uses them with the mouse. The font is TextBoxTests' one, made in code:
+    /// every character is 10 wide and lines are 20 high.
     /// </summary>
     public class PauseMenuTests
     {
-        static SpriteFont MakeFont()
-        {
-            List<char> characters = new List<char>();
-            List<Rectangle> rectangles = new List<Rectangle>();
-            List<Vector3> kerning = new List<Vector3>();
-            for (char c = ' '; c <= '~'; c++)
-            {
-                characters.Add(c);
-                rectangles.Add(Rectangle.Empty);
-                kerning.Add(new Vector3(0, 10, 0));
-            }
-            return new SpriteFont(null, rectangles, rectangles, characters, 20, 0, kerning, null);
-        }
-
         [Fact]
         public void ChallengeRowIsLaidOutAndClickedWhereItIsDrawn()
         {
@@ -36,7 +21,7 @@ namespace Solar2.Tests
                 // The challenge screens lay out each row as ChallengeSelectionScreen does
                 Epsilon epsilon = new Epsilon();
                 game.AddScreen(epsilon);
-                ChallengeSelectionPopup row = new ChallengeSelectionPopup(MakeFont(), epsilon, () => started = true);
+                ChallengeSelectionPopup row = new ChallengeSelectionPopup(TextBoxTests.MakeFont(), epsilon, () => started = true);
                 row.Position = new Vector2(95, 180);
                 row.HitAreaOnSet(0, 0, 1090, 42);
                 game.RemoveScreen(epsilon);

@@ -14,7 +14,7 @@ namespace Solar2.Tests
     /// </summary>
     public class TextBoxTests
     {
-        static SpriteFont MakeFont()
+        internal static SpriteFont MakeFont()
         {
             List<char> characters = new List<char>();
             List<Rectangle> rectangles = new List<Rectangle>();
