@@ -136,7 +136,7 @@ namespace Power
 
             //line
             Vector2 lp2 = Vector2.Subtract(position, new Vector2(dir.X * 1000, dir.Y * 1000));
-            Vector2 lineVec = new Vector2(-lp2.Y, lp2.X); //according to sat, comparison vectors should be unit vectors
+            Vector2 lineVec = new Vector2(-dir.Y, dir.X); //according to sat, comparison vectors should be unit vectors
             for (int i = 0; i < 14; ++i)
             {
                 //if the material can collide
