@@ -214,7 +214,7 @@ namespace Power
         /// </summary>
         public void PlayBasicCue( string cueName )
         {
-            if ( engine == null )
+            if ( engine == null && soundEffectEnabled == false )
             {
                 return;
             }
@@ -256,7 +256,7 @@ namespace Power
         /// </summary>
         public void PlayBasicCue( string cueName, AudioEmitter emitter, WorldCamera camera )
         {
-            if ( engine == null )
+            if ( engine == null && soundEffectEnabled == false )
             {
                 return;
             }
