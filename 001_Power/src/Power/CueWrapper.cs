@@ -199,7 +199,10 @@ namespace Power
 
         public void SetLocalVariableRPC(string name, float value)
         {
-            localVolumeRPCVariableTempStorage[name] = value;
+            if (localVolumeRPCVariableFunctions.ContainsKey(name))
+            {
+                localVolumeRPCVariableTempStorage[name] = value;
+            }
         }
 
         public void UpdateInstance(SoundEffectInstance instance)
