@@ -701,7 +701,7 @@ namespace Power
             {
                 float maxZoomHeight = (float)this.CameraLock.Height / (float)WorldCamera.DefaultHeight;
                 float maxZoomWidth = (float)this.CameraLock.Width / (float)WorldCamera.DefaultWidth;
-                zoom = MathHelper.Clamp(zoom, 0f, MathHelper.Min(maxZoomHeight, maxZoomWidth));
+                this.zoom = MathHelper.Clamp(this.zoom, 0f, MathHelper.Min(maxZoomHeight, maxZoomWidth));
             }
         }
 
