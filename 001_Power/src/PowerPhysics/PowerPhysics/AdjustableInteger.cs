@@ -64,6 +64,7 @@ namespace Power
             this.defaultValue = defaultValue;
             this.minValue = minValue;
             this.maxValue = maxValue;
+            this.value = defaultValue;
         }
 
         /// <summary>
