@@ -29,7 +29,7 @@ namespace Power
         public FlashTimeline(PowerRuntime.FlashTimelineContent content, FlashObject parent)
         {
             this.totalFrames = content.TotalFrames;
-            this.layers = new FlashLayer[content.Layers.Length];
+            this.Layers = this.layers = new FlashLayer[content.Layers.Length];
             for (int i = 0; i < layers.Length; i++)
             {
                 layers[i] = new FlashLayer(content.Layers[i], parent);
