@@ -483,7 +483,7 @@ namespace Power
         /// </summary>
         public static void WrapAngle(ref float angle)
         {
-            angle = angle % (MathHelper.Pi * 2);
+            angle = ((angle % (MathHelper.Pi * 2)) + MathHelper.Pi * 2) % (MathHelper.Pi * 2);
         }
 
 
