@@ -195,6 +195,10 @@ namespace Power
         /// </summary>
         public void SkipElement()
         {
+            if (currentElement >= 0 && currentElement < internalScript.Count)
+            {
+                scriptTime = internalScript[currentElement].elementStartTime + internalScript[currentElement].duration;
+            }
             IncrementScript();
         }
 
