@@ -64,6 +64,8 @@ namespace Power
 
                     //calculate actual length between the two particles
                     float actualLength = (float)Math.Sqrt(dx * dx + dy * dy);
+                    if (actualLength == 0.0f)
+                        continue;
 
                     //calculate offset from the ideal distance
                     float dist = (actualLength - chainDist) / (actualLength * (m1 + m2));
