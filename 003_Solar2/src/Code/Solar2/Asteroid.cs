@@ -214,7 +214,10 @@ namespace Solar2
                         else if (this == body)
                         {
                             BestFriend friend = world.God.Missions.CurrentMission as BestFriend;
-                            friend.FriendLeveledUp(this);
+                            if (friend != null)
+                            {
+                                friend.FriendLeveledUp(this);
+                            }
                         }
                         world.RemoveObject(this);
                     }
