@@ -41,7 +41,7 @@ namespace Solar2
 				Funk.SafeNormalize(ref normal);
 				asteroid.velocity = Funk.RandSpread(normal, Funk.RandFloat(300, 700), 300);
 				
-				for (int i = 0; i < world.Player.Control.moonOrbits.Count; i++)
+				for (int i = 0; world.Player.Control != null && i < world.Player.Control.moonOrbits.Count; i++)
 				{
 					if(world.Player.Control.moonOrbits[i].moon.bodyType == BodyType.Planet)
 					{
