@@ -119,7 +119,8 @@ namespace Solar2
 			base.Update(elapsed);
 
 			// explode if close enough
-			if (isActive && distToTarget < ((target.radius + thrust * elapsed) * (target.radius + thrust * elapsed)))
+			float targetRadius = (target != null) ? target.radius : 0;
+			if (isActive && distToTarget < ((targetRadius + thrust * elapsed) * (targetRadius + thrust * elapsed)))
 			{
 				if (target != null && target.isActive)
 				{
