@@ -27,7 +27,7 @@ namespace Solar2
 
         public override void Update(float elapsed)
         {
-            if (moveLocationStarted)
+            if (moveLocationStarted && world.Player.Control != null)
             {
                 if (!hasInOrbit && world.Player.Control.HasMoon(swipeCard))
                 {
