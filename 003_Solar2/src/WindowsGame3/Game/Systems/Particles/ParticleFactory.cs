@@ -43,6 +43,7 @@ namespace Solar2
             ShipSmokeParticles = new ShipSmoke(world.epsilon.content);
             BodyDustParticles = new BodyDust(world.epsilon.content);
             ShipSparkParticles = new ShipSpark(world.epsilon.content);
+            ShipElectricParticles = new ShipElectric(world.epsilon.content);
             CutsceneSparkParticles = new CutsceneSpark(world.epsilon.content);
 
             ZapParticles.SetAnim(world.Graphics);
@@ -61,6 +62,7 @@ namespace Solar2
             FragmentParticles.Update(elapsed);
             BodyDustParticles.Update(elapsed);
             ShipSparkParticles.Update(elapsed);
+            ShipElectricParticles.Update(elapsed);
             CutsceneSparkParticles.Update(elapsed);
         }
 
@@ -73,6 +75,7 @@ namespace Solar2
             ShipSmokeParticles.SetCamera(matrix);
             BodyDustParticles.SetCamera(matrix);
             ShipSparkParticles.SetCamera(matrix);
+            ShipElectricParticles.SetCamera(matrix);
             CutsceneSparkParticles.SetCamera(matrix);
         }
 
