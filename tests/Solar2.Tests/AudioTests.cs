@@ -74,6 +74,10 @@ namespace Solar2.Tests
             Assert.Equal(SoundState.Playing, ambient.State);
             audio.StopAllSoundEffects();
             Assert.Equal(0, audio.TotalInstances());
+
+            // With no XACT loaded, as when its files fail to load, a cue exception still plays as a sound effect
+            audio.PlayBasicCue("absorbed_asteroid", new AudioEmitter(), null);
+            Assert.Equal(1, audio.TotalInstances());
         }
 
         [Fact]
