@@ -306,7 +306,7 @@ namespace Power
             {
                 return null;
             }
-            return ( (CueWrapper)soundEffectCues[cueName] );
+            return soundEffectCues[cueName];
         }
 
         /// <summary>

@@ -232,8 +232,7 @@ namespace Power
                 }
 
                 //get the time that's left based on the time we are starting this script block
-                float elementTime = scriptTime - internalScript[currentElement].elementStartTime;
-                this.elementTime = elementTime;
+                elementTime = scriptTime - internalScript[currentElement].elementStartTime;
 
                 //perform the script
                 switch (internalScript[currentElement].type)

@@ -445,9 +445,8 @@ namespace Power
                 p[0] = pointList[earIndex];
                 p[1] = pointList[nextPoint];
                 p[2] = pointList[prevPoint];
-                Vector2[] temp = p;
 
-                Polygon triangle = new Polygon(temp, Vector2.Zero);
+                Polygon triangle = new Polygon(p, Vector2.Zero);
 
                 triangles.Add(triangle);
 
@@ -457,8 +456,7 @@ namespace Power
             lastTri[0] = pointList[1];
             lastTri[1] = pointList[2];
             lastTri[2] = pointList[0];
-            Vector2[] temp2 = lastTri;
-            Polygon last = new Polygon(temp2, Vector2.Zero);
+            Polygon last = new Polygon(lastTri, Vector2.Zero);
             triangles.Add(last);
 
             return triangles.ToArray();
@@ -511,8 +509,8 @@ namespace Power
             bool[] covered = new bool[triangulated.Length];
             for (int i = 0; i < covered.Length; i++) covered[i] = false;
 
-            bool done = true;
-            while (done)
+            bool notDone = true;
+            while (notDone)
             {
                 int i = -1;
                 for (int j = 0; j < triangulated.Length; j++)
@@ -525,7 +523,7 @@ namespace Power
                 }
                 if (i == -1)
                 {
-                    done = false;
+                    notDone = false;
                     continue;
                 }
 
@@ -580,8 +578,7 @@ namespace Power
             p[0] = points[i];
             p[1] = points[upper];
             p[2] = points[lower];
-            Vector2[] triPoints = p;
-            Polygon tri = new Polygon(triPoints, Vector2.Zero);
+            Polygon tri = new Polygon(p, Vector2.Zero);
 
             for (int j = 0; j < points.Length; j++)
             {
@@ -747,7 +744,7 @@ namespace Power
             if (!OnScreen(startPoint)) return startPoint;
 
             Vector2 intersect;
-            float abi, aai;
+            float ua, ub;
 
             Vector2 destPoint = startPoint + Funk.Polar(angle, 50000f);
 
@@ -758,19 +755,19 @@ namespace Power
 
 
             Vector2 result;
-            if (Funk.LineToLine(TL, TR, startPoint, destPoint, out intersect, out abi, out aai))
+            if (Funk.LineToLine(TL, TR, startPoint, destPoint, out intersect, out ua, out ub))
             {
                 result = intersect;
             }
-            else if (Funk.LineToLine(TR, BR, startPoint, destPoint, out intersect, out abi, out aai))
+            else if (Funk.LineToLine(TR, BR, startPoint, destPoint, out intersect, out ua, out ub))
             {
                 result = intersect;
             }
-            else if (Funk.LineToLine(BR, BL, startPoint, destPoint, out intersect, out abi, out aai))
+            else if (Funk.LineToLine(BR, BL, startPoint, destPoint, out intersect, out ua, out ub))
             {
                 result = intersect;
             }
-            else if (Funk.LineToLine(BL, TL, startPoint, destPoint, out intersect, out abi, out aai))
+            else if (Funk.LineToLine(BL, TL, startPoint, destPoint, out intersect, out ua, out ub))
             {
                 result = intersect;
             }

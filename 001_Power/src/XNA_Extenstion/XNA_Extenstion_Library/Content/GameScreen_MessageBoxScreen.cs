@@ -94,9 +94,7 @@ namespace Power
 
         public string WrapText(SpriteFont spriteFont, string text, float maxLineWidth)
         {
-            string textToUse = text;
-
-            string[] words = textToUse.Split(' ');
+            string[] words = text.Split(' ');
             StringBuilder sb = new StringBuilder();
             float lineWidth = 0f;
             float spaceWidth = spriteFont.MeasureString(" ").X;

@@ -135,7 +135,6 @@ namespace Power
             hitPolygon = null;
 
             //line
-            Vector2 lp2 = Vector2.Subtract(position, new Vector2(dir.X * 1000, dir.Y * 1000));
             Vector2 lineVec = new Vector2(-dir.Y, dir.X); //according to sat, comparison vectors should be unit vectors
             for (int i = 0; i < 14; ++i)
             {
@@ -349,8 +348,7 @@ namespace Power
         public Vector2 reflect(Vector2 v, Vector2 n)
         {
             float d = dot(v, n);
-            Vector2 ret = new Vector2(v.X - 2.0f * d * n.X, v.Y - 2.0f * d * n.Y);
-            return ret;
+            return new Vector2(v.X - 2.0f * d * n.X, v.Y - 2.0f * d * n.Y);
         }
 
         public float dot(Vector2 v1, Vector2 v2)
