@@ -192,7 +192,7 @@ namespace Power
             }
             
             bool recievedInput = !IsActive;
-            bool otherScreenHasFocus = false;
+            bool coveredByOtherScreen = false;
 
             while (screensToUpdate.Count > 0)
             {
@@ -203,7 +203,7 @@ namespace Power
 
                 // Update the screen.
                 bool recievedInputTemp = recievedInput;
-                bool otherScreenHasFocusTemp = otherScreenHasFocus;
+                bool coveredByOtherScreenTemp = coveredByOtherScreen;
 
                 if ((screen.ScreenState == ScreenState.TransitionOn || screen.ScreenState == ScreenState.Active))
                 {
@@ -216,12 +216,12 @@ namespace Power
                     // If this is the active non-popup screen, block lower screens from seeing the mouse.
                     if (!screen.IsPopup)
                     {
-                        otherScreenHasFocus = true;
+                        coveredByOtherScreen = true;
                     }
                 }
                                
                 //if the screen is not an overlay then block input from the screen below
-                screen.Update(gameTime, recievedInputTemp, otherScreenHasFocusTemp);
+                screen.Update(gameTime, recievedInputTemp, coveredByOtherScreenTemp);
             }
 
             //Update Audio and Music
@@ -384,7 +384,7 @@ namespace Power
             elapsed /= elapsedSmoother.Count;
                         
             //make new gametime
-            return new GameTime(gameTime.TotalGameTime, new TimeSpan((long)((float)10000000 * elapsed)), gameTime.IsRunningSlowly);
+            return new GameTime(gameTime.TotalGameTime, new TimeSpan((long)((float)TimeSpan.TicksPerSecond * elapsed)), gameTime.IsRunningSlowly);
         }
 
         public void SetFullScreenViewport()

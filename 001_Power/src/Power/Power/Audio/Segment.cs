@@ -99,13 +99,13 @@ namespace Power
 			{
 				switch ( state )
 				{
-					case 0:
+					case (int)SegmentState.Intro:
 						return introFirst;
 
-					case 1:
+					case (int)SegmentState.Loop:
 						return loopFirst;
 
-					case 2:
+					case (int)SegmentState.Outro:
 						return outroFirst;
 
 					default:
@@ -125,13 +125,13 @@ namespace Power
 			{
 				switch ( state )
 				{
-					case 0:
+					case (int)SegmentState.Intro:
 						return introLast;
 
-					case 1:
+					case (int)SegmentState.Loop:
 						return loopLast;
 
-					case 2:
+					case (int)SegmentState.Outro:
 						return outroLast;
 
 					default:
@@ -147,15 +147,15 @@ namespace Power
 		{
 			if ( hasIntro && frame >= introFirst && frame <= introLast )
 			{
-				return 0;
+				return (int)SegmentState.Intro;
 			}
 			if ( hasLoop && frame >= loopFirst && frame <= loopLast )
 			{
-				return 1;
+				return (int)SegmentState.Loop;
 			}
 			if ( hasOutro && frame >= outroFirst && frame <= outroLast )
 			{
-				return 2;
+				return (int)SegmentState.Outro;
 			}
 
 			return 0;
