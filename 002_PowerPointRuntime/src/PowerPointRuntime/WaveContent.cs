@@ -20,11 +20,11 @@ namespace PowerRuntime
 
             doc.Load(XmlReader.Create(fileName, settings));
 
-            WaveSheetContent levelContent = new WaveSheetContent();
+            WaveSheetContent sheetContent = new WaveSheetContent();
 
-            levelContent.SheetName = doc.DocumentElement.FirstChild.FirstChild.InnerText;
+            sheetContent.SheetName = doc.DocumentElement.FirstChild.FirstChild.InnerText;
 
-            levelContent.AudioItems = new WaveItemContent[doc.DocumentElement.FirstChild.ChildNodes.Item(1).ChildNodes.Count];
+            sheetContent.AudioItems = new WaveItemContent[doc.DocumentElement.FirstChild.ChildNodes.Item(1).ChildNodes.Count];
             for (int i = 0; i < doc.DocumentElement.FirstChild.ChildNodes.Item(1).ChildNodes.Count; i++)
             {
                 XmlNode itemNode = doc.DocumentElement.FirstChild.ChildNodes.Item(1).ChildNodes.Item(i);
@@ -32,10 +32,10 @@ namespace PowerRuntime
                 waveItemContent.Name = doc.DocumentElement.FirstChild.ChildNodes.Item(1).ChildNodes.Item(i).ChildNodes.Item(0).InnerText;
                 waveItemContent.Link = doc.DocumentElement.FirstChild.ChildNodes.Item(1).ChildNodes.Item(i).ChildNodes.Item(1).InnerText;
                 waveItemContent.NumInstances = System.Int32.Parse(doc.DocumentElement.FirstChild.ChildNodes.Item(1).ChildNodes.Item(i).ChildNodes.Item(2).InnerText);
-                levelContent.AudioItems[i] = waveItemContent;
+                sheetContent.AudioItems[i] = waveItemContent;
             }
 
-            return levelContent;
+            return sheetContent;
         }
     }
 
