@@ -271,10 +271,10 @@ namespace Solar2
 		{
 			TimeSpan time = TimeSpan.FromMilliseconds(timeInMilliseconds);
 			
-			int halfSeconds = (int)Math.Floor(time.Seconds / 10f);
-			int secondsNoTens = time.Seconds - (halfSeconds * 10);
+			int secondsTens = (int)Math.Floor(time.Seconds / 10f);
+			int secondsNoTens = time.Seconds - (secondsTens * 10);
 			
-			return string.Format("{0}:{1}{2}.{3}", time.Minutes, halfSeconds, secondsNoTens, (int)Math.Floor(time.Milliseconds / 100f));
+			return string.Format("{0}:{1}{2}.{3}", time.Minutes, secondsTens, secondsNoTens, (int)Math.Floor(time.Milliseconds / 100f));
 		}
 		
 		public static void FormatTimeAppendToStringBuilder(int timeInMilliseconds, ref StringBuilder stringBuilder)

@@ -31,25 +31,25 @@ namespace Solar2
             switch (textureIdentifier)
             {
                 case 0x0:
-                    return 11;
+                    return (int)GameplaySheet.asteroid1;
 
                 case 0x1:
-                    return 12;
+                    return (int)GameplaySheet.asteroid2;
 
                 case 0x2:
-                    return 13;
+                    return (int)GameplaySheet.asteroid3;
 
                 case 0x3:
-                    return 14;
+                    return (int)GameplaySheet.asteroid4;
 
                 case 0x4:
-                    return 15;
+                    return (int)GameplaySheet.asteroid5;
 
                 case 0x5:
-                    return 16;
+                    return (int)GameplaySheet.asteroid6;
 
                 case 0x6:
-                    return 17;
+                    return (int)GameplaySheet.asteroid7;
             }
             throw new Exception("Asteroid textureIdentifier out of range: " + textureIdentifier.ToString());
         }
@@ -140,9 +140,9 @@ namespace Solar2
                 Vector2 position = Vector2.Lerp(this.position, other.position, 0.5f);
                 Vector2 velocity = Vector2.Add(base.velocity, other.velocity);
                 this.world.Particles.CreateCircularFragments(position, velocity * 0.5f, color, 4f, 0.3f);
-                float num = (this.world.Player.isControl(this) || this.world.Player.isControl(other)) ? 350 : 200;
-                bool flag = false;
-                if ((force > num) && ((other as Asteroid).asteroidType == this.asteroidType))
+                float absorbForce = (this.world.Player.isControl(this) || this.world.Player.isControl(other)) ? 350 : 200;
+                bool absorb = false;
+                if ((force > absorbForce) && ((other as Asteroid).asteroidType == this.asteroidType))
                 {
                     Body body = null;
                     if (world.God.Missions.HasActiveMission && (world.God.Missions.CurrentMission.Identifier == "m_bestFriend"))
@@ -157,7 +157,7 @@ namespace Solar2
                     {
                         if (other.isActive)
                         {
-                            flag = true;
+                            absorb = true;
                         }
                     }
                     else if (!world.Player.isControl(other))
@@ -166,19 +166,19 @@ namespace Solar2
                         {
                             if (this == body)
                             {
-                                flag = true;
+                                absorb = true;
                             }
                         }
                         else if (other.isActive && (mass >= other.mass))
                         {
-                            flag = true;
+                            absorb = true;
                         }
                     }
                     if ((world.Player.isControl(this) && (other == body)) || (world.Player.isControl(other) && (this == body)))
                     {
-                        flag = false;
+                        absorb = false;
                     }
-                    if (flag)
+                    if (absorb)
                     {
                         if (world.Player.isControl(this) || world.Player.isControl(other))
                         {
@@ -192,7 +192,7 @@ namespace Solar2
                         mass += other.mass;
                         Absorb(other);
                     }
-                    if (mass >= 20f)
+                    if (mass >= Create.MinPlanetMass)
                     {
                         Planet planet;
                         if (asteroidType == AsteroidType.DarkMatter)
@@ -262,7 +262,7 @@ namespace Solar2
             StatsData.IncrementInteger("s_asteroidsDestroyed", 1);
             if (asteroidType == AsteroidType.DarkMatter)
             {
-                BlackHole.NewBlackHole(world.blackHoles, position, 30000f);
+                BlackHole.NewBlackHole(world.blackHoles, position, Create.MiniBlackHoleMass);
             }
             if (world.Player.isControl(this))
             {
@@ -273,8 +273,8 @@ namespace Solar2
         public override void Update(float elapsed)
         {
             this.Update(elapsed, world.Particles.BodyExtraParticles);
-            float num = radius + 400f;
-            extent.Update(position.X - num, position.X + num, position.Y - num, position.Y + num);
+            float extentRadius = radius + 400f;
+            extent.Update(position.X - extentRadius, position.X + extentRadius, position.Y - extentRadius, position.Y + extentRadius);
             if (((ownOrbit == null) && !missionObject) && (!base.world.Camera.OnScreen(position, 1500f) && !base.world.Player.isControl(this)))
             {
                 base.world.RemoveObject(this);

@@ -62,16 +62,16 @@ namespace Solar2
 				if (outside) {
 					MissionDone (3, Strung.Get ("challenge_atom_fail"));
 				} else {
-					bool anyInside = true;
+					bool noneInside = true;
 					for (int x = 0; x < redPlanets.Count; x++) {
 						if (redPlanets [x].isActive &&
 						    Vector2.Distance (redPlanets [x].position, startPosition) < circleRadius + redPlanets [x].radius) {
-							anyInside = false;
+							noneInside = false;
 							break;
 						}
 					}
 
-					if (anyInside) {
+					if (noneInside) {
 						MissionDone (2, (int)(time * 1000.0f));
 					}
 				}
@@ -144,7 +144,7 @@ namespace Solar2
 
 	
 		void ActuallyStarted(int msgID) {
-			popup = world.RightInterface.AddBasicPopup(59, Strung.Get ("challenge_units_time"), null);
+			popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_timer, Strung.Get ("challenge_units_time"), null);
 			popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
 			FormatTimeAppendToStringBuilder(0, ref popup.UnderBox.TextBuilder);
 			begun = true;

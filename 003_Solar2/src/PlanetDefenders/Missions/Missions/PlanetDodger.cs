@@ -27,8 +27,8 @@ namespace Solar2
         {
             for (int i = 0; i < 8; i++)
             {
-                int evenNumber = (int)Math.Floor((float)i / 2);
-                float rotation = (float)evenNumber / 4 * MathHelper.TwoPi + MathHelper.PiOver4;
+                int pairIndex = (int)Math.Floor((float)i / 2);
+                float rotation = (float)pairIndex / 4 * MathHelper.TwoPi + MathHelper.PiOver4;
                 concertLights.Add(new ConcertLight(rotation));
             }
 

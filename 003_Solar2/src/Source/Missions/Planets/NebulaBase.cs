@@ -30,7 +30,7 @@ namespace Solar2
         public NebulaBase(World world)
         {
             this.world = world;
-            nebulaTexture = world.epsilon.neublaTexture;
+            nebulaTexture = world.epsilon.nebulaTexture;
             blackFade.AbsoluteValue = 1f;
             detailSampleOffsetX = Funk.R.Next(0, 600);
             detailSampleOffsetY = Funk.R.Next(0, 600);

@@ -36,7 +36,7 @@ namespace Solar2
         bool canSpawnStar;
 
         RenderTarget2D pauseTarget;
-        public Texture2D neublaTexture;
+        public Texture2D nebulaTexture;
 
         static int renderWidth, renderHeight;
 
@@ -58,7 +58,7 @@ namespace Solar2
         {
             content = new ContentManager(Main.Services, "Solar2Content");
 
-            neublaTexture = content.Load<Texture2D>("nebula_full");
+            nebulaTexture = content.Load<Texture2D>("nebula_full");
             nebulaEffect = content.Load<Effect>("NebulaShader");
 
             SpriteSheet[] Sheets = new SpriteSheet[3];
@@ -127,7 +127,7 @@ namespace Solar2
                 }
             }
 
-            (Main as Main).SaveTheGame();
+            Main.SaveTheGame();
         }
         public void ForcePause(bool isForcePause)
         {

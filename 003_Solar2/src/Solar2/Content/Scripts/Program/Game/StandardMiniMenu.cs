@@ -39,12 +39,12 @@ namespace Solar2 {
 		public void InitMediumMiniMenu(Vector2 menuPos) {
 			if(!miniMenuActive) { throw new Exception("Mini Menu must be initiated to init it"); }
 
-			int d = MenuItem.WidestWidth(miniMenu);
+			int width = MenuItem.WidestWidth(miniMenu);
 			int height = MenuItem.HighestHeight(miniMenu);
 
 			for(int i = 0; i < miniMenu.Count; i++) {
 				miniMenu[i].Position = menuPos + new Vector2(0, i * (height + 4));
-				miniMenu[i].HitAreaOnSet(-5, -3, d + 10, height + 2);
+				miniMenu[i].HitAreaOnSet(-5, -3, width + 10, height + 2);
 			}
 		}
 
