@@ -162,7 +162,7 @@ namespace Solar2
 			
 			Matrix matrix = Matrix.Identity;
 			matrix *= Matrix.CreateScale(scale);
-			matrix *= Matrix.CreateTranslation((float)position.X, (float)position.Y, 0f);
+			matrix *= Matrix.CreateTranslation(position.X, position.Y, 0f);
 			matrix *= menuMatrix;
 			
 			Graphics.Draw(spriteBatch, matrix, Matrix.Identity);

@@ -375,8 +375,8 @@ namespace Solar2
             WorldCamera.DefaultWidth = graphicsDeviceManager.PreferredBackBufferWidth;
             WorldCamera.DefaultHeight = graphicsDeviceManager.PreferredBackBufferHeight;
 
-			WorldCamera.ZoomFactor = (float)Math.Max((float)graphicsDeviceManager.PreferredBackBufferWidth / 1280f, (float)graphicsDeviceManager.PreferredBackBufferHeight / 720f);
-			ScaleFactor = (float)Math.Min((float)graphicsDeviceManager.PreferredBackBufferWidth / 1280f, (float)graphicsDeviceManager.PreferredBackBufferHeight / 720f);
+			WorldCamera.ZoomFactor = Math.Max((float)graphicsDeviceManager.PreferredBackBufferWidth / 1280f, (float)graphicsDeviceManager.PreferredBackBufferHeight / 720f);
+			ScaleFactor = Math.Min((float)graphicsDeviceManager.PreferredBackBufferWidth / 1280f, (float)graphicsDeviceManager.PreferredBackBufferHeight / 720f);
 			
 			LeftInterface.SetViewport(GraphicsDevice.Viewport);
 			MissionAPI.SetViewport(GraphicsDevice.Viewport);
@@ -398,8 +398,7 @@ namespace Solar2
 
         public void GetScreenDimensionsOnResolution(ResolutionOption option, GraphicsAdapter adapter, out int width, out int height)
         {
-        	ResolutionOption o = option;
-            switch (o)
+            switch (option)
             {
                 case ResolutionOption.RAutomatic:
                     width = adapter.CurrentDisplayMode.Width;

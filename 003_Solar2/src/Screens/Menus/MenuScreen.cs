@@ -160,7 +160,7 @@ namespace Solar2
             DrawPreRenderTarget(s);
             // Foreground menu
             DrawMenu(s, alpha);
-            s.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, (Main as Main).GetMenuMatrix(this));
+            s.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, Main.GetMenuMatrix(this));
                 if (backItem != null)
                     backItem.Draw(s, menuSheet, alpha);
                 if (headerBox != null)
@@ -171,7 +171,7 @@ namespace Solar2
 
             if (Solar2.Main.MouseControls)
             {
-                s.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, (Main as Main).GetMenuMatrix(this));
+                s.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, Main.GetMenuMatrix(this));
                 s.Draw(menuSheet.Texture, mousePosition, menuSheet.GetAnimRect((int)MenuSheet.menu_mousecursor),
                         Color.White * alpha, 0.0f, Vector2.Zero, 1.0f / PowerMain.ScaleFactor, SpriteEffects.None, 1.0f);
                 s.End();

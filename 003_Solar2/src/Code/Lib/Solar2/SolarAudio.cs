@@ -31,14 +31,12 @@ namespace Solar2
 
         public float CollisionForceCurve(AudioManager manager, float value)
         {
-            float num = this.collisionCurve.GetY(value);
-            return XACTVolumeToSEVolume(num);
+            return XACTVolumeToSEVolume(this.collisionCurve.GetY(value));
         }
 
         public float DistanceAttenuation(AudioListener listener, AudioEmitter emitter)
         {
-            float num = this.distanceCurve.GetY(Vector3.Distance(listener.Position, emitter.Position));
-            return XACTVolumeToSEVolume(num);
+            return XACTVolumeToSEVolume(this.distanceCurve.GetY(Vector3.Distance(listener.Position, emitter.Position)));
         }
 
         public float GlobalSoundEffectVolume(AudioManager manager)
@@ -48,14 +46,12 @@ namespace Solar2
 
         public float MusicFadeInCurve(AudioManager manager, float value)
         {
-            float num = this.musicFadeInCurve.GetY(value);
-            return XACTVolumeToSEVolume(num);
+            return XACTVolumeToSEVolume(this.musicFadeInCurve.GetY(value));
         }
 
         public float MusicFadeOutCurve(AudioManager manager, float value)
         {
-            float num = this.musicFadeOutCurve.GetY(value);
-            return XACTVolumeToSEVolume(num);
+            return XACTVolumeToSEVolume(this.musicFadeOutCurve.GetY(value));
         }
 
         public override void ScriptCues()
@@ -122,14 +118,13 @@ namespace Solar2
 
         public float StarSpeedAttenuation(AudioManager manager, float value)
         {
-            float num = MathHelper.Clamp(this.starSpeedCurve.GetY(value), -96f, 0f);
-            return XACTVolumeToSEVolume(num);
+            return XACTVolumeToSEVolume(MathHelper.Clamp(this.starSpeedCurve.GetY(value), -96f, 0f));
         }
 
         public override void UpdateCamera(WorldCamera camera)
         {
             base.UpdateCamera(camera);
-            if (Math.Abs((float)(this.savedZoom - camera.GetZoom())) > 0.05f)
+            if (Math.Abs(this.savedZoom - camera.GetZoom()) > 0.05f)
             {
                 this.savedZoom = (2.5f * camera.GetZoom()) - 0.625f;
                 if (base.xactEnabled)
@@ -142,8 +137,7 @@ namespace Solar2
 
         public float ZoomAttenuation(AudioManager manager)
         {
-            float num = this.zoomCurve.GetY(manager.GetGlobalSoundEffectVariable("CameraZoom"));
-            return XACTVolumeToSEVolume(num);
+            return XACTVolumeToSEVolume(this.zoomCurve.GetY(manager.GetGlobalSoundEffectVariable("CameraZoom")));
         }
     }
 }

@@ -196,7 +196,7 @@ namespace Solar2
         {
             Main.FadeBackBufferToBlack((int) TransitionAlpha);
 
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, (Main as Main).GetMenuMatrix(this));
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, Main.GetMenuMatrix(this));
             
 
             messageBox.Draw(spriteBatch, localAlpha);

@@ -60,7 +60,7 @@ namespace Solar2
             for (int i = 0; i < all.Length; i++)
             {
                 int width, height;
-                ((Main)Main).GetScreenDimensionsOnResolution((ResolutionOption)i, adapter, out width, out height);
+                Main.GetScreenDimensionsOnResolution((ResolutionOption)i, adapter, out width, out height);
                 if (Main.IsSupportedResolution(width, height))
                 {
                     string str = all[i].TrimStart('R');
@@ -71,7 +71,7 @@ namespace Solar2
             resolutionOptions = resolutionStrings.ToArray();
 
             // Try to find the current resolution
-            string currentResolution = Enum.GetName(typeof(ResolutionOption), ((Main)Main).CurrentResolution);
+            string currentResolution = Enum.GetName(typeof(ResolutionOption), Main.CurrentResolution);
             currentResolution = currentResolution.TrimStart('R');
 
             localResolutionOption = -1;
@@ -150,17 +150,17 @@ namespace Solar2
 
         void RumbleChanged(int newOption)
         {
-            ((Main)Main).SetRumble(newOption == 0);
+            Main.SetRumble(newOption == 0);
         }
 
         void MusicVolumeChanged(float newVolume)
         {
-            ((Main)Main).SetMusicVolume(newVolume / 100.0f);
+            Main.SetMusicVolume(newVolume / 100.0f);
         }
 
         void SoundVolumeChanged(float newVolume)
         {
-            ((Main)Main).SetSoundVolume(newVolume / 100.0f);
+            Main.SetSoundVolume(newVolume / 100.0f);
         }
 
         void GodSelected()
@@ -244,12 +244,12 @@ namespace Solar2
             // If changed, reset display
             ResolutionOption selectedResolution = resolutionRepresentation[resolutionOptions[localResolutionOption]];
             bool selectedFullscreen = localDisplayMode == (int)InternalDisplayMode.Fullscreen;
-            if (selectedResolution != ((Main)Main).CurrentResolution || selectedFullscreen != Solar2.Main.CurrentSaveGame.SavedOptions().fullscreenMode)
+            if (selectedResolution != Main.CurrentResolution || selectedFullscreen != Solar2.Main.CurrentSaveGame.SavedOptions().fullscreenMode)
             {
-                ((Main)Main).CurrentResolution = selectedResolution;
+                Main.CurrentResolution = selectedResolution;
                 Solar2.Main.CurrentSaveGame.SavedOptions().fullscreenMode = selectedFullscreen;
 
-                ((Main)Main).ChangeFullScreen(Solar2.Main.CurrentSaveGame.SavedOptions().fullscreenMode);
+                Main.ChangeFullScreen(Solar2.Main.CurrentSaveGame.SavedOptions().fullscreenMode);
             }
 
             if (Strung.HasALanguageFile)

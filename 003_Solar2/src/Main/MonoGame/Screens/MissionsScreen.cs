@@ -114,7 +114,7 @@ namespace Solar2
 
             for (int i = 0; i < missions.Count; i++)
             {
-                var baseAnim = spritesheet.GetAnim(11);
+                var baseAnim = spritesheet.GetAnim((int)MenuSheet.indicator_ball);
                 var missionIndicator = spritesheet.GetAnim(epsilon.world.God.Missions.GetMission(missions[i]).MissionIndicator);
 
                 Vector2 pos = new Vector2(230 + (40 * i), 20) + loc;
@@ -434,7 +434,7 @@ namespace Solar2
 
         public override void DrawMenu(SpriteBatch spriteBatch, float localAlpha)
         {
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, (Main as Main).GetMenuMatrix(this));
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, Main.GetMenuMatrix(this));
 
             asteroidTitle.Draw(spriteBatch, localAlpha);
             planetTitle.Draw(spriteBatch, localAlpha);

@@ -27,9 +27,7 @@ namespace Solar2
 
         public override void LoadContent()
         {
-            Main main = (Main)Main;
-
-            loadingBox = new TextBox(main.FontsContent["venus_30"], null, new Vector2(0.62f, 0.62f))
+            loadingBox = new TextBox(Main.FontsContent["venus_30"], null, new Vector2(0.62f, 0.62f))
             {
                 Position = new Vector2(960, 580),
             };
