@@ -44,12 +44,12 @@ namespace Solar2
 
             titleGraphic = new QuadrantGraphic();
             SpriteSheet cstars = world.Graphics.GetSheetOnName("backgrounds");
-            titleGraphic.animRect = cstars.GetAnimRect(0);
+            titleGraphic.animRect = cstars.GetAnimRect((int)BackgroundsSheet.background_title);
             titleGraphic.relativePosition = World.Start_Position;
             titleGraphic.color = Color.White * 0.26f;
             titleGraphic.scale = 2.4f;
             titleGraphic.spriteEffects = SpriteEffects.None;
-            titleGraphic.origin = cstars.GetAnimOrigin(0);
+            titleGraphic.origin = cstars.GetAnimOrigin((int)BackgroundsSheet.background_title);
         }
 
         public void SetFadeOut(float fadeOutTime)
@@ -71,7 +71,7 @@ namespace Solar2
 
         public Rectangle GetStarsRectangle()
         {
-            Anim anim = this.world.Graphics.GetAnim("backgrounds", 17);
+            Anim anim = this.world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.startexture);
             return anim.GetRectangle();
         }
 
@@ -79,22 +79,22 @@ namespace Solar2
         {
             switch (world.random.Next(16))
             {
-                case 0: return world.Graphics.GetAnim("backgrounds", 1);
-                case 1: return world.Graphics.GetAnim("backgrounds", 9);
-                case 2: return world.Graphics.GetAnim("backgrounds", 10);
-                case 3: return world.Graphics.GetAnim("backgrounds", 11);
-                case 4: return world.Graphics.GetAnim("backgrounds", 12);
-                case 5: return world.Graphics.GetAnim("backgrounds", 13);
-                case 6: return world.Graphics.GetAnim("backgrounds", 14);
-                case 7: return world.Graphics.GetAnim("backgrounds", 15);
-                case 8: return world.Graphics.GetAnim("backgrounds", 16);
-                case 9: return world.Graphics.GetAnim("backgrounds", 2);
-                case 10: return world.Graphics.GetAnim("backgrounds", 3);
-                case 11: return world.Graphics.GetAnim("backgrounds", 4);
-                case 12: return world.Graphics.GetAnim("backgrounds", 5);
-                case 13: return world.Graphics.GetAnim("backgrounds", 6);
-                case 14: return world.Graphics.GetAnim("backgrounds", 7);
-                case 15: return world.Graphics.GetAnim("backgrounds", 8);
+                case 0: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars1);
+                case 1: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars2);
+                case 2: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars3);
+                case 3: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars4);
+                case 4: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars5);
+                case 5: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars6);
+                case 6: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars7);
+                case 7: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars8);
+                case 8: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars9);
+                case 9: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars10);
+                case 10: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars11);
+                case 11: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars12);
+                case 12: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars13);
+                case 13: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars14);
+                case 14: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars15);
+                case 15: return world.Graphics.GetAnim("backgrounds", (int)BackgroundsSheet.stars16);
                 default: throw new Exception("Wa");
             }
         }

@@ -27,31 +27,31 @@ namespace Solar2
 
 		public static void LoadObjectivesContent()
 		{
-			objectiveDictionary.Add("o_supremacy", new ObjectiveData("objective_supremacy_name", "objective_supremacy_description", 56));
-			objectiveDictionary.Add("o_asteroidNursery", new ObjectiveData("objective_asteroidnursery_name", "objective_asteroidnursery_description", 33));
-			objectiveDictionary.Add("o_bigCrunch", new ObjectiveData("objective_bigcrunch_name", "objective_bigcrunch_description", 35));
-			objectiveDictionary.Add("o_betrayal", new ObjectiveData("objective_betrayal_name", "objective_betrayal_description", 34));
-			objectiveDictionary.Add("o_superClock", new ObjectiveData("objective_superclock_name", "objective_superclock_description", 55));
-			objectiveDictionary.Add("o_elite", new ObjectiveData("objective_elite_name", "objective_elite_description", 39));
-			objectiveDictionary.Add("o_entity", new ObjectiveData("objective_entity_name", "objective_entity_description", 40));
-			objectiveDictionary.Add("o_speedCycle", new ObjectiveData("objective_speedcycle_name", "objective_speedcycle_description", 54));
-			objectiveDictionary.Add("o_overCrowding", new ObjectiveData("objective_overcrowding_name", "objective_overcrowding_description", 52));
-			objectiveDictionary.Add("o_flyingBlind", new ObjectiveData("objective_flyingblind_name", "objective_flyingblind_description", 41));
-			objectiveDictionary.Add("o_gentle", new ObjectiveData("objective_gentle_name", "objective_gentle_description", 42));
-			objectiveDictionary.Add("o_ninja", new ObjectiveData("objective_ninja_name", "objective_ninja_description", 51));
-			objectiveDictionary.Add("o_iGotThis", new ObjectiveData("objective_igotthis_name", "objective_igotthis_description", 46));
-			objectiveDictionary.Add("o_hoboStar", new ObjectiveData("objective_hoboStar_name", "objective_hoboStar_description", 44));
-			objectiveDictionary.Add("o_imLate", new ObjectiveData("objective_imlate_name", "objective_imlate_description", 47));
-			objectiveDictionary.Add("o_phantom", new ObjectiveData("objective_phantom_name", "objective_phantom_description", 53));
-			objectiveDictionary.Add("o_kitties", new ObjectiveData("objective_kitties_name", "objective_kitties_description", 48));
-			objectiveDictionary.Add("o_lost", new ObjectiveData("objective_lost_name", "objective_lost_description", 49));
-			objectiveDictionary.Add("o_grindStar", new ObjectiveData("objective_grindstar_name", "objective_grindstar_description", 43));
-			objectiveDictionary.Add("o_iDontSuck", new ObjectiveData("objective_idontsuck_name", "objective_idontsuck_description", 45));
-			objectiveDictionary.Add("o_darkChampion", new ObjectiveData("objective_darkchampion_name", "objective_darkchampion_description", 38));
-			objectiveDictionary.Add("o_masterThief", new ObjectiveData("objective_masterthief_name", "objective_masterthief_description", 50));
-			objectiveDictionary.Add("o_challengeNovice", new ObjectiveData("objective_challengenovice_name", "objective_challengenovice_description", 36));
-			objectiveDictionary.Add("o_challengePro", new ObjectiveData("objective_challengepro_name", "objective_challengepro_description", 37));
-			objectiveDictionary.Add("o_snowFight", new ObjectiveData("objective_snowfight_name", "objective_snowfight_description", 37));
+			objectiveDictionary.Add("o_supremacy", new ObjectiveData("objective_supremacy_name", "objective_supremacy_description", (int)MenuSheet.objective_supremacy));
+			objectiveDictionary.Add("o_asteroidNursery", new ObjectiveData("objective_asteroidnursery_name", "objective_asteroidnursery_description", (int)MenuSheet.objective_asteroidnursery));
+			objectiveDictionary.Add("o_bigCrunch", new ObjectiveData("objective_bigcrunch_name", "objective_bigcrunch_description", (int)MenuSheet.objective_bigcrunch));
+			objectiveDictionary.Add("o_betrayal", new ObjectiveData("objective_betrayal_name", "objective_betrayal_description", (int)MenuSheet.objective_betrayal));
+			objectiveDictionary.Add("o_superClock", new ObjectiveData("objective_superclock_name", "objective_superclock_description", (int)MenuSheet.objective_superclock));
+			objectiveDictionary.Add("o_elite", new ObjectiveData("objective_elite_name", "objective_elite_description", (int)MenuSheet.objective_elite));
+			objectiveDictionary.Add("o_entity", new ObjectiveData("objective_entity_name", "objective_entity_description", (int)MenuSheet.objective_entity));
+			objectiveDictionary.Add("o_speedCycle", new ObjectiveData("objective_speedcycle_name", "objective_speedcycle_description", (int)MenuSheet.objective_speedcycle));
+			objectiveDictionary.Add("o_overCrowding", new ObjectiveData("objective_overcrowding_name", "objective_overcrowding_description", (int)MenuSheet.objective_overcrowding));
+			objectiveDictionary.Add("o_flyingBlind", new ObjectiveData("objective_flyingblind_name", "objective_flyingblind_description", (int)MenuSheet.objective_flyingblind));
+			objectiveDictionary.Add("o_gentle", new ObjectiveData("objective_gentle_name", "objective_gentle_description", (int)MenuSheet.objective_gentle));
+			objectiveDictionary.Add("o_ninja", new ObjectiveData("objective_ninja_name", "objective_ninja_description", (int)MenuSheet.objective_ninja));
+			objectiveDictionary.Add("o_iGotThis", new ObjectiveData("objective_igotthis_name", "objective_igotthis_description", (int)MenuSheet.objective_igotthis));
+			objectiveDictionary.Add("o_hoboStar", new ObjectiveData("objective_hoboStar_name", "objective_hoboStar_description", (int)MenuSheet.objective_hobostar));
+			objectiveDictionary.Add("o_imLate", new ObjectiveData("objective_imlate_name", "objective_imlate_description", (int)MenuSheet.objective_imlate));
+			objectiveDictionary.Add("o_phantom", new ObjectiveData("objective_phantom_name", "objective_phantom_description", (int)MenuSheet.objective_phantom));
+			objectiveDictionary.Add("o_kitties", new ObjectiveData("objective_kitties_name", "objective_kitties_description", (int)MenuSheet.objective_kitties));
+			objectiveDictionary.Add("o_lost", new ObjectiveData("objective_lost_name", "objective_lost_description", (int)MenuSheet.objective_lost));
+			objectiveDictionary.Add("o_grindStar", new ObjectiveData("objective_grindstar_name", "objective_grindstar_description", (int)MenuSheet.objective_grindstar));
+			objectiveDictionary.Add("o_iDontSuck", new ObjectiveData("objective_idontsuck_name", "objective_idontsuck_description", (int)MenuSheet.objective_idontsuck));
+			objectiveDictionary.Add("o_darkChampion", new ObjectiveData("objective_darkchampion_name", "objective_darkchampion_description", (int)MenuSheet.objective_darkchampion));
+			objectiveDictionary.Add("o_masterThief", new ObjectiveData("objective_masterthief_name", "objective_masterthief_description", (int)MenuSheet.objective_masterthief));
+			objectiveDictionary.Add("o_challengeNovice", new ObjectiveData("objective_challengenovice_name", "objective_challengenovice_description", (int)MenuSheet.objective_challengenovice));
+			objectiveDictionary.Add("o_challengePro", new ObjectiveData("objective_challengepro_name", "objective_challengepro_description", (int)MenuSheet.objective_challengepro));
+			objectiveDictionary.Add("o_snowFight", new ObjectiveData("objective_snowfight_name", "objective_snowfight_description", (int)MenuSheet.objective_challengepro));
 			AllObjectives = new List<string>(objectiveDictionary.Count);
 			foreach (KeyValuePair<string, ObjectiveData> pair in objectiveDictionary)
 			{

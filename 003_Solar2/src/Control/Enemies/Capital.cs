@@ -28,14 +28,14 @@ namespace Solar2
             states.AddState((int)State.Idle, null, new StateDelegate(StandardIdleUpdate), null);
             states.AddState((int)State.Attacking, null, new StateDelegate(AttackingUpdate), null);
 
-            sightRange = 600f;
-            attackRange = 350f;
-            avoidBodyRange = 80f;
+            sightRange = GameStats.Capital_SightRange;
+            attackRange = GameStats.Capital_AttackRange;
+            avoidBodyRange = GameStats.Capital_AvoidBodyRange;
 
-            rotationEase = 18f;
-            avoidEase = 8f;
-            maxRange = 1800f;
-            moveProxRange = 120f;
+            rotationEase = GameStats.Capital_RotationEase;
+            avoidEase = GameStats.Capital_AvoidEase;
+            maxRange = GameStats.Ship_MaxRange;
+            moveProxRange = GameStats.Capital_MoveProxRange;
 
             scale = 0.6f;
             radius = 12*scale;
@@ -118,11 +118,11 @@ namespace Solar2
 
             const float compositionEffect = 1f;
 
-            attackDamage = specialEffect * 0.7f + compositionEffect * 0.9f;
-            attackReadyTime = specialEffect * 0f + compositionEffect * 4f;
-            totalHealth = specialEffect * 8f + compositionEffect * 12f;
-            maxThrust = specialEffect * 80f + compositionEffect * 220f;
-            sightRange = 600; // 600 for all
+            attackDamage = specialEffect * GameStats.Capital_AttackPerSecond_Factor + compositionEffect * GameStats.Capital_AttackPerSecond_Base;
+            attackReadyTime = specialEffect * GameStats.Capital_AttackSpeed_Factor + compositionEffect * GameStats.Capital_AttackSpeed_Base;
+            totalHealth = specialEffect * GameStats.Capital_Health_Factor + compositionEffect * GameStats.Capital_Health_Base;
+            maxThrust = specialEffect * GameStats.Capital_Thrust_Factor + compositionEffect * GameStats.Capital_Thrust_Base;
+            sightRange = GameStats.Capital_SightRange; // 600 for all
 
             attackDamage *= attackReadyTime; // To compare the DPS we had before, take in more account the ready time
         }

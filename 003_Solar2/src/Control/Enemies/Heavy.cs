@@ -23,14 +23,14 @@ namespace Solar2
             states.AddState((int)State.Idle, null, new StateDelegate(StandardIdleUpdate), null);
             states.AddState((int)State.Attacking, null, new StateDelegate(AttackingUpdate), null);
 
-            sightRange = 600f;
-            attackRange = 200f;
-            avoidBodyRange = 80f;
+            sightRange = GameStats.Heavy_SightRange;
+            attackRange = GameStats.Heavy_AttackRange;
+            avoidBodyRange = GameStats.Heavy_AvoidBodyRange;
 
-            rotationEase = 20f;
-            avoidEase = 10f;
-            maxRange = 1800f;
-            moveProxRange = 120f;
+            rotationEase = GameStats.Heavy_RotationEase;
+            avoidEase = GameStats.Heavy_AvoidEase;
+            maxRange = GameStats.Ship_MaxRange;
+            moveProxRange = GameStats.Heavy_MoveProxRange;
 
             scale = 0.75f;
             radius = 12*scale;
@@ -162,11 +162,11 @@ namespace Solar2
 
             const float compositionEffect = 1f;
 
-            attackDamage = specialEffect * 2f + compositionEffect * 7f;
-            attackReadyTime = specialEffect * -0.1f + compositionEffect * 0.3f;
-            totalHealth = specialEffect * 10f + compositionEffect * 20f;
-            maxThrust = specialEffect * 80f + compositionEffect * 180f;
-            sightRange = 600; // 600 for all
+            attackDamage = specialEffect * GameStats.Heavy_AttackPerSecond_Factor + compositionEffect * GameStats.Heavy_AttackPerSecond_Base;
+            attackReadyTime = specialEffect * GameStats.Heavy_AttackSpeed_Factor + compositionEffect * GameStats.Heavy_AttackSpeed_Base;
+            totalHealth = specialEffect * GameStats.Heavy_Health_Factor + compositionEffect * GameStats.Heavy_Health_Base;
+            maxThrust = specialEffect * GameStats.Heavy_Thrust_Factor + compositionEffect * GameStats.Heavy_Thrust_Base;
+            sightRange = GameStats.Heavy_SightRange; // 600 for all
 
             attackDamage *= attackReadyTime; // To compare the DPS we had before, take in more account the ready time
         }

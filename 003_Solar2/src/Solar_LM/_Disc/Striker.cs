@@ -29,15 +29,15 @@ namespace Solar2 {
             states.AddState(0, null, StandardIdleUpdate, null);
             states.AddState(1, null, AttackingUpdate, null);
 
-            sightRange = 600;
-            attackRange = 200;
+            sightRange = GameStats.Striker_SightRange;
+            attackRange = GameStats.Striker_AttackRange;
 
             avoidBodyRange = 60;
-            maxRange = 1800;
+            maxRange = GameStats.Ship_MaxRange;
             moveProxRange = 100;
 
-            rotationEase = 16;
-            avoidEase = 6;
+            rotationEase = GameStats.Striker_RotationEase;
+            avoidEase = GameStats.Striker_AvoidEase;
 
             scale = 0.6f;
             radius = 10f * scale;
@@ -115,11 +115,11 @@ namespace Solar2 {
             float attackValue = 0; // see planet
             float settleValue = 0;
 
-            attackDamage = attackValue * 1.0f + 1.7f;
-            attackReadyTime = attackValue * -0.4f + 1.0f;
-            totalHealth = attackValue * 6 + 8;
+            attackDamage = attackValue * GameStats.Striker_AttackPerSecond_Factor + GameStats.Striker_AttackPerSecond_Base;
+            attackReadyTime = attackValue * GameStats.Striker_AttackSpeed_Factor + GameStats.Striker_AttackSpeed_Base;
+            totalHealth = attackValue * GameStats.Striker_Health_Factor + GameStats.Striker_Health_Base;
             // utility composition
-            maxThrust = settleValue * 80 + 260;
+            maxThrust = settleValue * GameStats.Striker_Thrust_Factor + GameStats.Striker_Thrust_Base;
 
             attackDamage *= attackReadyTime;
         }

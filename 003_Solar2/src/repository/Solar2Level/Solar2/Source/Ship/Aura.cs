@@ -25,12 +25,12 @@ namespace Solar2
 			states.AddState((int)Ship.State.Idle, null, StandardIdleUpdate, null);
 			states.AddState((int)Ship.State.Attacking, null, AttackingUpdate, null);
 
-			this.sightRange = 600f;
-			this.attackRange = 250f;
-			this.rotationEase = 16f;
-			this.avoidEase = 8f;
+			this.sightRange = GameStats.Aura_SightRange;
+			this.attackRange = GameStats.Aura_AttackRange;
+			this.rotationEase = GameStats.Aura_RotationEase;
+			this.avoidEase = GameStats.Aura_AvoidEase;
 			this.avoidBodyRange = 60f;
-			this.maxRange = 1800f;
+			this.maxRange = GameStats.Ship_MaxRange;
 			this.moveProxRange = 100f;
 
 			this.scale = .6f;
@@ -109,11 +109,11 @@ namespace Solar2
 		{
 			float percentDIY = 0f;
 			float percentHospital = 0f;
-			this.attackDamage = percentDIY * 1f + 2f;
-			this.attackReadyTime = percentDIY * .5f + 1f;
-			this.totalHealth = percentDIY * 6f + 10f;
-			this.maxThrust = percentHospital * 80f + 200f;
-			this.sightRange = 600f;
+			this.attackDamage = percentDIY * GameStats.Aura_AttackPerSecond_Factor + GameStats.Aura_AttackPerSecond_Base;
+			this.attackReadyTime = percentDIY * GameStats.Aura_AttackSpeed_Factor + GameStats.Aura_AttackSpeed_Base;
+			this.totalHealth = percentDIY * GameStats.Aura_Health_Factor + GameStats.Aura_Health_Base;
+			this.maxThrust = percentHospital * GameStats.Aura_Thrust_Factor + GameStats.Aura_Thrust_Base;
+			this.sightRange = GameStats.Aura_SightRange;
 
 			attackDamage *= attackReadyTime;
 		}
