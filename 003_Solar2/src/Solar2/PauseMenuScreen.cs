@@ -116,8 +116,7 @@ namespace Solar2
             spaceSize.Add(menuItems.Count, 12f);
 
             menuItems.Add(new StandardMenuItem(Main.GlobalAudio, PhysicsSelected, menuFont, Power.Strung.Get("pause_physics")));
-            string objectives = Power.Strung.Get("pause_objectives");
-            menuItems.Add(new StandardMenuItem(Main.GlobalAudio, ObjectivesSelected, menuFont, objectives));
+            menuItems.Add(new StandardMenuItem(Main.GlobalAudio, ObjectivesSelected, menuFont, Power.Strung.Get("pause_objectives")));
 
             if (!Solar2.Main.IsFullVersion)
             {
@@ -390,8 +389,8 @@ namespace Solar2
 
         public override void DrawMenu(SpriteBatch spriteBatch, float localAlpha)
         {
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, (Main as Main).GetMenuMatrix(this));
-            spriteBatch.Draw(menuSheet.Texture, new Vector2(90, 132), menuSheet.GetAnimRect(60), Color.White * localAlpha, 0.0f, Vector2.Zero, .36f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 1.0f);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, Main.GetMenuMatrix(this));
+            spriteBatch.Draw(menuSheet.Texture, new Vector2(90, 132), menuSheet.GetAnimRect((int)MenuSheet.solar_title), Color.White * localAlpha, 0.0f, Vector2.Zero, .36f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 1.0f);
 
             for (int i = 0; i < creditsTextBoxes.Count; i++)
             {

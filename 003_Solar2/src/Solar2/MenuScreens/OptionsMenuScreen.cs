@@ -215,7 +215,7 @@ namespace Solar2
 			base.DrawMenu(spriteBatch, localAlpha);
 			if (mis != null)
 			{
-				spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, ((Main)Main).GetMenuMatrix(this));
+				spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, Main.GetMenuMatrix(this));
 				secondheaderBox.Draw(spriteBatch, localAlpha);
 				spriteBatch.End();
 			}

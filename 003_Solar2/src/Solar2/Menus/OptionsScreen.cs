@@ -331,7 +331,7 @@ namespace Solar2
         /// </summary>
         public override void DrawMenu(SpriteBatch spriteBatch, float localAlpha)
         {
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, (Main as Main).GetMenuMatrix(this));
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, Main.GetMenuMatrix(this));
 
             for (int i = 0; i < options.Count; i++)
             {

@@ -308,21 +308,21 @@ namespace Solar2
                     case BodyType.Planet:
                         control.velocity += movementFactor * 300f * elapsed * GameStats.Adjust_PlayerSpeed_Factor.Value;
                         Funk.FIMultiplier(ref control.velocity, 3f, elapsed);
-                        cameraTargetZoom = (float)(-0.0002786f * Control.systemRadius + 0.6f);
+                        cameraTargetZoom = -0.0002786f * Control.systemRadius + 0.6f;
                         cameraTargetZoom = MathHelper.Clamp(cameraTargetZoom, MinZoom, 0.56f);
 
                         break;
                     case BodyType.Star:
                         control.velocity += movementFactor * 280f * elapsed * GameStats.Adjust_PlayerSpeed_Factor.Value;
                         Funk.FIMultiplier(ref control.velocity, 3.35f, elapsed);
-                        cameraTargetZoom = (float)(-0.0002786f * Control.systemRadius + 0.567485f);
+                        cameraTargetZoom = -0.0002786f * Control.systemRadius + 0.567485f;
                         cameraTargetZoom = MathHelper.Clamp(cameraTargetZoom, MinZoom, 0.5f);
                         break;
                     case BodyType.MultiStar:
                         control.velocity += movementFactor * 280f * elapsed * GameStats.Adjust_PlayerSpeed_Factor.Value;
                         Funk.FIMultiplier(ref control.velocity, 3.35f, elapsed);
-                        float starZoom1 = (float)(-0.0002786f * Control.systemRadius + 0.567485f);
-                        float starZoom2 = (float)(-0.0003086f * Control.radius + 0.427485f);
+                        float starZoom1 = -0.0002786f * Control.systemRadius + 0.567485f;
+                        float starZoom2 = -0.0003086f * Control.radius + 0.427485f;
                         cameraTargetZoom = MathHelper.Clamp(MathHelper.Min(starZoom1, starZoom2), MinZoom, 0.5f);
                         break;
                     case BodyType.BlackHole:
@@ -499,7 +499,7 @@ namespace Solar2
                                         (
                                             world.blackHoles,
                                             currentSpawnPoint,
-                                            100000 + world.random.Next(0, 20000)
+                                            Create.MinBlackHoleMass + world.random.Next(0, 20000)
                                         );
 
             SetControl(newBlackhole);
@@ -621,7 +621,7 @@ namespace Solar2
     }
 
     ///// Classes for creating background space mission text
-    public class BcakgroundMissionTextItem : IDrawableObject
+    public class BackgroundMissionTextItem : IDrawableObject
     {
         public Vector2 position = Vector2.Zero;
         private TextBox textBox;
@@ -634,7 +634,7 @@ namespace Solar2
 
         private Color solarYellow = new Color(255, 255, 152);
 
-        public BcakgroundMissionTextItem(SpriteFont font)
+        public BackgroundMissionTextItem(SpriteFont font)
         {
             textBox = new TextBox(font, null, new Vector2(1.7f, 1.7f), 0f, TextBoxAlign.Center);
             textBox.Color = solarYellow;
@@ -677,18 +677,18 @@ namespace Solar2
         }
     }
 
-    public class BcakgroundMissionText : PooledDepthContainer<BcakgroundMissionTextItem>
+    public class BackgroundMissionText : PooledDepthContainer<BackgroundMissionTextItem>
     {
         public World world;
 
-        public BcakgroundMissionText(World world)
+        public BackgroundMissionText(World world)
         {
             this.world = world;
         }
 
         public void AddText(string message, Vector2 position)
         {
-            BcakgroundMissionTextItem newObj = GetNewObject();
+            BackgroundMissionTextItem newObj = GetNewObject();
             newObj.Activate(message, position);
         }
 
@@ -696,7 +696,7 @@ namespace Solar2
         {
             for (int i = objects.Count - 1; i >= 0; i--)
             {
-                BcakgroundMissionTextItem obj = objects[i];
+                BackgroundMissionTextItem obj = objects[i];
 
                 //Remove when not on screen
                 if (world.Camera.OnScreen(obj.position, 4000f) == false)

@@ -308,14 +308,14 @@ namespace Solar2
                 Strung.Get(Main.XboxControls ? "interface_missionapi_presscontinue_xbox" : "interface_missionapi_presscontinue_pc"),
                 Vector2.One, 1000f, TextBoxAlign.Right)
             {
-                Position = new Vector2(85f, timeOutTime),
+                Position = new Vector2(85f, 60f),
                 Color = new Color(150, 150, 150),
             };
             yesOrNoTextBox = new TextBox(world.epsilon.Main.FontsContent[Fonts.venus_10.ToString()], 
                 Strung.Get(Main.XboxControls ? "interface_missionapi_yesorno_xbox" : "interface_missionapi_yesorno_pc"),
                 Vector2.One, 1000f, TextBoxAlign.Right)
             {
-                Position = new Vector2(85f, timeOutTime),
+                Position = new Vector2(85f, 60f),
                 Color = new Color(150, 150, 150),
             };
 
@@ -405,7 +405,7 @@ namespace Solar2
             if (viewport.Width >= 1280 && viewport.Height >= 720)
             {
                 float mul = (viewport.Width - 1280) / 640f;
-                InterfacePosition.X = (int)Math.Floor(30 + mul * timeOutTime);
+                InterfacePosition.X = (int)Math.Floor(30 + mul * 60f);
                 InterfacePosition.Y = (int)Math.Floor(20 + mul * 30f);
                 InterfaceScale = 1f;
             }
@@ -1660,9 +1660,7 @@ namespace Solar2
             if (messages.Count > 0)
             {
                 //Gets base drawing position at lower right corner of current viewport
-                Viewport vp = spriteBatch.GraphicsDevice.Viewport;
-                Rectangle vpBounds = vp.Bounds;
-                Vector2 basePos = new Vector2(vpBounds.Right, spriteBatch.GraphicsDevice.Viewport.Bounds.Bottom);
+                Vector2 basePos = new Vector2(spriteBatch.GraphicsDevice.Viewport.Bounds.Right, spriteBatch.GraphicsDevice.Viewport.Bounds.Bottom);
                 //Remove position of lower right coner from interface background size (1100 x 85)
                 basePos -= InterfacePosition;
                 basePos -= BackgroundSize * InterfaceScale;
@@ -1671,7 +1669,7 @@ namespace Solar2
                     Matrix.CreateScale(InterfaceScale, InterfaceScale, 0f) *
                     Matrix.CreateTranslation(new Vector3(basePos, 0f));
 
-                float betterValue = messageTransition.Value;
+                float messageAlpha = messageTransition.Value;
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, transform);
 
                 //Draw the icon
@@ -1680,7 +1678,7 @@ namespace Solar2
                     Rectangle sourceRect = spriteSheet.GetAnimRect(messages[0].entityIconIndex);
                     sourceRect.Width = (int)Math.Ceiling(sourceRect.Width * messageTransition.Value);
                     spriteBatch.Draw(spriteSheet.Texture, new Vector2(13f, 10f), sourceRect,
-                        Color.White * betterValue * 0.6f, 0f, Vector2.Zero, 1f, SpriteEffects.None, 1f);
+                        Color.White * messageAlpha * 0.6f, 0f, Vector2.Zero, 1f, SpriteEffects.None, 1f);
                 }
 
                 if (!string.IsNullOrEmpty(messages[0].msg))
@@ -1693,18 +1691,18 @@ namespace Solar2
                     messageTextBox.TextBuilder.Remove(0, messageTextBox.TextBuilder.Length);
                     messageTextBox.TextBuilder.Append(messages[0].msg, 0, length);
                 }
-                messageTextBox.Alpha = betterValue;
+                messageTextBox.Alpha = messageAlpha;
                 messageTextBox.Draw(spriteBatch);
 
                 //Draw Information text input text box
                 if (messages[0].type == MessageType.PressToContinue)
                 {
-                    pressToContinueTextBox.Alpha = betterValue * betterValue;
+                    pressToContinueTextBox.Alpha = messageAlpha * messageAlpha;
                     pressToContinueTextBox.Draw(spriteBatch);
                 }
                 else if (messages[0].type == MessageType.YesOrNo)
                 {
-                    yesOrNoTextBox.Alpha = betterValue * betterValue;
+                    yesOrNoTextBox.Alpha = messageAlpha * messageAlpha;
                     yesOrNoTextBox.Draw(spriteBatch);
                 }
                 spriteBatch.End();

@@ -135,7 +135,7 @@ namespace Solar2
 
             messageTransition.AbsoluteValue = 0;
 
-            titleAnim = menuSheet.GetAnim(60);
+            titleAnim = menuSheet.GetAnim((int)MenuSheet.solar_title);
 
             titleAnimation.AbsoluteValue = 0;
             titleAnimation.Value = 1;
@@ -157,8 +157,6 @@ namespace Solar2
             if (input.IsMenuSelect(null as PlayerIndex?, out playerIndex))
             {
 
-                Main main = (Main)this.Main;
-               
                 if (!begunAnimations)
                 {
                     messageTransition.Value = 1;
@@ -271,11 +269,11 @@ namespace Solar2
             if (animatingRight == true)
             {
                
-                sourceRect.Width = (int)Math.Floor((float)(titleAnimation.Value * baseWidth));
+                sourceRect.Width = (int)Math.Floor(titleAnimation.Value * baseWidth);
             }
             else
             {
-                int secondHalfWidth = (int)Math.Floor((float)(titleAnimation.Value * baseWidth));
+                int secondHalfWidth = (int)Math.Floor(titleAnimation.Value * baseWidth);
                 int firstHalfWidth = baseWidth - secondHalfWidth;
 
                 sourceRect.X += firstHalfWidth;
@@ -286,7 +284,7 @@ namespace Solar2
             }
 
 
-            sourceRect.Width = (int)Math.Floor((float)(titleAnimation.Value * baseWidth));
+            sourceRect.Width = (int)Math.Floor(titleAnimation.Value * baseWidth);
             spriteBatch.Draw(menuSheet.Texture, titlePosition, titleAnim.GetRectangle(), Color.White * 1 * this.titleAlpha.Value * (((1.0f - titleAnimation.Value) * 0.6f) + 0.4f), 0, titleAnim.GetOrigin(), titleScale, SpriteEffects.None, 1);
             spriteBatch.Draw(menuSheet.Texture, titlePosition + titleOrigin, sourceRect, Color.White * 1 * this.titleAlpha.Value, 0, titleAnimOrigin, titleScale, SpriteEffects.None, 1);
            

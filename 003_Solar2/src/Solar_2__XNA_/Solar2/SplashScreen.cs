@@ -108,7 +108,7 @@ namespace Solar2
             pressText.Color = new Color(200, 200, 200);
             pressText.Position = new Vector2(0, 420);
             pressText.SetOutline(1, MenuScreen.OutlineColor);
-            titleAnim = menuSheet.GetAnim(60);
+            titleAnim = menuSheet.GetAnim((int)MenuSheet.solar_title);
 
             titleAnimation.AbsoluteValue = 0;
             titleAnimation.Value = 1;
@@ -130,9 +130,7 @@ namespace Solar2
             if (input.IsMenuSelect(null as PlayerIndex?, out playerIndex))
             {
 
-                Main main = (Main)this.Main;
-               
-                main.GlobalAudio.PlayBasicCue("menu_select");
+                Main.GlobalAudio.PlayBasicCue("menu_select");
 
                 if (input.IsNewButtonPress(Buttons.A, null, out playerIndex) ||
                     input.IsNewButtonPress(Buttons.Start, null, out playerIndex))
@@ -219,7 +217,7 @@ namespace Solar2
 
             float alpha = TransitionAlpha / 255;
 
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, (Main as Main).GetScreenMatrix(WorldCamera.ZoomFactor));
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, Main.GetScreenMatrix(WorldCamera.ZoomFactor));
 
             Vector2 origin = new Vector2(splashBackground.Width / 2.0f, splashBackground.Height / 2.0f);
 
@@ -230,7 +228,7 @@ namespace Solar2
 
             smokeParticles.Draw(spriteBatch, null);
             
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, (Main as Main).GetScreenMatrix(WorldCamera.ZoomFactor));
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, Main.GetScreenMatrix(WorldCamera.ZoomFactor));
 
             Vector2 titleOrigin = new Vector2(0, 0);
 
@@ -243,11 +241,11 @@ namespace Solar2
 
             if (animatingRight == true)
             {
-                sourceRect.Width = (int)Math.Floor((float)(titleAnimation.Value * baseWidth));
+                sourceRect.Width = (int)Math.Floor(titleAnimation.Value * baseWidth);
             }
             else
             {
-                int secondHalfWidth = (int)Math.Floor((float)(titleAnimation.Value * baseWidth));
+                int secondHalfWidth = (int)Math.Floor(titleAnimation.Value * baseWidth);
                 int firstHalfWidth = baseWidth - secondHalfWidth;
 
                 sourceRect.X += firstHalfWidth;
@@ -258,7 +256,7 @@ namespace Solar2
             }
 
 
-            sourceRect.Width = (int)Math.Floor((float)(titleAnimation.Value * baseWidth));
+            sourceRect.Width = (int)Math.Floor(titleAnimation.Value * baseWidth);
 
             spriteBatch.Draw(menuSheet.Texture, new Vector2(640, 340), titleAnim.GetRectangle(), color * alpha * this.titleAlpha.Value * (((1.0f - titleAnimation.Value) * 0.6f) + 0.4f), 0, titleAnim.GetOrigin(), titleScale, SpriteEffects.None, 1);
             spriteBatch.Draw(menuSheet.Texture, new Vector2(640, 340) + titleOrigin, sourceRect, color * alpha * this.titleAlpha.Value, 0, titleAnimOrigin, titleScale, SpriteEffects.None, 1);

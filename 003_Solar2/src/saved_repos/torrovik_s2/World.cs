@@ -29,7 +29,7 @@ namespace Solar2
         public NebulaBase NebulaBase;
         public StatsAndObjectiveManager WorldObjectives;
         public ParticleFactory Particles;
-        public BcakgroundMissionText BackgroundMissionText;
+        public BackgroundMissionText BackgroundMissionText;
         public LeftInterface LeftInterface;
         public RightInterface RightInterface;
         public IndicatorManager Indicators;
@@ -80,7 +80,7 @@ namespace Solar2
             
             Player = new Player(this);
 
-            BackgroundMissionText = new BcakgroundMissionText(this);
+            BackgroundMissionText = new BackgroundMissionText(this);
             AsteroidCollider = new SweepAndPrune(120);
             SavedBodies = new SavedBodyManager(this);
 

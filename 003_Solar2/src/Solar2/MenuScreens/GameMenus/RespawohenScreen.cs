@@ -83,11 +83,11 @@ namespace Solar2
             multiStar.missionObject = true;
 
             int numStars = 2;
-            float speed = MathHelper.TwoPi / numStars;
+            float angleStep = MathHelper.TwoPi / numStars;
 
             for (int i = 0; i < numStars; i++)
             {
-                float angle = i * speed;
+                float angle = i * angleStep;
                 float rad = numStars * 20f;
 
                 Vector2 v = Create.OrbitPosition(multiStar, rad, angle);
@@ -223,7 +223,7 @@ namespace Solar2
 
         public override void DrawPreRenderTarget(SpriteBatch spriteBatch)
         {
-            microWorld.DrawRenderTarget(spriteBatch, centralPosition, 0.7f, (Main as Solar2.Main).GetMenuMatrix(this));
+            microWorld.DrawRenderTarget(spriteBatch, centralPosition, 0.7f, Main.GetMenuMatrix(this));
         }
 
         public override void DrawMenu(SpriteBatch spriteBatch, float localAlpha)
@@ -235,14 +235,14 @@ namespace Solar2
             microWorld.Draw(spriteBatch, localAlpha);
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null,
-                (Main as Solar2.Main).GetMenuMatrix(this));
+                Main.GetMenuMatrix(this));
 
             if (selectedItem != -1)
             {
                 float radius = radii[selectedItem];
                 Vector2 pos = positions[selectedItem];
                 Color color = CanDoRespawn(respawnTypes[selectedItem]) ? new Color(0, 200, 0) : Color.Red;
-                Anim boxCorner = menuSheet.GetAnim(27);
+                Anim boxCorner = menuSheet.GetAnim((int)MenuSheet.interface_bar_upper);
 
                 int numBoxes = (int)((radius * 2f * MathHelper.Pi) / 15f);
                 if (numBoxes % 2 == 1) numBoxes--;

@@ -329,7 +329,7 @@ namespace Solar2
 
         public override void DrawPreRenderTarget(SpriteBatch spriteBatch)
         {
-            microWorld.DrawRenderTarget(spriteBatch, Vector2.Zero, microZoom, (Main as Solar2.Main).GetMenuMatrix(this));
+            microWorld.DrawRenderTarget(spriteBatch, Vector2.Zero, microZoom, Main.GetMenuMatrix(this));
         }
 
         public override void DrawMenu(SpriteBatch spriteBatch, float localAlpha)
@@ -341,7 +341,7 @@ namespace Solar2
             microWorld.Draw(spriteBatch, localAlpha);
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null,
-                (Main as Solar2.Main).GetMenuMatrix(this));
+                Main.GetMenuMatrix(this));
 
             for (int i = 0; i < menuItems.Count; i++)
                 menuItems[i].Draw(spriteBatch, menuSheet, localAlpha);

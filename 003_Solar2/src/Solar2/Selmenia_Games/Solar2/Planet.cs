@@ -43,7 +43,7 @@ namespace Solar2
             mass = 10;
 
             dynamicGraphics = new DynamicGraphic[3];
-            dynamicGraphics[0] = new DynamicGraphic(22, 0, Color.Black);
+            dynamicGraphics[0] = new DynamicGraphic((int)GameplaySheet.dynamic_base, 0, Color.Black);
             dynamicGraphics[1] = new DynamicGraphic(-1, 0.3926991f, Color.White);
             dynamicGraphics[2] = new DynamicGraphic(-1, 0, Color.Pink);
             dynamicGraphics[2].SetAlpha(0.6f);
@@ -55,12 +55,12 @@ namespace Solar2
         {
             switch (overlayIdentifier)
             {
-                case 0: return 24;
-                case 1: return 25;
-                case 2: return 26;
-                case 3: return 27;
-                case 4: return 28;
-                case 5: return 29;
+                case 0: return (int)GameplaySheet.dynamic_overlay1;
+                case 1: return (int)GameplaySheet.dynamic_overlay2;
+                case 2: return (int)GameplaySheet.dynamic_overlay3;
+                case 3: return (int)GameplaySheet.dynamic_overlay4;
+                case 4: return (int)GameplaySheet.dynamic_overlay5;
+                case 5: return (int)GameplaySheet.dynamic_overlay6;
                 default:
                     throw new Exception("overlayIdentifier out of range: " + overlayIdentifier);
             }
@@ -71,19 +71,19 @@ namespace Solar2
             switch (textureIdentifier)
             {
                 case 0: return -1;
-                case 1: return 30;
-                case 2: return 35;
-                case 3: return 36;
-                case 4: return 37;
-                case 5: return 38;
-                case 6: return 39;
-                case 7: return 40;
-                case 8: return 41;
-                case 9: return 42;
-                case 10: return 31;
-                case 11: return 32;
-                case 12: return 33;
-                case 13: return 34;
+                case 1: return (int)GameplaySheet.dynamic_texture1;
+                case 2: return (int)GameplaySheet.dynamic_texture2;
+                case 3: return (int)GameplaySheet.dynamic_texture3;
+                case 4: return (int)GameplaySheet.dynamic_texture4;
+                case 5: return (int)GameplaySheet.dynamic_texture5;
+                case 6: return (int)GameplaySheet.dynamic_texture6;
+                case 7: return (int)GameplaySheet.dynamic_texture7;
+                case 8: return (int)GameplaySheet.dynamic_texture8;
+                case 9: return (int)GameplaySheet.dynamic_texture9;
+                case 10: return (int)GameplaySheet.dynamic_texture10;
+                case 11: return (int)GameplaySheet.dynamic_texture11;
+                case 12: return (int)GameplaySheet.dynamic_texture12;
+                case 13: return (int)GameplaySheet.dynamic_texture13;
                 default:
                     throw new Exception("textureIdentifier out of range: " + textureIdentifier);
             }
@@ -216,7 +216,7 @@ namespace Solar2
         public override void Update(float elapsed, ParticleCPUSystem particleSystem)
         {
             base.Update(elapsed);
-            life.Update(elapsed, mass >= 80);
+            life.Update(elapsed, mass >= Create.LifePlanetMass);
             life.UpdateTurrets(elapsed);
             shield.Update(elapsed, this, world);
             
@@ -312,19 +312,18 @@ namespace Solar2
 
         public void UpdateComposition()
         {
-            if (mass < 20)
+            if (mass < Create.MinPlanetMass)
             {
-                this.mass = 20;
+                this.mass = Create.MinPlanetMass;
                 world.RemoveObject(this);
                 this.Explode();
                 if (world.Player.isControl(this))
                     world.Player.PlayerDestroyed();
                 return;
             }
-            else if (mass >= 180)
+            else if (mass >= Create.MaxPlanetMass)
             {
-                var e = moonOrbits.Count - 1;
-                for (int i = e; i >= 0; i--)
+                for (int i = moonOrbits.Count - 1; i >= 0; i--)
                 {
                     moonOrbits[i].Terminate();
                 }
@@ -448,7 +447,7 @@ namespace Solar2
         {
             if (world != null && !world.Camera.OnScreen(position, 100)) return;
 
-            Anim anim = spritesheet.GetAnim(44);
+            Anim anim = spritesheet.GetAnim((int)GameplaySheet.planet_glow);
             spriteBatch.Draw(spritesheet.Texture, localPosition, anim.GetRectangle(), Color.Aqua * 0.4f, 0, anim.GetOrigin(), localScale * 1.6f, SpriteEffects.None, 1f);
 
             life.DrawTurrets(spriteBatch, spritesheet, localPosition, localScale);

@@ -143,8 +143,7 @@ namespace Solar2
 				Vector2.DistanceSquared(ref position, ref homePosition, out distToHome);
 			else
 			{
-				Body B = life.body;
-				homePosition = B.position;
+				homePosition = life.body.position;
 				distToHome = Vector2.DistanceSquared(position, homePosition);
 			}
 

@@ -13,7 +13,7 @@ namespace Solar2 {
         public Body parent;
         public Body moon;
         float currentAngle;
-        float period;
+        float angularSpeed;
         float currentDistance;
         public float CurrentDistance { get { return currentDistance; } }
         float targetDistance;
@@ -27,8 +27,8 @@ namespace Solar2 {
         }
 
         public float PerpSpeed {
-            get { return period * currentDistance; }
-            set { period = value / currentDistance; }
+            get { return angularSpeed * currentDistance; }
+            set { angularSpeed = value / currentDistance; }
         }
 
         public Orbit(OrbitManager manager) {
@@ -38,7 +38,7 @@ namespace Solar2 {
         public void Initiate(Body parent, Body moon, float perpSpeed, float angle) {
             Vector2.Distance(ref parent.position, ref moon.position, out currentDistance);
             this.targetDistance = currentDistance;
-            period = perpSpeed / currentDistance;
+            angularSpeed = perpSpeed / currentDistance;
             currentAngle = angle;
             orbitFadeInTime = 0;
             awaySpeed = 0;
@@ -72,14 +72,14 @@ namespace Solar2 {
             //Friction on system.
             if (moon.bodyType == BodyType.Planet) {
                 if (Math.Abs(PerpSpeed) > 70) {
-                    period *= slowFriction.FIMultiplier(elapsed);
+                    angularSpeed *= slowFriction.FIMultiplier(elapsed);
                 }
                 else if (Math.Abs(PerpSpeed) < 20) {
-                    period *= fasterFriction.FIMultiplier(elapsed);
+                    angularSpeed *= fasterFriction.FIMultiplier(elapsed);
                 }
             }
 
-            currentAngle += period * elapsed;
+            currentAngle += angularSpeed * elapsed;
             Funk.WrapAngle(ref currentAngle);
             
 
@@ -152,7 +152,7 @@ namespace Solar2 {
         }
 
         public void Draw(SpriteBatch spriteBatch, SpriteSheet spritesheet) {
-            Rectangle orbitRect = spritesheet.GetAnimRect(43);
+            Rectangle orbitRect = spritesheet.GetAnimRect((int)GameplaySheet.orbit);
 
             Vector2 dif = parent.position - moon.position;
             float dist = dif.Length();

@@ -63,15 +63,15 @@ namespace Solar2 {
             wasPlanetDestroyed = true;
 
             //and check whether all planets are gone
-            bool anyRemaining = true;
+            bool noneRemaining = true;
             for (int i = 0; i < planets.Count; i++) {
                 if (planets[i] != null) {
-                    anyRemaining = false;
+                    noneRemaining = false;
                     break;
                 }
             }
             //and if there aren't any remaining
-            if (anyRemaining) {
+            if (noneRemaining) {
                 //and if that was in the default god mode
                 if (api.WasDefaultGodMode()) {
                     //and set to win objective
