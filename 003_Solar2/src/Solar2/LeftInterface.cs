@@ -232,7 +232,7 @@ namespace Solar2 {
             if(monitor != null) {
                 if(monitor.bodyType == BodyType.Planet) {
                     Planet monitorPlanet = monitor as Planet;
-                    evolutionBar.UpdateProgress(monitorPlanet.life.evolutionTime / 25f);
+                    evolutionBar.UpdateProgress(monitorPlanet.life.evolutionTime / GameStats.Life_TotalEvolutionTime);
                     XPBar.UpdateProgress(monitorPlanet.life.xp.Experience / monitorPlanet.life.xp.MaxExperience);
                 }
 
@@ -323,36 +323,36 @@ namespace Solar2 {
             float previous = 0;
             switch(monitor.bodyType) {
                 case BodyType.Asteroid:
-                    mass = 20;
+                    mass = Create.MinPlanetMass;
                     previous = 0;
                     break;
                 case BodyType.Planet:
-                    if(monitor.mass < 80) {
-                        mass = 80;
-                        previous = 20;
+                    if(monitor.mass < Create.LifePlanetMass) {
+                        mass = Create.LifePlanetMass;
+                        previous = Create.MinPlanetMass;
                     } else {
-                        mass = 180;
-                        previous = 80;
+                        mass = Create.MaxPlanetMass;
+                        previous = Create.LifePlanetMass;
                     }
                     break;
                 case BodyType.Star:
-                    if(monitor.mass < 1500) {
-                        mass = 1500;
-                        previous = 1000;
-                    } else if(monitor.mass >= 1500 && monitor.mass < 2000) {
-                        mass = 2000;
-                        previous = 1500;
-                    } else if(monitor.mass >= 2000 && monitor.mass < 3000) {
-                        mass = 3000;
-                        previous = 2000;
+                    if(monitor.mass < Create.YellowStarMass) {
+                        mass = Create.YellowStarMass;
+                        previous = Create.BlueStarMass;
+                    } else if(monitor.mass >= Create.YellowStarMass && monitor.mass < Create.RedStarMass) {
+                        mass = Create.RedStarMass;
+                        previous = Create.YellowStarMass;
+                    } else if(monitor.mass >= Create.RedStarMass && monitor.mass < Create.NeutronStarMass) {
+                        mass = Create.NeutronStarMass;
+                        previous = Create.RedStarMass;
                     } else {
-                        mass = 4000;
-                        previous = 3000;
+                        mass = Create.MaxStarMass;
+                        previous = Create.NeutronStarMass;
                     }
                     break;
                 case BodyType.BlackHole:
-                    mass = 1000000;
-                    previous = 100000;
+                    mass = Create.EndGameMass;
+                    previous = Create.MinBlackHoleMass;
                     break;
             }
 
@@ -374,9 +374,7 @@ namespace Solar2 {
             Microsoft.Xna.Framework.Vector2 actualInterfacePosition;
 
             {
-                Microsoft.Xna.Framework.Graphics.Viewport myView = spriteBatch.GraphicsDevice.Viewport;
-                Microsoft.Xna.Framework.Rectangle myBounds = myView.Bounds;
-                actualInterfacePosition = new Microsoft.Xna.Framework.Vector2(myBounds.Left, spriteBatch.GraphicsDevice.Viewport.Bounds.Top);
+                actualInterfacePosition = new Microsoft.Xna.Framework.Vector2(spriteBatch.GraphicsDevice.Viewport.Bounds.Left, spriteBatch.GraphicsDevice.Viewport.Bounds.Top);
                 actualInterfacePosition += InterfacePosition;
             }
 
@@ -399,7 +397,7 @@ namespace Solar2 {
                 massNumberText.TextBuilder.ConcatFormat("{0}", (int)System.Math.Floor(monitorMass.Value));
 
                 if(monitor.bodyType == BodyType.Planet) {
-                    if(monitor.mass >= 80) {
+                    if(monitor.mass >= Create.LifePlanetMass) {
                         // Planet extra mass on evolution
                         Planet planet = monitor as Planet;
                         if(planet.life.phase <= 0) {
@@ -419,7 +417,7 @@ namespace Solar2 {
                 } else if(monitor.bodyType == BodyType.Star) {
                     totalPlanetsText.Draw(spriteBatch, localAlpha);
 
-                    int number = (monitor.ownOrbit == null ? Create.MaxPlanetsAllowedStar(monitor.mass) : 10);
+                    int number = (monitor.ownOrbit == null ? Create.MaxPlanetsAllowedStar(monitor.mass) : Create.MultiStarPlanets);
                     int planets = (monitor.ownOrbit == null ? monitor.PlanetsInOrbit() : monitor.ownOrbit.parent.PlanetsInOrbit());
 
                     totalPlanetsNumberText.TextBuilder.Remove(0, totalPlanetsNumberText.TextBuilder.Length);
@@ -501,7 +499,7 @@ namespace Solar2 {
         }
 
         public void DrawSpecialAsteroids(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, float localAlpha, SpecialAsteroidContainer special, Microsoft.Xna.Framework.Vector2 localPosition, Microsoft.Xna.Framework.Matrix transformMatrix) {
-            float offsetWidth = specialAsteroidCountText.Font.MeasureString("Get the fuck out of my source code, asshole").Y / 2;
+            float halfLineHeight = specialAsteroidCountText.Font.MeasureString("Get the fuck out of my source code, asshole").Y / 2;
             int row = 0, col = 0;
 
             spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, Microsoft.Xna.Framework.Graphics.BlendState.AlphaBlend, null, null, null, null, transformMatrix);
@@ -522,7 +520,7 @@ namespace Solar2 {
 
                     float textWidth = specialAsteroidCountText.Font.MeasureString(specialAsteroidCountText.TextBuilder).X * specialAsteroidCountText.Scale.X + 18;
 
-                    specialAsteroids[type].Draw(spriteBatch, world.Graphics.GetSheetOnName("gameplay"), textPosition + new Microsoft.Xna.Framework.Vector2(textWidth, offsetWidth), 0.24f);
+                    specialAsteroids[type].Draw(spriteBatch, world.Graphics.GetSheetOnName("gameplay"), textPosition + new Microsoft.Xna.Framework.Vector2(textWidth, halfLineHeight), 0.24f);
 
                     col++;
                     if(col >= 3) {
@@ -542,15 +540,15 @@ namespace Solar2 {
                 case BodyType.Asteroid:
                     return Power.Strung.Get("asteroid");
                 case BodyType.Planet:
-                    if(mass < 80) {
+                    if(mass < Create.LifePlanetMass) {
                         return Power.Strung.Get("planet_small");
                     } else return Power.Strung.Get("planet_life");
                 case BodyType.Star:
-                    if(mass < 1500) {
+                    if(mass < Create.YellowStarMass) {
                         return Power.Strung.Get("star_small");
-                    } else if(mass >= 1500 && mass < 2000) {
+                    } else if(mass >= Create.YellowStarMass && mass < Create.RedStarMass) {
                         return Power.Strung.Get("star_medium");
-                    } else if(mass >= 2000 && mass < 3000) {
+                    } else if(mass >= Create.RedStarMass && mass < Create.NeutronStarMass) {
                         return Power.Strung.Get("star_large");
                     } else {
                         return Power.Strung.Get("star_neutron");

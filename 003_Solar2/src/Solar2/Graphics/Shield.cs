@@ -23,10 +23,10 @@ namespace Solar2 {
 		
 		public Shield() {
 			shieldGraphics = new DynamicGraphic[4];
-			shieldGraphics[0] = new DynamicGraphic(6, Funk.RandAngle(), Color.White);
-			shieldGraphics[1] = new DynamicGraphic(6, Funk.RandAngle(), Color.White);
-			shieldGraphics[2] = new DynamicGraphic(6, Funk.RandAngle(), Color.White);
-			shieldGraphics[3] = new DynamicGraphic(6, Funk.RandAngle(), Color.White);
+			shieldGraphics[0] = new DynamicGraphic((int)GameplaySheet.ai_shield, Funk.RandAngle(), Color.White);
+			shieldGraphics[1] = new DynamicGraphic((int)GameplaySheet.ai_shield, Funk.RandAngle(), Color.White);
+			shieldGraphics[2] = new DynamicGraphic((int)GameplaySheet.ai_shield, Funk.RandAngle(), Color.White);
+			shieldGraphics[3] = new DynamicGraphic((int)GameplaySheet.ai_shield, Funk.RandAngle(), Color.White);
 			shieldGraphics[0].rotationSpeed = 11.45f * Funk.RandFloat(0.9f, 1.1f);
 			shieldGraphics[1].rotationSpeed = -17.12f * Funk.RandFloat(0.9f, 1.1f);
 			shieldGraphics[1].SetFlip(SpriteEffects.FlipHorizontally);
@@ -34,7 +34,7 @@ namespace Solar2 {
 			shieldGraphics[3].rotationSpeed = -28.69f * Funk.RandFloat(0.9f, 1.1f);
 			shieldGraphics[3].SetFlip(SpriteEffects.FlipHorizontally);
 			
-			shieldFlash = new DynamicGraphic(7, 0, Color.White);
+			shieldFlash = new DynamicGraphic((int)GameplaySheet.ai_shield_flash, 0, Color.White);
 			shieldFlash.SetAlpha(0);
 			
 			shieldColor.AbsoluteValue = Color.White;
@@ -58,7 +58,7 @@ namespace Solar2 {
 			this.maxShield = maxShield;
 		}
 		public void SetFullStrength() {
-			maxShield = (GameStats.Life_XPLevels.Length - 1) * 15f + 20;
+			maxShield = (GameStats.Life_XPLevels.Length - 1) * GameStats.Shield_PerLevel + GameStats.Shield_Base;
 			shield = maxShield;
 		}
 		public void ResetShield() {
@@ -71,7 +71,7 @@ namespace Solar2 {
 			if (ShieldActive) {
 				bool wasNegative = shield < 0;
 				if (world != null) {
-					shield += maxShield * 0.02f * elapsed;
+					shield += maxShield * GameStats.Shield_RecoverPercentPerSecond * elapsed;
 				}
 				if (wasNegative && shield > 0) {
 					// Reactivate shield
@@ -113,8 +113,8 @@ namespace Solar2 {
 			}
 			bool wasPositive = shield > 0;
 			shield -= amount;
-			if (shield < -maxShield * 0.15f) {
-				shield = -maxShield * 0.15f;
+			if (shield < -maxShield * GameStats.Shield_MaxDownPercent) {
+				shield = -maxShield * GameStats.Shield_MaxDownPercent;
 			}
 			if (wasPositive) {
 				FlashShield(1f);

@@ -82,7 +82,7 @@ namespace Solar2 {
 			float mass;
 			switch (savedBody.type) {
 				case BodyType.Asteroid:
-					mass = MathHelper.Clamp(savedBody.mass, 1, 20);
+					mass = MathHelper.Clamp(savedBody.mass, 1, Create.MinPlanetMass);
 					Color color = Funk.UnpackColor(savedBody.color1);
 					Asteroid newAst = Asteroid.NewAsteroid(coreWorld.asteroids, 
 					                     pos, savedBody.asteroidType, mass, color,
@@ -90,7 +90,7 @@ namespace Solar2 {
 					newBody = newAst;
 				break;
 				case BodyType.Planet:
-					mass = MathHelper.Clamp(savedBody.mass, 20, 180);
+					mass = MathHelper.Clamp(savedBody.mass, Create.MinPlanetMass, Create.MaxPlanetMass);
 					Color primary = Funk.UnpackColor(savedBody.color1);
 					Color secondary = Funk.UnpackColor(savedBody.color2);
 					Planet newPlanet = Planet.NewPlanet(coreWorld.planets, 
@@ -107,7 +107,7 @@ namespace Solar2 {
 					newBody = newPlanet;
 				break;
 				case BodyType.Star:
-					mass = MathHelper.Clamp(savedBody.mass, 1000f, 4000f);
+					mass = MathHelper.Clamp(savedBody.mass, Create.BlueStarMass, Create.MaxStarMass);
 					Star newStar = Star.NewStar(coreWorld.stars,
 					                            pos, mass);
 					newStar.specials.FromList(ref savedBody.specialAsteroids);
@@ -120,7 +120,7 @@ namespace Solar2 {
 					newBody = newMultiStar;
 				break;
 				case BodyType.BlackHole:
-					mass = MathHelper.Clamp(savedBody.mass, 30000f, 1000000f);
+					mass = MathHelper.Clamp(savedBody.mass, Create.MiniBlackHoleMass, Create.EndGameMass);
 					BlackHole newBH = BlackHole.NewBlackHole(coreWorld.blackHoles, pos, mass);
 					newBody = newBH;
 				break;

@@ -46,7 +46,7 @@ namespace Solar2 {
 		}
 		
 		public void SetAnim(GraphicsManager graphicsManager) {
-			zapAnim = graphicsManager.GetAnim("gameplay", 73);
+			zapAnim = graphicsManager.GetAnim("gameplay", (int)GameplaySheet.zap_animated);
 			zapRect = zapAnim.GetRectangle();
 		}
 		

@@ -42,11 +42,11 @@ namespace Solar2 {
 						return false; // Too many planets around star
 					}
 				} else if (parent.bodyType == BodyType.MultiStar) {
-					float orbitDistance = 1230f + parent.radius;
+					float orbitDistance = Create.MaxSystemSizeMultiStar + parent.radius;
 					if (Math.Sqrt(distSquared) > orbitDistance) {
 						return false; // Too far away for planet
 					}
-					if (parent.PlanetsInOrbit() >= 10) {
+					if (parent.PlanetsInOrbit() >= Create.MultiStarPlanets) {
 						return false; // Too many planets around star
 					}
 				}
@@ -159,10 +159,10 @@ namespace Solar2 {
 				if (parent.moonOrbits.Count == 0) {
 					return;
 				}
-				systemRadius += 15;
+				systemRadius += Create.OrbitBaseBufferPlanet;
 				parent.moonOrbits.Sort();
 				for (int i = 0; i < parent.moonOrbits.Count; i++) {
-					systemRadius += 5;
+					systemRadius += Create.OrbitBufferAsteroidOnPlanet;
 					systemRadius += parent.moonOrbits[i].moon.radius;
 					parent.moonOrbits[i].SetTargetDistance(systemRadius);
 					systemRadius += parent.moonOrbits[i].moon.radius;
@@ -171,7 +171,7 @@ namespace Solar2 {
 				if (parent.moonOrbits.Count == 0) {
 					return;
 				}
-				systemRadius += 40;
+				systemRadius += Create.OrbitBaseBufferStar;
 				parent.moonOrbits.Sort();
 				int maxAllowedTop = -1;
 				int planets = 0;
@@ -182,7 +182,7 @@ namespace Solar2 {
 						maxAllowedTop = i;
 						continue;
 					}
-					systemRadius += 50;
+					systemRadius += Create.OrbitBufferPlanetOnStar;
 					systemRadius += parent.moonOrbits[i].moon.radius;
 					parent.moonOrbits[i].SetTargetDistance(systemRadius);
 					systemRadius += parent.moonOrbits[i].moon.radius;
@@ -199,7 +199,7 @@ namespace Solar2 {
 				parent.moonOrbits.Sort();
 				int stars = 0;
 				int planets = 0;
-				int maxPlanets = 10;
+				int maxPlanets = Create.MultiStarPlanets;
 				float maxStarRadius = 0;
 				for (int i = 0; i < parent.moonOrbits.Count; i++) {
 					if (parent.moonOrbits[i].moon.bodyType == BodyType.Star) {
@@ -211,8 +211,8 @@ namespace Solar2 {
 				}
 				float starAngleOffset = (float)Math.PI * 2 / stars;
 				
-				float starOrbitDistance = (maxStarRadius + 28) / (float)Math.Sin(starAngleOffset / 2);
-				systemRadius = starOrbitDistance + maxStarRadius + 30;
+				float starOrbitDistance = (maxStarRadius + Create.OrbitBufferBetweenMultiStars) / (float)Math.Sin(starAngleOffset / 2);
+				systemRadius = starOrbitDistance + maxStarRadius + Create.OrbitBaseBufferMultiStar;
 				parent.radius = starOrbitDistance + maxStarRadius;
 				int maxAllowedTop = -1;
 				for (int i = 0; i < parent.moonOrbits.Count; i++) {
@@ -224,7 +224,7 @@ namespace Solar2 {
 							maxAllowedTop = i;
 							continue;
 						}
-						systemRadius += 50;
+						systemRadius += Create.OrbitBufferPlanetOnStar;
 						systemRadius += parent.moonOrbits[i].moon.radius;
 						parent.moonOrbits[i].SetTargetDistance(systemRadius);
 						systemRadius += parent.moonOrbits[i].moon.radius;

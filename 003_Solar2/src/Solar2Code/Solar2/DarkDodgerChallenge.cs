@@ -121,7 +121,7 @@ namespace Solar2
         {
             begun = true;
 
-            popup = world.RightInterface.AddBasicPopup(59, Power.Strung.Get("challenge_units_time"));
+            popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_timer, Power.Strung.Get("challenge_units_time"));
 
             popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
             FormatTimeAppendToStringBuilder(0, ref popup.UnderBox.TextBuilder);

@@ -108,10 +108,10 @@ namespace Solar2
 
         public static int MaxPlanetsAllowedStar(float mass)
         {
-            if (mass < 1500f) { return 3; }
-            else if (mass >= 1500f && mass < 2000f) { return 6; }
-            else if (mass >= 2000f && mass < 3000f) { return 8; }
-            else { return 4; }
+            if (mass < YellowStarMass) { return BlueStarPlanets; }
+            else if (mass >= YellowStarMass && mass < RedStarMass) { return YellowStarPlanets; }
+            else if (mass >= RedStarMass && mass < NeutronStarMass) { return RedStarPlanets; }
+            else { return NeutronPlanets; }
         }
         public static float MaxSystemSizeStar(float mass)
         {
@@ -160,9 +160,9 @@ namespace Solar2
         public void createSolarSystem(Vector2 position)
         {
             int planetCount = 1;
-            if (Power.Funk.Chance(OrbitBaseBufferPlanet))
+            if (Power.Funk.Chance(15f))
             {
-                planetCount = Power.Funk.Chance(OrbitBaseBufferPlanet) ? 3 : 2;
+                planetCount = Power.Funk.Chance(15f) ? 3 : 2;
                 planetCount = Power.Funk.Chance(4) ? 4 : planetCount;
                 planetCount = Power.Funk.Chance(2) ? 5 : planetCount;
             }
@@ -191,9 +191,9 @@ namespace Solar2
         public void createSolarSystemOnLifeStageSmall(Vector2 position)
         {
             int planetCount = 1;
-            if (Power.Funk.Chance(OrbitBaseBufferPlanet))
+            if (Power.Funk.Chance(15f))
             {
-                planetCount = Power.Funk.Chance(OrbitBaseBufferPlanet) ? 3 : 2;
+                planetCount = Power.Funk.Chance(15f) ? 3 : 2;
                 planetCount = Power.Funk.Chance(4) ? 4 : planetCount;
                 planetCount = Power.Funk.Chance(2) ? 5 : planetCount;
             }
@@ -362,13 +362,13 @@ namespace Solar2
                 for (int i = 0; i < starCount; i++)
                 {
                     float angle = i * angleQ;
-                    float runder = starCount * MinPlanetMass + MinPlanetMass;
-                    Vector2 pos = OrbitPosition(centralBody, runder, angle);
+                    float orbitDistance = starCount * 20 + 20;
+                    Vector2 pos = OrbitPosition(centralBody, orbitDistance, angle);
 
                     Star star = Star.NewStar(world.stars, pos, starMassFunction());
-                    star.position = Funk.Polar(angle, starCount * MinPlanetMass + star.radius) + centralBody.position;
+                    star.position = Funk.Polar(angle, starCount * 20 + star.radius) + centralBody.position;
                     world.Orbits.InitiateOrbit(centralBody, star, -40, angle);
-                    if (Power.Funk.Chance(OrbitBaseBufferStar) && world.Player.isDarkMatter())
+                    if (Power.Funk.Chance(40f) && world.Player.isDarkMatter())
                     {
                         star.AddSpecials(Power.Funk.R.Next(5, 18), 0);
                     }
@@ -377,7 +377,7 @@ namespace Solar2
                 MultiStar ms = centralBody as MultiStar;
                 ms.FillTemp();
 
-                for (int i = 0; i < MultiStarPlanets; i++)
+                for (int i = 0; i < 10; i++)
                 {
                     ms.EaseStarsInTemp();
                 }
@@ -390,7 +390,7 @@ namespace Solar2
             {
                 centralBody = Star.NewStar(world.stars, position, starMassFunction());
                 systemRadius = centralBody.radius + OrbitBaseBufferStar;
-                if (Power.Funk.Chance(OrbitBaseBufferStar) && world.Player.isDarkMatter())
+                if (Power.Funk.Chance(40f) && world.Player.isDarkMatter())
                 {
                     (centralBody as Star).AddSpecials(Power.Funk.R.Next(5, 18), 0);
                 }
@@ -402,15 +402,15 @@ namespace Solar2
             int phase = centralBody.TotalPhase();
             if (centralBody.bodyType == BodyType.Star)
             {
-                if (phase >= 6)
+                if (phase >= GameStats.Shield_StarMinPhase)
                 {
                     centralBody.shield.ShieldActive = true;
-                    centralBody.shield.SetShield(Power.Funk.RandFloat(lowerLimitRatio * phase * 20, phase * 20));
+                    centralBody.shield.SetShield(Power.Funk.RandFloat(lowerLimitRatio * phase * GameStats.Shield_StarPerPhase, phase * GameStats.Shield_StarPerPhase));
                 }
             }
-            else if (centralBody.bodyType == BodyType.MultiStar && phase >= 6)
+            else if (centralBody.bodyType == BodyType.MultiStar && phase >= GameStats.Shield_StarMinPhase)
             {
-                float shieldValue = Power.Funk.RandFloat(lowerLimitRatio * phase * 20, phase * 20);
+                float shieldValue = Power.Funk.RandFloat(lowerLimitRatio * phase * GameStats.Shield_StarPerPhase, phase * GameStats.Shield_StarPerPhase);
                 int starCount = 0;
                 for (int i = 0; i < centralBody.moonOrbits.Count; i++)
                 {
@@ -433,10 +433,10 @@ namespace Solar2
             for (int i = 0; i < amount; i++)
             {
                 Vector2 pos = position + Power.Funk.RandVector(0, maxRadius);
-                if (!world.Camera.OnScreen(pos, OrbitBaseBufferMultiStar))
+                if (!world.Camera.OnScreen(pos, 30f))
                 {
                     Asteroid asteroid = Asteroid.NewAsteroid(world.asteroids, pos, AsteroidType.Normal);
-                    asteroid.velocity = Power.Funk.RandVector(10, OrbitBaseBufferMultiStar);
+                    asteroid.velocity = Power.Funk.RandVector(10, 30f);
                 }
             }
             if (world.God.GameStage == GameStage.BlackHole || world.Player.isDarkMatter())
@@ -447,10 +447,10 @@ namespace Solar2
                 for (int i = 0; i < rand; i++)
                 {
                     Vector2 pos = position + Power.Funk.RandVector(0, maxRadius);
-                    if (!world.Camera.OnScreen(pos, OrbitBufferPlanetOnStar))
+                    if (!world.Camera.OnScreen(pos, 50f))
                     {
                         Asteroid asteroid = Asteroid.NewAsteroid(world.asteroids, pos, AsteroidType.DarkMatter);
-                        asteroid.velocity = Power.Funk.RandVector(10, OrbitBaseBufferMultiStar);
+                        asteroid.velocity = Power.Funk.RandVector(10, 30f);
                     }
                 }
             }
@@ -491,15 +491,15 @@ namespace Solar2
             {
                 lifeFunction(ref TempLifeValues);
                 planet.life.SetLife(ref TempLifeValues);
-                float maxXP = planet.life.xp.Level * Create.OrbitBaseBufferPlanet + 20;
-                planet.shield.SetShield(Power.Funk.RandFloat(0, maxXP));
-                planet.shield.SetMaxShield(maxXP);
+                float maxShield = planet.life.xp.Level * GameStats.Shield_PerLevel + GameStats.Shield_Base;
+                planet.shield.SetShield(Power.Funk.RandFloat(0, maxShield));
+                planet.shield.SetMaxShield(maxShield);
             }
             for (int i = 0; i < asteroidMoons; i++)
             {
                 createAsteroidMoon(planet, ref systemR);
             }
-            if (Funk.Chance(OrbitBaseBufferMultiStar) && world.Player.isDarkMatter())
+            if (Funk.Chance(30f) && world.Player.isDarkMatter())
             {
                 planet.AddSpecials(Funk.R.Next(1, 8), 0);
             }
@@ -509,7 +509,7 @@ namespace Solar2
         {
             float angle = Funk.RandAngle();
             Vector2 pos = Funk.Polar(angle, sytemRadius + Create.OrbitBufferAsteroidOnPlanet) + planet.position;
-            if (world.Camera.OnScreen(pos, OrbitBaseBufferMultiStar)) return;
+            if (world.Camera.OnScreen(pos, 30f)) return;
             Asteroid asteroid = Asteroid.NewAsteroid(world.asteroids, pos, AsteroidType.Normal);
             sytemRadius += Create.OrbitBufferAsteroidOnPlanet;
             sytemRadius += asteroid.radius;
@@ -544,7 +544,7 @@ namespace Solar2
         }
         public void createNomad(Vector2 position, ShipType type, Vector2 moveDir)
         {
-            if (world.Camera.OnScreen(position, Create.OrbitBaseBufferMultiStar)) return;
+            if (world.Camera.OnScreen(position, 30f)) return;
             Ship ship = null;
             switch (type)
             {
@@ -572,9 +572,9 @@ namespace Solar2
             LifeFunction lifeFunction = null;
             switch (world.God.LifeStage)
             {
-                case LifeStage.NoLife: lifeFunction = lifeFunctionOnChance(5, 10, OrbitBaseBufferMultiStar, OrbitBaseBufferStar); break;
-                case LifeStage.Small: lifeFunction = lifeFunctionOnChance(10, OrbitBaseBufferPlanet, OrbitBaseBufferStar, 20); break;
-                case LifeStage.Medium: lifeFunction = lifeFunctionOnChance(20, OrbitBaseBufferStar, 20, 10); break;
+                case LifeStage.NoLife: lifeFunction = lifeFunctionOnChance(5, 10, 30f, 40f); break;
+                case LifeStage.Small: lifeFunction = lifeFunctionOnChance(10, 15f, 40f, 20); break;
+                case LifeStage.Medium: lifeFunction = lifeFunctionOnChance(20, 40f, 20, 10); break;
                 case LifeStage.Large: lifeFunction = lifeFunctionOnChance(60, 20, 10, 00); break;
             }
             lifeFunction(ref lifeValues);
@@ -585,9 +585,9 @@ namespace Solar2
             switch (world.God.LifeStage)
             {
                 case LifeStage.NoLife: lifeFunction = lifeFunctionOnChance(0, 0, 20, 60); break;
-                case LifeStage.Small: lifeFunction = lifeFunctionOnChance(0, 10, OrbitBaseBufferMultiStar, OrbitBaseBufferStar); break;
-                case LifeStage.Medium: lifeFunction = lifeFunctionOnChance(5, 10, OrbitBaseBufferMultiStar, OrbitBaseBufferMultiStar); break;
-                case LifeStage.Large: lifeFunction = lifeFunctionOnChance(10, 20, OrbitBaseBufferMultiStar, 20); break;
+                case LifeStage.Small: lifeFunction = lifeFunctionOnChance(0, 10, 30f, 40f); break;
+                case LifeStage.Medium: lifeFunction = lifeFunctionOnChance(5, 10, 30f, 30f); break;
+                case LifeStage.Large: lifeFunction = lifeFunctionOnChance(10, 20, 30f, 20); break;
             }
             lifeFunction(ref lifeValues);
         }
@@ -619,7 +619,7 @@ namespace Solar2
         {
             lifeValues.Default();
             lifeValues.phase = 2;
-            lifeValues.evolutionTime = 25f;
+            lifeValues.evolutionTime = GameStats.Life_TotalEvolutionTime;
             lifeValues.strikers = Funk.RandInt(0, 3);
             lifeValues.capitals = Funk.Chance(20) ? 1 : 0;
             lifeValues.heavys = Funk.Chance(20) ? 1 : 0;
@@ -632,7 +632,7 @@ namespace Solar2
         {
             lifeValues.Default();
             lifeValues.phase = 2;
-            lifeValues.evolutionTime = 25f;
+            lifeValues.evolutionTime = GameStats.Life_TotalEvolutionTime;
             lifeValues.strikers = Funk.RandInt(1, 4);
             lifeValues.capitals = Funk.RandInt(0, 2);
             lifeValues.heavys = Funk.RandInt(0, 2);
@@ -645,7 +645,7 @@ namespace Solar2
         {
             lifeValues.Default();
             lifeValues.phase = 2;
-            lifeValues.evolutionTime = 25f;
+            lifeValues.evolutionTime = GameStats.Life_TotalEvolutionTime;
             lifeValues.strikers = Funk.RandInt(1, 4);
             lifeValues.capitals = Funk.RandInt(1, 3);
             lifeValues.heavys = Funk.RandInt(1, 3);
@@ -658,7 +658,7 @@ namespace Solar2
         {
             lifeValues.Default();
             lifeValues.phase = 2;
-            lifeValues.evolutionTime = 25f;
+            lifeValues.evolutionTime = GameStats.Life_TotalEvolutionTime;
             lifeValues.strikers = 3;
             lifeValues.capitals = 2;
             lifeValues.heavys = 2;

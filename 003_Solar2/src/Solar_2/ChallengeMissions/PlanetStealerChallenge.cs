@@ -66,7 +66,7 @@ namespace Solar2
             api.ClearAllMessages();
             api.AddTimedMessageToQueue(0, -1, MissionData.GetDescription(Identifier), 16f, null);
 
-            popup = world.RightInterface.AddBasicPopup(58, Strung.Get("challenge_units_stolen"), null, 0f);
+            popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_target, Strung.Get("challenge_units_stolen"), null, 0f);
             popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
             popup.UnderBox.TextBuilder.Append(0);
 

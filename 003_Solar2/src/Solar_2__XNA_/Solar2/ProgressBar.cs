@@ -48,8 +48,8 @@ namespace Solar2
 
         public void Draw(SpriteBatch spriteBatch, SpriteSheet spriteSheet, Vector2 localPosition, float localScale, float localAlpha)
         {
-            Anim barAnim = spriteSheet.GetAnim(26);
-            Anim bar2Anim = spriteSheet.GetAnim(27);
+            Anim barAnim = spriteSheet.GetAnim((int)MenuSheet.interface_bar_lower);
+            Anim bar2Anim = spriteSheet.GetAnim((int)MenuSheet.interface_bar_upper);
 
             spriteBatch.Draw(spriteSheet.Texture, localPosition, barAnim.GetRectangle(), Color.LightGray * localAlpha, 0, Vector2.Zero, localScale, SpriteEffects.None, 1);
             Rectangle barRectangle = bar2Anim.GetRectangle();

@@ -95,7 +95,7 @@ namespace Solar2
 			api.AddStaticMessageToQueue(0, 1, Strung.Get("mission_lifeprotector1_msg2_1"), false, null);
 			planetFound = true;
 			api.ClearAllSimpleIndicators();
-			popup = world.RightInterface.AddBasicPopup(59, Strung.Get("missions_timeremaining"), null, 0);
+			popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_timer, Strung.Get("missions_timeremaining"), null, 0);
 			popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
 			popup.UnderBox.TextBuilder.ConcatFormat<int>("{0}", (int)timeLeft);
 		}

@@ -183,8 +183,8 @@ namespace Solar2
 			{
 				Vector2 vecOffset = new Vector2(0,3);
 				Color sliderColor = IsDisabled ? new Color(50,50,50) : new Color(150,150,150);
-				spriteBatch.Draw(spriteSheet.Texture, slider.Position + vecOffset, spriteSheet.GetAnimRect(30), sliderColor * alpha, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
-				Rectangle fillRect = spriteSheet.GetAnimRect(31);
+				spriteBatch.Draw(spriteSheet.Texture, slider.Position + vecOffset, spriteSheet.GetAnimRect((int)MenuSheet.menu_bar_lower), sliderColor * alpha, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
+				Rectangle fillRect = spriteSheet.GetAnimRect((int)MenuSheet.menu_bar_upper);
 				fillRect.Width = (int)System.Math.Round((slider.CurrentRatio * 200));
 				Color sliderFillColor = IsDisabled ? MenuScreen.DisabledText : Color.Lerp(MenuScreen.MenuBasic, MenuScreen.MenuHighlight, HighlightTransition.Value);
 				spriteBatch.Draw(spriteSheet.Texture, slider.Position + vecOffset, fillRect, sliderFillColor * alpha, 0, Vector2.Zero, 1, SpriteEffects.None, 1);

@@ -162,7 +162,7 @@ namespace Solar2
 					{
 						Planet planet = body.moonOrbits[i].moon as Planet;
 
-						if (planet.mass >= 80)
+						if (planet.mass >= Create.LifePlanetMass)
 							allDead = false;
 					}
 				}

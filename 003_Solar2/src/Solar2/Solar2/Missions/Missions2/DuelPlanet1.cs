@@ -37,7 +37,7 @@ namespace Solar2 {
 
             body = Planet.NewPlanet(world.planets, spawnPos, 160);
             Planet myPlanet = body as Planet;
-            if (myPlanet.mass > 80) {
+            if (myPlanet.mass > Create.LifePlanetMass) {
                 Create.MaxedLife(ref Create.TempLifeValues);
                 Create.TempLifeValues.xp = GameStats.Life_XPLevels.ExperienceToLevelInRelative(4);
                 Create.TempLifeValues.strikers = 4;
@@ -46,7 +46,7 @@ namespace Solar2 {
                 myPlanet.life.SetLife(ref Create.TempLifeValues);
                 myPlanet.life.asteroidAttackCooldown = float.MaxValue;
 
-                float desiredShield = myPlanet.life.xp.Level * 15 + 20;
+                float desiredShield = myPlanet.life.xp.Level * GameStats.Shield_PerLevel + GameStats.Shield_Base;
                 myPlanet.shield.SetShield(desiredShield);
                 myPlanet.shield.SetMaxShield(desiredShield);
             }

@@ -46,10 +46,10 @@ namespace Solar2 {
 			UpdateComposition(planet.specials);
 
 			if(anim == null) {
-				anim = world.Graphics.GetAnim("gameplay", 10);
+				anim = world.Graphics.GetAnim("gameplay", (int)GameplaySheet.ai_turretbase);
 			}
 
-			var barrel_anim = world.Graphics.GetAnim("gameplay", 9);
+			var barrel_anim = world.Graphics.GetAnim("gameplay", (int)GameplaySheet.ai_turretbarrel);
 			barrelRect = barrel_anim.GetRectangle();
 			barrelOrigin = barrel_anim.GetOrigin();
 
