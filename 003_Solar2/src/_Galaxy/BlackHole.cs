@@ -32,7 +32,7 @@ namespace Solar2 {
             radius = 150;
 
             particleAnim = graphics.GetAnim("gameplay", 68);
-            anim = graphics.GetAnim("gameplay", 18);
+            anim = graphics.GetAnim("gameplay", (int)GameplaySheet.blackhole);
             color = Color.White;
         }
 
@@ -68,14 +68,14 @@ namespace Solar2 {
             base.Update(elapsed);
             // looped effect
             if (loopedEffect != null) {
-                CueWrapper cueWrwapper = world.AudioXACT.GetCueWrapper("loop_blackhole");
-                cueWrwapper.UpdateInstance3D(loopedEffect, world.AudioXACT.Listener, emitter);
+                CueWrapper cueWrapper = world.AudioXACT.GetCueWrapper("loop_blackhole");
+                cueWrapper.UpdateInstance3D(loopedEffect, world.AudioXACT.Listener, emitter);
             }
 
             Update(elapsed, world.Particles.BodyExtraParticles);
             
             // in a real game, this should be an event for any body
-            if (mass > 1000000 && !world.God.isEndgame && world.Player.isControl(this)) {
+            if (mass > Create.EndGameMass && !world.God.isEndgame && world.Player.isControl(this)) {
                 world.God.BeginEndgame(GameStage.BigCrunch);
                 world.WorldObjectives.TryTripObjective("o_bigCrunch");
             }
@@ -89,7 +89,7 @@ namespace Solar2 {
         public override void Update(float elapsed, ParticleCPUSystem particleSystem) {
             // also draw extra time for this object
 
-            easedScale.Value = (float) (0.000004f * mass + 0.2f) * 0.3333f;
+            easedScale.Value = (0.000004f * mass + 0.2f) * 0.3333f;
             easedScale.Update(elapsed);
             scale = easedScale.Value;
             radius = 50 + scale * 50f;
@@ -187,7 +187,7 @@ namespace Solar2 {
             // also draw post to the screen
             if (World.UseTrollFace && world != null) {
                 float trollSize = localScale * 0.6f + 0.3f;
-                Anim trollAnim = world.Graphics.GetAnim("gameplay", 71);
+                Anim trollAnim = world.Graphics.GetAnim("gameplay", (int)GameplaySheet.troll);
                 spriteBatch.Draw(spritesheet.Texture, localPosition, trollAnim.GetRectangle(), Color.White, 0, trollAnim.GetOrigin(), trollSize, SpriteEffects.None, 1f);
             }
         }

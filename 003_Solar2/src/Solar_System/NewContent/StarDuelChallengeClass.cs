@@ -55,12 +55,12 @@ namespace Solar2
                 world.Orbits.InitiateOrbit(ms, star, -40, offset);
             }
 
-            float dummyLifeTime = 0;
-            world.Orbits.ArrangeOrbitTree(ms, out dummyLifeTime);
+            float systemRadius = 0;
+            world.Orbits.ArrangeOrbitTree(ms, out systemRadius);
 
             for (int i = 0; i < 10; i++)
             {
-                world.God.Create.createCustomPlanet(ms, ref dummyLifeTime, Create.RandMaxPlanetMass, Create.MaxedLife, world.random.Next(0, 2));
+                world.God.Create.createCustomPlanet(ms, ref systemRadius, Create.RandMaxPlanetMass, Create.MaxedLife, world.random.Next(0, 2));
             }
 
             ms.FillTemp();
@@ -70,7 +70,7 @@ namespace Solar2
                 ms.EaseStarsInTemp();
             }
 
-            world.Orbits.ArrangeOrbitTree(ms, out dummyLifeTime);
+            world.Orbits.ArrangeOrbitTree(ms, out systemRadius);
 
             world.God.Create.createRandomStarShields(ms, 1);
                         
@@ -98,18 +98,18 @@ namespace Solar2
         
             Create.CustomMassValue = 3800;
 
-            float lifetime;
+            float systemRadius;
 
-            body = world.God.Create.createCustomStar(position, 2, Create.CustomMass, out lifetime);
+            body = world.God.Create.createCustomStar(position, 2, Create.CustomMass, out systemRadius);
 
             for (int i = 0; i < 10; i++)
             {
-                world.God.Create.createCustomPlanet(body, ref lifetime, Create.RandMaxPlanetMass, Create.MaxedLife, world.random.Next(0, 2));
+                world.God.Create.createCustomPlanet(body, ref systemRadius, Create.RandMaxPlanetMass, Create.MaxedLife, world.random.Next(0, 2));
             }
 
             world.God.Create.createRandomStarShields(body, 1);
 
-            world.Orbits.ArrangeOrbitTree(body, out lifetime);
+            world.Orbits.ArrangeOrbitTree(body, out systemRadius);
 
             for (int i = 0; i < body.moonOrbits.Count; i++)
             {
@@ -128,7 +128,7 @@ namespace Solar2
 
             begun = true;
 
-            popup = world.RightInterface.AddBasicPopup(59, Power.Strung.Get("challenge_units_time"), null, 0);
+            popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_timer, Power.Strung.Get("challenge_units_time"), null, 0);
             popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
             FormatTimeAppendToStringBuilder(0, ref popup.UnderBox.TextBuilder);
 

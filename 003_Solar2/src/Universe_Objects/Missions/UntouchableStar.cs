@@ -27,25 +27,25 @@ namespace Solar2
 			}
 			if (this.missionBegun)
 			{
-				float num = Vector2.Distance(this.gamePosition, this.world.Player.Control.position);
-				int num2 = 100 - ((int) Math.Round((double) ((num - 300f) / 18000f * 100f)));
-				if (num2 < 0)
+				float distanceToPoint = Vector2.Distance(this.gamePosition, this.world.Player.Control.position);
+				int percentage = 100 - ((int) Math.Round((double) ((distanceToPoint - 300f) / distance * 100f)));
+				if (percentage < 0)
 				{
-					num2 = 0;
+					percentage = 0;
 				}
-				if (num2 > 100)
+				if (percentage > 100)
 				{
-					num2 = 100;
+					percentage = 100;
 				}
 				this.popup.UnderBox.TextBuilder.Remove(0, this.popup.UnderBox.TextBuilder.Length);
-				Power.StringBuilderExtensions.ConcatFormat<int>(this.popup.UnderBox.TextBuilder, "{0}%", num2);
-				int num3 = this.world.Player.Control.PlanetsInOrbit();
-				if (num3 < 4)
+				Power.StringBuilderExtensions.ConcatFormat<int>(this.popup.UnderBox.TextBuilder, "{0}%", percentage);
+				int planetsInOrbit = this.world.Player.Control.PlanetsInOrbit();
+				if (planetsInOrbit < 4)
 				{
 					this.api.EndMission(false);
 					this.api.AddTimedMessageToQueue(0, 3, Strung.Get("mission_untouchablestar_lostplanet"), 8f, null);
 				}
-				if (num3 < 10)
+				if (planetsInOrbit < 10)
 				{
 					this.startedWith10 = false;
 				}
@@ -99,13 +99,13 @@ namespace Solar2
 		private void SpawnPosition(int msgID)
 		{
 			this.missionBegun = true;
-			float randAngle = Funk.RandFloat(-0.7853982f, 0.7853982f);
-			randAngle = Funk.Coin() ? randAngle : randAngle + 3.1415927f;
-			this.gamePosition = this.api.SafePlayerPosition() + Funk.Polar(randAngle, 18300f);
+			float randAngle = Funk.RandFloat(-MathHelper.PiOver4, MathHelper.PiOver4);
+			randAngle = Funk.Coin() ? randAngle : randAngle + MathHelper.Pi;
+			this.gamePosition = this.api.SafePlayerPosition() + Funk.Polar(randAngle, distance + 300f);
 			this.api.MonitorPositionDistance(0, new MissionAPI.MonitorEvent(this.MadeItToPosition), this.gamePosition, 300f);
-			this.api.AddSimpleDistanceIndicator(this.gamePosition, Color.White, 0.7f, 18000f);
+			this.api.AddSimpleDistanceIndicator(this.gamePosition, Color.White, 0.7f, distance);
 			this.area = this.world.BoundingAreas.AddBoundingArea(this.gamePosition, Color.White, 300f);
-			this.popup = this.world.RightInterface.AddBasicPopup(0x3a, Strung.Get("missions_distancetravelled"), null, 0f);
+			this.popup = this.world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_target, Strung.Get("missions_distancetravelled"), null, 0f);
 			this.popup.UnderBox.TextBuilder.Remove(0, this.popup.UnderBox.TextBuilder.Length);
 			this.popup.UnderBox.TextBuilder.Append("0%");
 			this.startedWith10 = this.world.Player.Control.PlanetsInOrbit() == 10;
@@ -178,10 +178,10 @@ namespace Solar2
 		{
 			if (this.missionBegun)
 			{
-				bool flag = false;
+				bool systemHit = false;
 				if ((this.world.Player.Control == body1) || (this.world.Player.Control == body2))
 				{
-					flag = true;
+					systemHit = true;
 				}
 				for (int i = 0; i < this.world.Player.Control.moonOrbits.Count; i++)
 				{
@@ -192,7 +192,7 @@ namespace Solar2
 						{
 							continue;
 						}
-						flag = true;
+						systemHit = true;
 						break;
 					}
 					if (this.world.Player.Control.moonOrbits[i].moon.bodyType == BodyType.Star)
@@ -200,12 +200,12 @@ namespace Solar2
 						Star star = (Star) this.world.Player.Control.moonOrbits[i].moon;
 						if ((star == body1) || (star == body2))
 						{
-							flag = true;
+							systemHit = true;
 							break;
 						}
 					}
 				}
-				if (flag)
+				if (systemHit)
 				{
 					this.somethingHit = true;
 				}

@@ -41,8 +41,8 @@ namespace Solar2
 		{
 			float radius = parent.systemRadius;
 			float randAngle = Power.Funk.RandAngle();
-			Vector2 down = (Power.Funk.Polar(randAngle, radius + 50f) + parent.position);
-			Planet planet = Planet.NewPlanet(this.world.planets, down, (float) Create.RandPlanetMass());
+			Vector2 spawnPosition = (Power.Funk.Polar(randAngle, radius + 50f) + parent.position);
+			Planet planet = Planet.NewPlanet(this.world.planets, spawnPosition, (float) Create.RandPlanetMass());
 
 			if (darkMatterBoss)
 			{
@@ -78,7 +78,7 @@ namespace Solar2
 					}
 					else
 					{
-						this.blackHoles[i].position = this.bossPosition + (this.relativeBlackHolePositions[i] * 30f);
+						this.blackHoles[i].position = this.bossPosition + (this.relativeBlackHolePositions[i] * sizeFactor);
 						this.blackHoles[i].velocity = Vector2.Zero;
 					}
 				}
@@ -147,10 +147,10 @@ namespace Solar2
 
 			for (int i = 0; i < this.bossStars.Length; i++)
 			{
-				float mass;
+				float systemRadius;
 				Create.CustomMassValue = darkMatterBoss ? 3500 : 1950;
 				this.bossStars[i] = this.world.God.Create.createCustomStar(this.bossPosition +
-					(this.relativeStarPositions[i] * 30f), 1, Create.CustomMass, out mass);
+					(this.relativeStarPositions[i] * sizeFactor), 1, Create.CustomMass, out systemRadius);
 				this.bossStars[i].shield.ShieldActive = true;
 				this.bossStars[i].shield.SetMaxShield(160f);
 				this.bossStars[i].shield.SetShield(160f);
@@ -161,9 +161,9 @@ namespace Solar2
 
 				if ((i == 1) || (i == 2) || (i == 4) || (i == 6))
 				{
-					this.world.God.Create.createCustomPlanet(this.bossStars[i], ref mass, Create.RandMaxPlanetMass,
+					this.world.God.Create.createCustomPlanet(this.bossStars[i], ref systemRadius, Create.RandMaxPlanetMass,
 						Create.MaxedLife, (this.world.random.Next(0, 2)));
-					this.world.God.Create.createCustomPlanet(this.bossStars[i], ref mass, Create.RandMaxPlanetMass,
+					this.world.God.Create.createCustomPlanet(this.bossStars[i], ref systemRadius, Create.RandMaxPlanetMass,
 						Create.MaxedLife, (this.world.random.Next(0, 2)));
 				}
 				else
@@ -176,9 +176,9 @@ namespace Solar2
 			}
 			for (int i = 0; i < 2; i++)
 			{
-				float radius = darkMatterBoss ? 39000 : 32000;
+				float blackHoleMass = darkMatterBoss ? 39000 : 32000;
 				this.blackHoles[i] = BlackHole.NewBlackHole(this.world.blackHoles, this.bossPosition +
-					(this.relativeBlackHolePositions[i] * 30f), radius);
+					(this.relativeBlackHolePositions[i] * sizeFactor), blackHoleMass);
 				this.api.AddMissionObject(this.blackHoles[i]);
 			}
 			this.api.AddSimpleDistanceIndicator(this.bossPosition, Color.White, 0.7f, 6000f);
@@ -343,14 +343,14 @@ namespace Solar2
 
 		private void DrawLine(SpriteBatch spriteBatch, SpriteSheet spriteSheet, Vector2 pos1, Vector2 pos2)
 		{
-			Anim anim = spriteSheet.GetAnim(0x2b);
+			Anim anim = spriteSheet.GetAnim((int)GameplaySheet.orbit);
 			Rectangle rectangle = anim.GetRectangle();
-			Vector2 vector = pos1 - pos2;
-			float num = vector.Length();
-			float rotation = (float) Math.Atan2((double) vector.Y, (double) vector.X);
-			float num3 = num / ((float) rectangle.Width);
+			Vector2 difference = pos1 - pos2;
+			float length = difference.Length();
+			float rotation = (float) Math.Atan2((double) difference.Y, (double) difference.X);
+			float lengthScale = length / ((float) rectangle.Width);
 			Vector2 origin = new Vector2(0f, (float) (rectangle.Height / 2));
-			spriteBatch.Draw(spriteSheet.Texture, pos2, new Rectangle?(rectangle), Color.White * 0.25f, rotation, origin, new Vector2(num3, 0.4f), SpriteEffects.None, 1f);
+			spriteBatch.Draw(spriteSheet.Texture, pos2, new Rectangle?(rectangle), Color.White * 0.25f, rotation, origin, new Vector2(lengthScale, 0.4f), SpriteEffects.None, 1f);
 		}
 	}
 

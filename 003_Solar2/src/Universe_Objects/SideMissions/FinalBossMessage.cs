@@ -1,6 +1,6 @@
 namespace Solar2
 {
-    public partial class FinalBossMessage : SideMission
+    public class FinalBossMessage : SideMission
     {
 		public FinalBossMessage(World world, BodyType requiredPlayerBodyType, string[] requiredMissions) :
 			base(world, "m_finalBossMessage", requiredPlayerBodyType, requiredMissions)

@@ -71,7 +71,7 @@ namespace Solar2
 
 			this.position = position;
 			this.mass = mass;
-			wasNeutron = mass >= 3000f;
+			wasNeutron = mass >= Create.NeutronStarMass;
 			UpdateComposition();
 
 			if (loopedEffect == null && world != null && world.AudioXACT.SoundEffectEnabled)
@@ -161,13 +161,13 @@ namespace Solar2
 			if (ownOrbit == null)
 			{
 				int totalPhase = TotalPhase();
-				if (totalPhase >= 6)
+				if (totalPhase >= GameStats.Shield_StarMinPhase)
 				{
 					if (!shield.ShieldActive)
 					{
 						shield.ShieldActive = true;
 					}
-					shield.SetMaxShield(totalPhase * 20f);
+					shield.SetMaxShield(totalPhase * GameStats.Shield_StarPerPhase);
 				}
 				else 
 				{
@@ -193,7 +193,7 @@ namespace Solar2
 				case StarColorMode.Normal:
 
 					StarColorType newType = StarTypeOnMass(mass);
-					if (specials.TypeCount(AsteroidType.DarkMatter) > 20) newType = StarColorType.Dark;
+					if (specials.TypeCount(AsteroidType.DarkMatter) > DarkMatterToBeSpecial) newType = StarColorType.Dark;
 
 					//tween to new colors
 					if (newType != starType)
@@ -292,11 +292,11 @@ namespace Solar2
 			if (orbitBody != null)
 				orbitBody.Collision(null, 0f);
 
-			Vector2 alienKeepTryingAndRemoveThisLineProblem;
-			Vector2.Subtract(ref other.position, ref position, out alienKeepTryingAndRemoveThisLineProblem);
+			Vector2 posDiff;
+			Vector2.Subtract(ref other.position, ref position, out posDiff);
 
 
-			Damage(other, force, Funk.VectorToAngle(alienKeepTryingAndRemoveThisLineProblem));
+			Damage(other, force, Funk.VectorToAngle(posDiff));
 		}
 
 
@@ -374,7 +374,7 @@ namespace Solar2
 		public void UpdateComposition()
 		{
 			//tiny star, die
-			if (mass < 1000f)
+			if (mass < Create.BlueStarMass)
 			{
 				mass = 1000f;
 
@@ -386,7 +386,7 @@ namespace Solar2
 			}
 
 			//small neutron star against a bh, die small
-			else if (mass < 3000f && wasNeutron)
+			else if (mass < Create.NeutronStarMass && wasNeutron)
 			{
 				mass = 3010f;
 
@@ -397,7 +397,7 @@ namespace Solar2
 			}
 
 			//small neutron star, return to normal volume
-			else if (mass >= 3000f && mass < 4000f && !wasNeutron)
+			else if (mass >= Create.NeutronStarMass && mass < Create.MaxStarMass && !wasNeutron)
 			{
 				if (mass < 3020f) mass = 3020f;
 
@@ -419,11 +419,11 @@ namespace Solar2
 			}
 
 			//black hole, die big
-			else if (mass >= 4000f)
+			else if (mass >= Create.MaxStarMass)
 			{
 				Body parent = null;
 				if (ownOrbit != null) parent = ownOrbit.parent;
-				BlackHole bh = BlackHole.NewBlackHole(world.blackHoles, position, 100000 + specials.TypeCount(AsteroidType.DarkMatter) * 1000);
+				BlackHole bh = BlackHole.NewBlackHole(world.blackHoles, position, Create.MinBlackHoleMass + specials.TypeCount(AsteroidType.DarkMatter) * 1000);
 				if (world.Player.isControl(this)) world.Player.SetControl(bh);
 				if (parent != null && world.Player.isControl(parent))
 				{
@@ -470,7 +470,7 @@ namespace Solar2
 
 			if (specials.TypeCount(AsteroidType.DarkMatter) > 0)
 			{
-				float blackholeMass = 30000 + specials.TypeCount(AsteroidType.DarkMatter) * 30000 * 0.01f;
+				float blackholeMass = Create.MiniBlackHoleMass + specials.TypeCount(AsteroidType.DarkMatter) * 30000 * 0.01f;
 				BlackHole.NewBlackHole(world.blackHoles, position, blackholeMass);
 			}
 		}
@@ -528,15 +528,15 @@ namespace Solar2
 
 		public StarColorType StarTypeOnMass(float mass)
 		{
-			if (mass < 1500) return StarColorType.Blue;
-			else if (mass >= 1500 && mass < 2000) return StarColorType.Yellow;
-			else if (mass >= 2000 && mass < 3000) return StarColorType.Red;
+			if (mass < Create.YellowStarMass) return StarColorType.Blue;
+			else if (mass >= Create.YellowStarMass && mass < Create.RedStarMass) return StarColorType.Yellow;
+			else if (mass >= Create.RedStarMass && mass < Create.NeutronStarMass) return StarColorType.Red;
 			else return StarColorType.Neutron;
 		}
 
 		public float GetScale(float mass)
 		{
-			if (mass < 3000) return (float)(-2.38 + 0.42 * Math.Log(mass)) * 100f / 200f;
+			if (mass < Create.NeutronStarMass) return (float)(-2.38 + 0.42 * Math.Log(mass)) * 100f / 200f;
 			else return (float)(-0.7 + 0.15 * Math.Log(mass)) * 100f / 200f;
 		}
 

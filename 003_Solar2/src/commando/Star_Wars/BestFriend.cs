@@ -33,7 +33,7 @@ namespace Solar2
             if (body != null && body.isActive)
             {
                 popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
-                popup.UnderBox.TextBuilder.ConcatFormat<int, int>("{0}/{1}", (int)System.Math.Floor(body.mass), 20);
+                popup.UnderBox.TextBuilder.ConcatFormat<int, int>("{0}/{1}", (int)System.Math.Floor(body.mass), Create.MinPlanetMass);
             }
         }
 
@@ -50,9 +50,9 @@ namespace Solar2
             api.AddMissionObject(this.body);
             api.AddSimpleIndicator(this.body, Color.White, 0.6f);
             api.MonitorDestruction(0, new MissionAPI.MonitorEvent(this.AsteroidDead), this.body);
-            popup = world.RightInterface.AddBasicPopup(58, Strung.Get("mission_bestfriend_popup"), null, 0);
+            popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_target, Strung.Get("mission_bestfriend_popup"), null, 0);
             popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
-            popup.UnderBox.TextBuilder.ConcatFormat<int,int>("{0}/{1}", (int)this.body.mass, 20);
+            popup.UnderBox.TextBuilder.ConcatFormat<int,int>("{0}/{1}", (int)this.body.mass, Create.MinPlanetMass);
 
         }
         private void AsteroidDead(int eventID)
@@ -62,12 +62,11 @@ namespace Solar2
         }
         public override void MissionFail(MissionFailReason reason)
         {
-            MissionFailReason num = reason;
-            if (num != MissionFailReason.RespawnSystemElapsed)
+            if (reason != MissionFailReason.RespawnSystemElapsed)
             {
-                if (num != MissionFailReason.Abort && num != MissionFailReason.ManualRespawn)
+                if (reason != MissionFailReason.Abort && reason != MissionFailReason.ManualRespawn)
                 {
-                    if (num == MissionFailReason.PlayerControlChange)
+                    if (reason == MissionFailReason.PlayerControlChange)
                     {
                         if (this.world.Player.Control != null && !PlayerIsRequiredType())
                         {
@@ -75,7 +74,7 @@ namespace Solar2
                             return;
                         }
                     }
-                    else if (num == MissionFailReason.PlayerDestroyed)
+                    else if (reason == MissionFailReason.PlayerDestroyed)
                     {
                         api.EndMission(false, true);
                         api.AddTimedMessageToQueue(0, 6, Strung.Get("mission_bestfriend_dead"), 8f, null);

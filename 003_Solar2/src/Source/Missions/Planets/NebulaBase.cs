@@ -102,7 +102,7 @@ namespace Solar2
             alphaFactor = 0.95f * blackFade.Value;
             SetValues(6144, 1720);
             SetOffset(detailSampleOffsetX, detailSampleOffsetY);
-            Droop(spriteBatch, null);
+            DrawWrapped(spriteBatch, null);
             spriteBatch.End();
 
             if (world.epsilon.nebulaEffect == null) return;
@@ -113,11 +113,11 @@ namespace Solar2
                 null, world.epsilon.nebulaEffect, world.Camera.GetCameraMatrix());
             SetValues(6144, 252);
             SetOffset(nebulaSampleOffsetX, nebulaSampleOffsetY);
-            Droop(spriteBatch, null);
+            DrawWrapped(spriteBatch, null);
             spriteBatch.End();
         }
 
-        public void Droop(SpriteBatch spriteBatch, SpriteSheetRuntime.SpriteSheet spriteSheet)
+        public void DrawWrapped(SpriteBatch spriteBatch, SpriteSheetRuntime.SpriteSheet spriteSheet)
         {
             Vector2 topLeft = world.Camera.CameraTopLeft();
             float differenceX = (topLeft.X / scaleUp) - (float)Math.Ceiling(topLeft.X / scaleUp) + 1;

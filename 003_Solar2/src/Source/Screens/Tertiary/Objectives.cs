@@ -169,8 +169,7 @@ namespace Solar2
             popups[2, 7].Activate("o_iDontSuck");
             popups[0, 0].SetHighlighted(true);
 
-            string cacheText = Strung.Get("objectivesscreen_instructions");
-            instructions = new TextBox(menuFont, cacheText, GetSize(FontSize.Small), 800, TextBoxAlign.Center);
+            instructions = new TextBox(menuFont, Strung.Get("objectivesscreen_instructions"), GetSize(FontSize.Small), 800, TextBoxAlign.Center);
             instructions.Position = new Vector2(360, 600);
             instructions.Color = new Color(180, 180, 180);
             instructions.SetOutline(1f, OutlineColor);

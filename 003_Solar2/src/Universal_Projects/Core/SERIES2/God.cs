@@ -165,15 +165,15 @@ namespace Solar2
                         newStage = GameStage.Asteroid;
                         break;
                     case BodyType.Planet:
-                        if (body.mass < 80)
+                        if (body.mass < Create.LifePlanetMass)
                             newStage = GameStage.SmallPlanet;
                         else
                             newStage = GameStage.LargePlanet;
                         break;
                     case BodyType.Star:
-                        if (body.mass < 1500)
+                        if (body.mass < Create.YellowStarMass)
                             newStage = GameStage.SmallStar;
-                        else if (body.mass >= 1500 && body.mass < 2000)
+                        else if (body.mass >= Create.YellowStarMass && body.mass < Create.RedStarMass)
                             newStage = GameStage.MedianStar;
                         else
                             newStage = GameStage.LargeStar;
@@ -245,31 +245,31 @@ namespace Solar2
             {
                 for (int i = 0; i < world.blackHoles.objects.Count; i++)
                 {
-                    BlackHole sea = world.blackHoles.objects[i];
-                    if (sea.isActive && !world.Player.isControl(sea))
+                    BlackHole blackHole = world.blackHoles.objects[i];
+                    if (blackHole.isActive && !world.Player.isControl(blackHole))
                     {
                         if (GameStage == GameStage.BlackHole)
                             //On black hole mode, black holes lower then the player have indicators
                         {
-                            if (sea.mass < world.Player.Control.mass &&
-                                blackHoleIndicators.ContainsKey(sea))
+                            if (blackHole.mass < world.Player.Control.mass &&
+                                blackHoleIndicators.ContainsKey(blackHole))
                             {
-                                blackHoleIndicators[sea].Remove();
-                                blackHoleIndicators.Remove(sea);
+                                blackHoleIndicators[blackHole].Remove();
+                                blackHoleIndicators.Remove(blackHole);
                             }
-                            else if (sea.mass >= world.Player.Control.mass &&
-                                     !blackHoleIndicators.ContainsKey(sea))
+                            else if (blackHole.mass >= world.Player.Control.mass &&
+                                     !blackHoleIndicators.ContainsKey(blackHole))
                             {
-                                Indicator hole = world.Indicators.AddBlackHoleIndicator(sea);
-                                blackHoleIndicators.Add(sea, hole);
+                                Indicator indicator = world.Indicators.AddBlackHoleIndicator(blackHole);
+                                blackHoleIndicators.Add(blackHole, indicator);
                             }
                         }
                         else //Not black hole mode means all black holes have indicators
                         {
-                            if (!blackHoleIndicators.ContainsKey(sea))
+                            if (!blackHoleIndicators.ContainsKey(blackHole))
                             {
-                                Indicator hole = world.Indicators.AddBlackHoleIndicator(sea);
-                                blackHoleIndicators.Add(sea, hole);
+                                Indicator indicator = world.Indicators.AddBlackHoleIndicator(blackHole);
+                                blackHoleIndicators.Add(blackHole, indicator);
                             }
                         }
                     }

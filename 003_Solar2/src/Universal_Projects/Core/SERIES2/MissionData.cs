@@ -205,8 +205,8 @@ namespace Solar2
         public static void UpdateHighestMissionCompletionRatio()
         {
             double ratio;
-            bool grid;
-            ratio = MissionTrees.StoryCompletionRatio(out grid);
+            bool didCheat;
+            ratio = MissionTrees.StoryCompletionRatio(out didCheat);
 
             Main.CurrentSaveGame.highestMissionCompletionRatio = Math.Max(ratio, Main.CurrentSaveGame.highestMissionCompletionRatio);
         }

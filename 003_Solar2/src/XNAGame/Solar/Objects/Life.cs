@@ -42,7 +42,7 @@ namespace Solar2
         public bool isLife = false;
         public int phase = -1;
         public float evolutionTime = 0.0f;
-        public float totalEvolutionTime = 25.0f;
+        public float totalEvolutionTime = GameStats.Life_TotalEvolutionTime;
         public float queueTime = 0.0f;
         public Queue<LifeBuildItem> queue = new Queue<LifeBuildItem>(10);
         public UpgradeStat xp = new UpgradeStat(true, GameStats.Life_XPLevels);
@@ -96,18 +96,16 @@ namespace Solar2
         {
             get
             {
-                int slots = GameStats.Life_ShipSlotsOnLevel[this.xp.Level] +
+                return GameStats.Life_ShipSlotsOnLevel[this.xp.Level] +
                     (int)Math.Round(GameStats.Adjust_ExtraShips_Factor.Value);
-                return slots;
             }
         }
         public int TurretSlots
         {
             get
             {
-                int slots = GameStats.Life_TurretSlotsOnLevel[this.xp.Level] +
+                return GameStats.Life_TurretSlotsOnLevel[this.xp.Level] +
                     (int)Math.Round(GameStats.Adjust_ExtraTurrets_Factor.Value);
-                return slots;
             }
         }
         public bool AttackingAsteroids
@@ -126,9 +124,9 @@ namespace Solar2
             this.world = world;
             this.body = body;
             this.lifeSymbols = new DynamicGraphic[3];
-            this.lifeSymbols[0] = new DynamicGraphic(59, Funk.RandAngle(), Color.White);
-            this.lifeSymbols[1] = new DynamicGraphic(60, Funk.RandAngle(), Color.White);
-            this.lifeSymbols[2] = new DynamicGraphic(61, Funk.RandAngle(), Color.White);
+            this.lifeSymbols[0] = new DynamicGraphic((int)GameplaySheet.robotics_basic1, Funk.RandAngle(), Color.White);
+            this.lifeSymbols[1] = new DynamicGraphic((int)GameplaySheet.robotics_basic2, Funk.RandAngle(), Color.White);
+            this.lifeSymbols[2] = new DynamicGraphic((int)GameplaySheet.robotics_basic3, Funk.RandAngle(), Color.White);
             this.lifeSymbols[0].rotationSpeed = 1000.0f;
             this.lifeSymbols[1].rotationSpeed = -400.0f;
             this.lifeSymbols[2].rotationSpeed = 100.0f;
@@ -332,7 +330,7 @@ namespace Solar2
                     if (body.shield != null)
                     {
                         body.shield.ShieldActive = true;
-                        float maxShield = 20.0f + ((float)this.xp.Level * 15.0f);
+                        float maxShield = GameStats.Shield_Base + ((float)this.xp.Level * GameStats.Shield_PerLevel);
                         body.shield.SetMaxShield(maxShield);
                     }
                 }//else
@@ -363,9 +361,9 @@ namespace Solar2
             if (this.phase == 0)
             {
                 this.evolutionTime -= amount * 4.0f;
-                if (this.evolutionTime < -4.0f)
+                if (this.evolutionTime < -GameStats.Life_MaxEvolutionDownTime)
                 {
-                    this.evolutionTime = -4.0f;
+                    this.evolutionTime = -GameStats.Life_MaxEvolutionDownTime;
                 }
             }
             else
@@ -382,7 +380,7 @@ namespace Solar2
             {
                 world.activeLife.Add(this);
             }
-            this.evolutionTime = -4.0f;
+            this.evolutionTime = -GameStats.Life_MaxEvolutionDownTime;
             this.UpdateSpecial(((Planet)this.body).specials);
             this.phase = 0;
             this.asteroidAttackCooldown = 0f;
@@ -448,11 +446,11 @@ namespace Solar2
                     {// Option is for life to react by creating new ship
                         if (Funk.Chance(60.0f))
                         {
-                            this.AddToQueue(5.0f, LifeBuildType.Capital);
+                            this.AddToQueue(GameStats.Life_Capital_BuildTime, LifeBuildType.Capital);
                         }
                         else
                         {
-                            this.AddToQueue(3.0f, LifeBuildType.Striker);
+                            this.AddToQueue(GameStats.Life_Striker_BuildTime, LifeBuildType.Striker);
                         }
                     }
                     this.SendIdleShipsToTarget(cause, 100.0f);
@@ -464,15 +462,15 @@ namespace Solar2
                     {
                         if (Funk.Chance(80.0f))
                         {
-                            this.AddToQueue(5.0f, LifeBuildType.Heavy);
+                            this.AddToQueue(GameStats.Life_Heavy_BuildTime, LifeBuildType.Heavy);
                         }
                         else if (Funk.Chance(30.0f))
                         {
-                            this.AddToQueue(5.0f, LifeBuildType.Capital);
+                            this.AddToQueue(GameStats.Life_Capital_BuildTime, LifeBuildType.Capital);
                         }
                         else
                         {
-                            this.AddToQueue(3.0f, LifeBuildType.Striker);
+                            this.AddToQueue(GameStats.Life_Striker_BuildTime, LifeBuildType.Striker);
                         }
                     }
                     this.SendIdleShipsToTarget(cause, 100.0f);
@@ -487,11 +485,11 @@ namespace Solar2
                         {
                             if (Funk.Chance(20.0f))
                             {
-                                this.AddToQueue(5.0f, LifeBuildType.Capital);
+                                this.AddToQueue(GameStats.Life_Capital_BuildTime, LifeBuildType.Capital);
                             }
                             else
                             {
-                                this.AddToQueue(3.0f, LifeBuildType.Striker);
+                                this.AddToQueue(GameStats.Life_Striker_BuildTime, LifeBuildType.Striker);
                             }
                         }
                         else if (body.bodyType == BodyType.Planet || body.bodyType == BodyType.Star)
@@ -499,11 +497,11 @@ namespace Solar2
                             if (!this.FriendlyBody(body) &&
                                 cause != body)
                             {
-                                this.AddToQueue(5.0f, LifeBuildType.Heavy);
+                                this.AddToQueue(GameStats.Life_Heavy_BuildTime, LifeBuildType.Heavy);
                             }
                             else
                             {
-                                this.AddToQueue(3.0f, LifeBuildType.Striker);
+                                this.AddToQueue(GameStats.Life_Striker_BuildTime, LifeBuildType.Striker);
                             }
                         }
                     }
@@ -516,7 +514,7 @@ namespace Solar2
         {
             if (killed.objectType == ObjectType.Ship)
             {
-                this.xp.AddExperience(1.0f);
+                this.xp.AddExperience(GameStats.Life_XPPerShipDestroyed);
 
                 this.TagTargetForOtherSystemLife(killed, 20.0f);
             }
@@ -545,7 +543,7 @@ namespace Solar2
             {
                 if (cause.objectType == ObjectType.Ship)
                 {
-                    this.xp.AddExperience(0.05f * amount);
+                    this.xp.AddExperience(GameStats.Life_XPPerPlanetDamage * amount);
                     this.SendIdleShipsToTarget(cause, 100.0f);
                 }
                 else if (cause.objectType == ObjectType.Body)
@@ -553,7 +551,7 @@ namespace Solar2
                     Body body = cause as Body;
                     if (body.bodyType == BodyType.Asteroid)
                     {
-                        this.xp.AddExperience(0.05f * amount);
+                        this.xp.AddExperience(GameStats.Life_XPPerPlanetDamage * amount);
                         this.asteroidAttackCooldown += 3.0f;
                         if (this.asteroidAttackCooldown > 20.0f &&
                             this.asteroidAttackCooldown < 100000.0f)
@@ -704,7 +702,7 @@ namespace Solar2
             }
             for (int i = 0; i < free; i++)
             {
-                this.AddToQueue(3.0f, LifeBuildType.Striker);
+                this.AddToQueue(GameStats.Life_Striker_BuildTime, LifeBuildType.Striker);
             }
         }
         public void FillTurretSlots()
@@ -716,7 +714,7 @@ namespace Solar2
             }
             for (int i = 0; i < free; i++)
             {
-                this.AddToQueue(4.0f, LifeBuildType.Turret);
+                this.AddToQueue(GameStats.Life_Turret_BuildTime, LifeBuildType.Turret);
             }
         }
         public int FreeShipSlots()
@@ -732,11 +730,11 @@ namespace Solar2
             int anim = -1;
             switch (type)
             {
-                case LifeBuildType.Striker: anim = 48; break;
-                case LifeBuildType.Capital: anim = 46; break;
-                case LifeBuildType.Turret: anim = 49; break;
-                case LifeBuildType.Heavy: anim = 47; break;
-                case LifeBuildType.Aura: anim = 45; break;
+                case LifeBuildType.Striker: anim = (int)GameplaySheet.robotics_bar_striker; break;
+                case LifeBuildType.Capital: anim = (int)GameplaySheet.robotics_bar_capital; break;
+                case LifeBuildType.Turret: anim = (int)GameplaySheet.robotics_bar_turret; break;
+                case LifeBuildType.Heavy: anim = (int)GameplaySheet.robotics_bar_heavy; break;
+                case LifeBuildType.Aura: anim = (int)GameplaySheet.robotics_bar_aura; break;
             }
             this.queue.Enqueue(new LifeBuildItem(time, type, anim));
         }
@@ -1032,15 +1030,15 @@ namespace Solar2
             }
             switch (val)
             {
-                case 0: return 50;
-                case 1: return 51;
-                case 2: return 52;
-                case 3: return 53;
-                case 4: return 54;
-                case 5: return 55;
-                case 6: return 56;
-                case 7: return 57;
-                case 8: return 58;
+                case 0: return (int)GameplaySheet.robotics_bar0;
+                case 1: return (int)GameplaySheet.robotics_bar1;
+                case 2: return (int)GameplaySheet.robotics_bar2;
+                case 3: return (int)GameplaySheet.robotics_bar3;
+                case 4: return (int)GameplaySheet.robotics_bar4;
+                case 5: return (int)GameplaySheet.robotics_bar5;
+                case 6: return (int)GameplaySheet.robotics_bar6;
+                case 7: return (int)GameplaySheet.robotics_bar7;
+                case 8: return (int)GameplaySheet.robotics_bar8;
                 default: throw new Exception("Wrong value in GetBarGraphicOnRatio");
             }
         }

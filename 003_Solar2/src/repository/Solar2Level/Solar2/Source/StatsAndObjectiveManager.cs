@@ -83,16 +83,16 @@ namespace Solar2
 			{
 				if (!ObjectiveData.IsCompleted("o_asteroidNursery") && control.moonOrbits.Count >= asteroidNursery)
 				{
-					int a = 0;
+					int asteroidCount = 0;
 					foreach (Orbit orbit in control.moonOrbits)
 					{
 						if (orbit.moon.bodyType == BodyType.Asteroid)
 						{
-							a++;
+							asteroidCount++;
 						}
 					}
 
-					if (a >= asteroidNursery)
+					if (asteroidCount >= asteroidNursery)
 					{
 						TryTripObjective("o_asteroidNursery");
 					}
@@ -164,7 +164,7 @@ namespace Solar2
 					return;
 				}
 				
-				RightPopup popup = world.RightInterface.AddBasicPopup(59, Strung.Get("missions_speedcycle_over"), null, 10f);
+				RightPopup popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_timer, Strung.Get("missions_speedcycle_over"), null, 10f);
 				popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
 				popup.UnderBox.TextBuilder.ConcatFormat<int, int>(Strung.Get("missions_timepopup_under"), ts.Minutes, ts.Seconds);
 				if (StatsData.GetInteger("s_fastestSpeedCycle") == 0 || 
@@ -213,7 +213,7 @@ namespace Solar2
 				return;
 			}
 
-			RightPopup popup = world.RightInterface.AddBasicPopup(59, Strung.Get("missions_timepopup_over"), null, 10f);
+			RightPopup popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_timer, Strung.Get("missions_timepopup_over"), null, 10f);
 			popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
 			popup.UnderBox.TextBuilder.ConcatFormat<int, int>(Strung.Get("missions_timepopup_under"), ts.Minutes, ts.Seconds);
 
@@ -232,7 +232,7 @@ namespace Solar2
 				return;
 			}
 
-			RightPopup popup = world.RightInterface.AddBasicPopup(59, Strung.Get("missions_timepopup_over"), null, 10f);
+			RightPopup popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_timer, Strung.Get("missions_timepopup_over"), null, 10f);
 			popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
 			popup.UnderBox.TextBuilder.ConcatFormat<int, int>(Strung.Get("missions_timepopup_under"), ts.Minutes, ts.Seconds);
 			
@@ -316,12 +316,12 @@ namespace Solar2
 				currentSpeedCycleTime2 += elapsed * 252f;
 
 				//Star check
-				if ((world.Player.isType(BodyType.Star) && world.Player.Control.mass > 3000f) ||
+				if ((world.Player.isType(BodyType.Star) && world.Player.Control.mass > Create.NeutronStarMass) ||
 					world.Player.isType(BodyType.BlackHole))
 				{
 					if (speedCycleTimePopup == null)
 					{
-						speedCycleTimePopup = world.RightInterface.AddBasicPopup(59, Strung.Get("missions_speedcycle_over"), null, 0f);
+						speedCycleTimePopup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_timer, Strung.Get("missions_speedcycle_over"), null, 0f);
 					}
 
 					if (Math.Abs(currentSpeedCycleTime - (currentSpeedCycleTime2 / 252f)) > 1f)
