@@ -268,7 +268,7 @@ namespace Solar2 {
                     float checkMarkAlpha = 0.4f * alpha.Value * interfaceAlpha;
                     arrowAlpha = checkMarkAlpha;
                     addArrows = true;
-                    Anim checkAnim = spritesheet.GetAnim(11);
+                    Anim checkAnim = spritesheet.GetAnim((int)MenuSheet.indicator_ball);
                     Anim iconAnim = spritesheet.GetAnim(iconAnimIndex);
                     spriteBatch.Draw(spritesheet.Texture, pos, checkAnim.GetRectangle(), color * checkMarkAlpha, 0, checkAnim.GetOrigin(), drawScale * 0.6f, 0, 1);
                     spriteBatch.Draw(spritesheet.Texture, pos, iconAnim.GetRectangle(), color * checkMarkAlpha * 2.5f, 0, iconAnim.GetOrigin(), drawScale * 0.5f, 0, 1);
@@ -277,12 +277,12 @@ namespace Solar2 {
                     checkMarkAlpha = 0.6f * alpha.Value * interfaceAlpha;
                     arrowAlpha = checkMarkAlpha;
                     addArrows = true;
-                    Anim checkAnim2 = spritesheet.GetAnim(12);
+                    Anim checkAnim2 = spritesheet.GetAnim((int)MenuSheet.indicator_blackhole);
                     spriteBatch.Draw(spritesheet.Texture, pos, checkAnim2.GetRectangle(), Color.White * checkMarkAlpha, 0, checkAnim2.GetOrigin(), drawScale * 0.6f, 0, 1);
                     break;
                 case IndicatorType.Simple:
                     float indicatorAlpha = 0.4f * alpha.Value * interfaceAlpha;
-                    Anim indAnim = spritesheet.GetAnim(25);
+                    Anim indAnim = spritesheet.GetAnim((int)MenuSheet.indicator_simple);
                     spriteBatch.Draw(spritesheet.Texture, pos, indAnim.GetRectangle(), color * indicatorAlpha, rotation + MathHelper.PiOver2, indAnim.GetOrigin(), drawScale, 0, 1);
                     break;
                 case IndicatorType.SimpleDistance:
@@ -292,7 +292,7 @@ namespace Solar2 {
                     break;
             }
             if (addArrows) {
-                Anim arrow = spritesheet.GetAnim(10);
+                Anim arrow = spritesheet.GetAnim((int)MenuSheet.indicator_arrow);
                 float distLerp = MathHelper.Clamp((Distance - (arrowsStartDist)) / (arrowMaxDist), -0.05f, 1) * 8;
                 Vector2 arrow1vec = new Vector2(0, distLerp);
                 Funk.RotateVector(ref arrow1vec, rotation);

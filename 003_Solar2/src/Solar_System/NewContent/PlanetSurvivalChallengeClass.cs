@@ -38,7 +38,7 @@ namespace Solar2
                     latestKills = (world.Player.Control as Planet).life.kills;
                 }
 
-                if (world.Player.Control.mass < 80 || !(world.Player.Control as Planet).life.HasEvolvedLife)
+                if (world.Player.Control.mass < Create.LifePlanetMass || !(world.Player.Control as Planet).life.HasEvolvedLife)
                 {
                     MissionOver();
                     return;

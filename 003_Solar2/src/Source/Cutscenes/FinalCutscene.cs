@@ -63,7 +63,7 @@ namespace Solar2
                     Create.RandSmallPlanetMass, Create.EmptyLife, 0);
                 }
                 Create.EvolvingLife(ref Create.TempLifeValues);
-                Create.TempLifeValues.evolutionTime = 25f;
+                Create.TempLifeValues.evolutionTime = GameStats.Life_TotalEvolutionTime;
                 Create.TempLifeValues.phase = 0;
                 newPlanet.life.SetLife(ref Create.TempLifeValues);
                 newPlanet.life.queue.Clear();

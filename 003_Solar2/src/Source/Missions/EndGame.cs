@@ -196,7 +196,7 @@ namespace Solar2
             Vector2 endpos = Funk.RandVector(1300) / time;
             float size = 0.35f;
             size = Funk.RandFloat(0.2f, 0.5f);
-            Anim anim = sheet.GetAnim(70);
+            Anim anim = sheet.GetAnim((int)GameplaySheet.sun_glow);
             Color color = Color.Lerp(Star.GlowColorOnType(starType), Color.White, 0.3f) * 0.8f;
             world.Particles.StarAbsorbParticles.NewSimpleParticle(anim, null,
                 startPosition, endpos, 0f, time, color, 1f, 1f, size * 0.1f * 1.8f, size * 1.8f, SpriteEffects.None);
@@ -204,7 +204,7 @@ namespace Solar2
             {
                 float amount = i / 12f;
                 Color color2 = Color.Lerp(Color.White, Star.StarColorOnType(starType), amount);
-                world.Particles.StarAbsorbParticles.NewSimpleParticle(sheet.GetAnim(69), null,
+                world.Particles.StarAbsorbParticles.NewSimpleParticle(sheet.GetAnim((int)GameplaySheet.star_particle), null,
                     startPosition, endpos, Funk.RandAngle(), time, color2, 1f, 1f, size * 0.1f, size, SpriteEffects.None);
             }
         }

@@ -49,7 +49,7 @@ namespace Solar2 {
             planet.life.SetLife(ref Create.TempLifeValues);
 
             planet.life.SetHatesAsteroidsForever();
-            float shield = planet.life.xp.Level * 15f + 20f;
+            float shield = planet.life.xp.Level * GameStats.Shield_PerLevel + GameStats.Shield_Base;
             planet.shield.SetShield(Funk.RandFloat(0f, shield));
             planet.shield.SetMaxShield(shield);
 

@@ -73,7 +73,7 @@ namespace Solar2
             api.AddStaticMessageToQueue(0, 2, Power.Strung.Get("mission_planetstealer2_msg1_2"),
                 false);
 
-            popup = world.RightInterface.AddBasicPopup(58, Power.Strung.Get("mission_planetstealer2_popup"), null, 0f);
+            popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_target, Power.Strung.Get("mission_planetstealer2_popup"), null, 0f);
             popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
             popup.UnderBox.TextBuilder.ConcatFormat("{0}/{1}", 0, total);
 

@@ -40,7 +40,7 @@ namespace Solar2
         {
             objectType = ObjectType.Body;
             darkMatterAnim = graphics.GetAnim("gameplay", 68);
-            alienArtifactAnim = graphics.GetAnim("gameplay", 67);
+            alienArtifactAnim = graphics.GetAnim("gameplay", (int)GameplaySheet.special_alienartifact_glow);
         }
         #endregion
 
@@ -271,7 +271,7 @@ namespace Solar2
             {
                 Star star = body as Star;
                 SpriteSheet sheet = world.Graphics.GetSheetOnName("gameplay");
-                Anim glareAnim = sheet.GetAnim(70);
+                Anim glareAnim = sheet.GetAnim((int)GameplaySheet.sun_glow);
                 Color col = Color.Lerp(star.glowColor.Value, Color.White, 0.3f);
                 
                 // glare

@@ -404,7 +404,7 @@ namespace Solar2
                                 }
                             }
                         }
-                        else if (distSquared < 9e6)
+                        else if (distSquared < GameStats.Grav_Dist)
                         {
 
                             Vector2.Subtract(ref b1.position, ref b2.position, out collisionNormal);
@@ -460,7 +460,7 @@ namespace Solar2
                             }
 
                         }
-                        else if (distSquared < 9e6  )
+                        else if (distSquared < GameStats.Grav_Dist  )
                         {
                             Vector2.Subtract(ref b1.position, ref b2.position, out collisionNormal);
                             Funk.SafeNormalize(ref collisionNormal);
@@ -510,7 +510,7 @@ namespace Solar2
                             }
 
                         }
-                        else if (distSquared < 9e6)
+                        else if (distSquared < GameStats.Grav_Dist)
                         {
                             if (Orbits.CheckForOrbit(b1, b2, distSquared))
                             {
@@ -544,7 +544,7 @@ namespace Solar2
                         if (!b2.isActive)
                             continue;
                         Vector2.DistanceSquared(ref b1.position, ref b2.position, out distSquared);
-                        if (distSquared < 9e6)
+                        if (distSquared < GameStats.Grav_Dist)
                         {
                             if (Orbits.CheckForOrbit(b1, b2, distSquared))
                             {
@@ -597,7 +597,7 @@ namespace Solar2
                                 }
                             }
                         }
-                        else if (distSquared < 9e6)
+                        else if (distSquared < GameStats.Grav_Dist)
                         {
                             if (Orbits.CheckForOrbit(b1, b2, distSquared))
                             {
@@ -652,7 +652,7 @@ namespace Solar2
                                 }
                             }
                         }
-                        else if (distSquared < 9e6)
+                        else if (distSquared < GameStats.Grav_Dist)
                         {
                             Vector2.Subtract(ref b1.position, ref b2.position, out collisionNormal);
                             Funk.SafeNormalize(ref collisionNormal);
@@ -698,7 +698,7 @@ namespace Solar2
                         {
                             ((BlackHole)b1).Collision(b2, 0f);
                         }
-                        else if (distSquared < 9e6)
+                        else if (distSquared < GameStats.Grav_Dist)
                         {
                             Vector2.Subtract(ref b2.position, ref b1.position, out collisionNormal);
                             Funk.SafeNormalize(ref collisionNormal);
@@ -719,7 +719,7 @@ namespace Solar2
                         {
                             ((BlackHole)b1).Collision(b2, 0f);
                         }
-                        else if (distSquared < 9e6)
+                        else if (distSquared < GameStats.Grav_Dist)
                         {
                             Vector2.Subtract(ref b1.position, ref b2.position, out collisionNormal);
                             Funk.SafeNormalize(ref collisionNormal);
@@ -740,7 +740,7 @@ namespace Solar2
                         {
                             ((BlackHole)b1).Collision(b2, 0f);
                         }
-                        else if (distSquared < 9e6)
+                        else if (distSquared < GameStats.Grav_Dist)
                         {
                             Vector2.Subtract(ref b1.position, ref b2.position, out collisionNormal);
                             Funk.SafeNormalize(ref collisionNormal);
@@ -764,7 +764,7 @@ namespace Solar2
                             else
                                 ((BlackHole)b2).Collision(b1, 0f);
                         }
-                        else if (distSquared < 9e6)
+                        else if (distSquared < GameStats.Grav_Dist)
                         {
                             Vector2.Subtract(ref b1.position, ref b2.position, out collisionNormal);
                             Funk.SafeNormalize(ref collisionNormal);
@@ -779,13 +779,13 @@ namespace Solar2
                     for (int j = 0; j < allShips.Count; j++)
                     {
                         b1 = (Body)blackHoles.objects[i];
-                        Ship s = (Ship)allShips[j];
+                        Ship s = allShips[j];
                         Vector2.DistanceSquared(ref b1.position, ref s.position,out distSquared);
                         if (distSquared < (b1.radius + s.radius) * (b1.radius + s.radius))
                         {
-                            ((blackHoles.objects[i] as BlackHole)).AbsorbShip(s);
+                            blackHoles.objects[i].AbsorbShip(s);
                         }
-                        else if (distSquared < 9e6)
+                        else if (distSquared < GameStats.Grav_Dist)
                         {
                             Vector2.Subtract(ref b1.position, ref s.position, out collisionNormal);
                             Funk.SafeNormalize(ref collisionNormal);
@@ -803,7 +803,7 @@ namespace Solar2
                         b1 = (Body)blackHoles.objects[i];
                         b2 = (Body)multiStars.objects[j];
                         Vector2.DistanceSquared(ref b1.position, ref b2.position,out distSquared);
-                        if (distSquared < 9e6)
+                        if (distSquared < GameStats.Grav_Dist)
                         {
                             Vector2.Subtract(ref b1.position, ref b2.position, out collisionNormal);
                             Funk.SafeNormalize(ref collisionNormal);
@@ -901,7 +901,7 @@ namespace Solar2
 
         public void ResolveGravity(Body b1, Body b2, Vector2 D, float distSquared)
         {
-            float acceleration = (80.0f / distSquared) * localGravFactor;
+            float acceleration = (GameStats.Grav_Constant / distSquared) * localGravFactor;
             float gravity = acceleration * b2.mass;
             b1.velocity.X -= D.X * gravity;
             b1.velocity.Y -= D.Y * gravity;
@@ -914,7 +914,7 @@ namespace Solar2
 
         public void ResolveStarGravity(Body star, Body maybeStar, Vector2 D, float distSquared)
         {
-            float acceleration = (80.0f / distSquared) * localGravFactor;
+            float acceleration = (GameStats.Grav_Constant / distSquared) * localGravFactor;
             float gravity = acceleration * maybeStar.mass;
 
             if (star.ownOrbit != null)
@@ -947,7 +947,7 @@ namespace Solar2
 
         public void ResolveSingleGravity(Body gravityInducer, Body affectedByTheGravity, Vector2 D, float distSquared)
         {
-            float acceleration = 80.0f * (gravityInducer.mass / distSquared) * localGravFactor;
+            float acceleration = GameStats.Grav_Constant * (gravityInducer.mass / distSquared) * localGravFactor;
             affectedByTheGravity.velocity.X += D.X * acceleration;
             affectedByTheGravity.velocity.Y += D.Y * acceleration;
 
@@ -955,7 +955,7 @@ namespace Solar2
 
         public void ResolveShipGravity(Body body, Ship ship, Vector2 D, float distSquared)
         {
-            float acceleration = 80.0f * (body.mass / distSquared) * localGravFactor;
+            float acceleration = GameStats.Grav_Constant * (body.mass / distSquared) * localGravFactor;
             ship.velocity.X += D.X * acceleration;
             ship.velocity.Y += D.Y * acceleration;
         }
@@ -1022,20 +1022,20 @@ namespace Solar2
                 life = activeLife[nomadToLifeCurrent];
                 for (int i = 0; i < this.nomadShips.Count; i++)
                 {
-                    s1 = (Ship)this.nomadShips[i];
+                    s1 = this.nomadShips[i];
                     Vector2.DistanceSquared(ref s1.position, ref life.body.position, out dist);
-                    if (dist <= 3650f * 3650f)
+                    if (dist <= GameStats.Physics_ShipToShipMaxDistSquared)
                     {
                         for (int j = 0; j < life.ships.Count; j++)
                         {
-                            s2 = (Ship)life.ships[j];
+                            s2 = life.ships[j];
                             Vector2.DistanceSquared(ref s1.position, ref s2.position, out dist);
                             s1.CheckAttack(s2, dist);
                             s2.CheckAttack(s1, dist);
                         }
                         for (int j = 0; j < life.turrets.Count; j++)
                         {
-                            turret = (Turret)life.turrets[j];
+                            turret = life.turrets[j];
                             Vector2 pos = turret.Position;
                             Vector2.Subtract(ref s1.position, ref pos, out d);
                             turret.CheckAttack(s1, (d.X * d.X + d.Y * d.Y), (float)Math.Atan2(d.Y, d.X));
@@ -1063,14 +1063,14 @@ namespace Solar2
                 {
                     life2 = activeLife[this.lifeToLife_j];
                     Vector2.DistanceSquared(ref life2.body.position, ref life.body.position, out dist);
-                    if (dist <= 3650f * 3650f && !life.FriendlyBody(life2.body))
+                    if (dist <= GameStats.Physics_ShipToShipMaxDistSquared && !life.FriendlyBody(life2.body))
                     {
                         for (int i = 0; i < life.ships.Count; i++)
                         {
                             for (int j = 0; j < life2.ships.Count; j++)
                             {
-                                s1 = (Ship)life.ships[i];
-                                s2 = (Ship)life2.ships[j];
+                                s1 = life.ships[i];
+                                s2 = life2.ships[j];
                                 d.X = s1.position.X - s2.position.X;
                                 d.Y = s1.position.Y - s2.position.Y;
                                 dist = d.X * d.X + d.Y * d.Y;
@@ -1080,22 +1080,22 @@ namespace Solar2
                         }
                         for (int i = 0; i < life.turrets.Count; i++)
                         {
-                            turret = (Turret)life.turrets[i];
+                            turret = life.turrets[i];
                             Vector2 pos = turret.Position;
                             for (int j = 0; j < life2.ships.Count; j++)
                             {
-                                s1 = (Ship)life2.ships[j];
+                                s1 = life2.ships[j];
                                 Vector2.Subtract(ref s1.position, ref pos, out d);
                                 turret.CheckAttack(s1, (d.X * d.X + d.Y * d.Y), (float)Math.Atan2(d.Y, d.X));
                             }
                         }
                         for (int i = 0; i < life2.turrets.Count; i++)
                         {
-                            turret = (Turret)life2.turrets[i];
+                            turret = life2.turrets[i];
                             Vector2 pos = turret.Position;
                             for (int j = 0; j < life.ships.Count; j++)
                             {
-                                s1 = (Ship)life.ships[j];
+                                s1 = life.ships[j];
                                 Vector2.Subtract(ref s1.position, ref pos, out d);
                                 turret.CheckAttack(s1, (d.X * d.X + d.Y * d.Y), (float)Math.Atan2(d.Y, d.X));
                             }

@@ -18,7 +18,7 @@ namespace Solar2
         Timer spawnTimer = new Timer(0.1f);
 
         public StayYoungChallenge(World world)
-            : base(world, "c_stayYoung", "s_stayYoung", 15, 25, aroundCircle, false, true)
+            : base(world, "c_stayYoung", "s_stayYoung", 15, 25, 40, false, true)
         {
         }
 
@@ -47,7 +47,7 @@ namespace Solar2
 
 
                 popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
-                FormatTimeAppendToStringBuilder((int)(time*areaRadius), ref popup.UnderBox.TextBuilder);
+                FormatTimeAppendToStringBuilder((int)(time*1000), ref popup.UnderBox.TextBuilder);
 
                 float distanceFromStart = Vector2.Distance(startPosition, world.Player.Control.position);
                 if (distanceFromStart - world.Player.Control.radius > areaRadius)
@@ -61,8 +61,7 @@ namespace Solar2
         protected override Body InitPlayerSystem()
         {
             Vector2 position = RandomSpawnPoint(5000);
-            Asteroid player = Asteroid.NewAsteroid(world.asteroids, position, AsteroidType.Normal);
-            return player;
+            return Asteroid.NewAsteroid(world.asteroids, position, AsteroidType.Normal);
         }
 
         protected override void InitChallenge()
@@ -82,7 +81,7 @@ namespace Solar2
         protected void StartChallenge(int msgID)
         {
             begun = true;
-            popup = world.RightInterface.AddBasicPopup(59, Strung.Get("challenge_units_time"), null, 0);
+            popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_timer, Strung.Get("challenge_units_time"), null, 0);
             popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
             FormatTimeAppendToStringBuilder(0, ref popup.UnderBox.TextBuilder);
         }
@@ -93,7 +92,7 @@ namespace Solar2
             MissionFailPlayerDestroyed(reason);
 
             if (reason == MissionFailReason.PlayerControlChange && !challengeFinished)
-                MissionDone(2.0f, (int)(time * areaRadius));
+                MissionDone(2.0f, (int)(time * 1000));
         }
 
         protected override void ResetChallenge()

@@ -88,8 +88,8 @@ namespace Solar2
             EaseStarsInTemp();
 
             int shieldBonus = TotalPhase();
-            bool hasShield = shieldBonus >= 6;
-            float shieldAmount = shieldBonus * 20;
+            bool hasShield = shieldBonus >= GameStats.Shield_StarMinPhase;
+            float shieldAmount = shieldBonus * GameStats.Shield_StarPerPhase;
 
             mass = 0;
 

@@ -66,7 +66,7 @@ namespace Solar2
 
 			api.AddSimpleDistanceIndicator(gamePosition, Color.White, 0.8f, distance);
 			area = world.BoundingAreas.AddBoundingArea(gamePosition, Color.White, 300f);
-			popup = world.RightInterface.AddBasicPopup(58, Strung.Get("missions_distancetravelled"), null);
+			popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_target, Strung.Get("missions_distancetravelled"), null);
 			popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
 			popup.UnderBox.TextBuilder.Append("0%");
 

@@ -26,7 +26,7 @@ namespace Solar2
             api.AddStaticMessageToQueue(0, 4, Strung.Get("mission_stripperstar_message1"), false, null);
 
             Vector2 bhpos = world.Camera.BeyondScreen(api.SafePlayerPosition(), Funk.RandAngle(), 5000);
-            body = BlackHole.NewBlackHole(world.blackHoles, bhpos, 100000);        
+            body = BlackHole.NewBlackHole(world.blackHoles, bhpos, Create.MinBlackHoleMass);        
             api.AddMissionObject(body);
             api.AddSimpleDistanceIndicator(body, Color.White, 0.7F, 5000);
 
@@ -41,7 +41,7 @@ namespace Solar2
                 }
             }
 
-            popup = world.RightInterface.AddBasicPopup(58, Strung.Get("mission_stripperstar_popup"), null);
+            popup = world.RightInterface.AddBasicPopup((int)MenuSheet.popupicon_target, Strung.Get("mission_stripperstar_popup"), null);
             popup.UnderBox.TextBuilder.Remove(0, popup.UnderBox.TextBuilder.Length);
             popup.UnderBox.TextBuilder.ConcatFormat("{0}/{1}", 0, total);
         }

@@ -53,7 +53,7 @@ namespace Solar2
       for (int i = 0; i < concertLights.Capacity; i++)
       {
         int row = (int)Math.Floor(i / 2f);
-        float startRotation = ((float)(row / 4f) * MathHelper.TwoPi) + (float)MathHelper.ToRadians(45);
+        float startRotation = (row / 4f * MathHelper.TwoPi) + MathHelper.ToRadians(45);
         concertLights.Add(new ConcertLight(startRotation));
       }
 
@@ -116,7 +116,7 @@ namespace Solar2
 
       showScript.Event(() => { SpawnMissileSpray(0.5f, spray_rake); SpawnMissileSpray(2.5f, spray_rake); });
       showScript.Wait(beat * 2);
-      showScript.Event(() => { SpawnMissileSpray(intro, spray_rake); SpawnMissileSpray(3.5f, spray_rake); });
+      showScript.Event(() => { SpawnMissileSpray(1.5f, spray_rake); SpawnMissileSpray(3.5f, spray_rake); });
       showScript.Wait(beat * 2);
       showScript.Event(() => { SpawnMissileSpray(1.2f, spray_rake); SpawnMissileSpray(3.8f, spray_rake); });
       showScript.Wait(beat * 2);
@@ -141,7 +141,7 @@ namespace Solar2
       showScript.Event(() =>
       {
         SpawnMissileSpray(0.5f, spray_heavyrake);
-        SpawnMissileSpray(intro, spray_mediumrake);
+        SpawnMissileSpray(1.5f, spray_mediumrake);
         SpawnMissileSpray(2.5f, spray_heavyrake);
         SpawnMissileSpray(3.5f, spray_mediumrake);
       });
@@ -165,7 +165,7 @@ namespace Solar2
       showScript.Event(() =>
       {
         SpawnMissileSpray(0.5f, spray_mediumrake);
-        SpawnMissileSpray(intro, spray_finerake);
+        SpawnMissileSpray(1.5f, spray_finerake);
         SpawnMissileSpray(2.5f, spray_mediumrake);
       });
       showScript.Wait(6);
@@ -178,8 +178,8 @@ namespace Solar2
         SpawnBody(2.7f, 0.15f, distance / 3.75f, BodyType.Planet, 60);
         SpawnMissileSpray(0.5f, spray_outwards);
         SpawnMissileSpray(0.5f, spray_rake);
-        SpawnMissileSpray(intro, spray_finerake);
-        SpawnMissileSpray(intro, spray_rake);
+        SpawnMissileSpray(1.5f, spray_finerake);
+        SpawnMissileSpray(1.5f, spray_rake);
         SpawnMissileSpray(2.5f, spray_outwards);
         SpawnMissileSpray(2.5f, spray_rake);
         SpawnMissileSpray(3.5f, spray_finerake);
@@ -240,7 +240,7 @@ namespace Solar2
       showScript.Wait(beat*2);
       showScript.Event(() =>
         {
-          SpawnMissileSpray(intro, spray_heavyrake);
+          SpawnMissileSpray(1.5f, spray_heavyrake);
         });
       showScript.Wait(beat * 2);
       showScript.Event(() =>
@@ -249,7 +249,7 @@ namespace Solar2
           world.RemoveObject(activeLightsBody);
 
         float distance = world.Camera.CameraHalfWidth() + 400;
-        activeLightsBody = SpawnBody(intro, 0, distance / 4.5f, BodyType.Planet, 78, 400);
+        activeLightsBody = SpawnBody(1.5f, 0, distance / 4.5f, BodyType.Planet, 78, 400);
         for (int i = 0; i < concertLights.Count; i += 2)
         {
           concertLights[i].SetRotation(intro, false);
@@ -273,7 +273,7 @@ namespace Solar2
       showScript.Wait(intro);
       showScript.Event(() =>
       {
-        SpawnMissileSpray(0.5f, spray_outwards); SpawnMissileSpray(intro, spray_outwards); SpawnMissileSpray(2.5f, spray_outwards); SpawnMissileSpray(3.5f, spray_outwards);
+        SpawnMissileSpray(0.5f, spray_outwards); SpawnMissileSpray(1.5f, spray_outwards); SpawnMissileSpray(2.5f, spray_outwards); SpawnMissileSpray(3.5f, spray_outwards);
         SpawnMissileSpray(3.35f, spray_finerake);SpawnMissileSpray(3.65f, spray_finerake);
       });
       showScript.Wait(beat * 12);
@@ -312,7 +312,7 @@ namespace Solar2
       showScript.Wait(beat*2);
       showScript.Event(() => { SpawnMissileSpray(0.6f, spray_heavyrake);});
       showScript.Wait(beat*2);
-      showScript.Event(() => { SpawnMissileSpray(intro, spray_heavyrake);});
+      showScript.Event(() => { SpawnMissileSpray(1.5f, spray_heavyrake);});
       showScript.Wait(beat*2);
       showScript.Event(() => { SpawnMissileSpray(2.2f, spray_heavyrake);});
       showScript.Wait(beat*2);
