@@ -725,7 +725,33 @@ namespace Solar2
 			}
 
 			string resultTypeName = string.Format("{0}, {1}", typeName, assemblyName);
-			return Type.GetType(resultTypeName);
+			Type type = Type.GetType(resultTypeName);
+			if (!IsSaveGameType(type))
+			{
+				throw new System.Runtime.Serialization.SerializationException("Not a save game type: " + resultTypeName);
+			}
+			return type;
+		}
+
+		/// <summary>
+		/// The types a SaveGame is made of: the game's own, Vector2, strings and primitives, and arrays and lists of these.
+		/// A null (an unknown name) is not one: the formatter would otherwise look the name up itself.
+		/// </summary>
+		static bool IsSaveGameType(Type type)
+		{
+			if (type == null)
+			{
+				return false;
+			}
+			if (type.IsArray)
+			{
+				return IsSaveGameType(type.GetElementType());
+			}
+			if (type.IsGenericType)
+			{
+				return type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>) && IsSaveGameType(type.GetGenericArguments()[0]);
+			}
+			return type.Assembly == typeof(SaveGame).Assembly || type == typeof(Vector2) || type == typeof(string) || type.IsPrimitive;
 		}
 	}
 

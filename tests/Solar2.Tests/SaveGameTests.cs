@@ -43,6 +43,7 @@ namespace Solar2.Tests
             {
                 Directory.Delete(saveFolder, true);
             }
+            Exception refused = null;
             GraphicsThread.Run(main =>
             {
                 {
@@ -67,9 +68,18 @@ namespace Solar2.Tests
                     {
                         typeof(Main).GetMethod("DeserializeTest", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { stream });
                     }
+
+                    // A save file replaced by one holding other types is refused, not read
+                    using (MemoryStream replaced = new MemoryStream())
+                    {
+                        new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(replaced, new System.Text.StringBuilder("not a save game"));
+                        replaced.Position = 0;
+                        refused = Record.Exception(() => typeof(Main).GetMethod("DeserializeTest", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { replaced }));
+                    }
                 }
             });
             SaveGame loaded = Main.CurrentSaveGame;
+            Assert.IsType<System.Runtime.Serialization.SerializationException>(refused.InnerException);
 
             Assert.Equal(new[] { "m_assassin1" }, loaded.completeMissions);
             Assert.Equal(new[] { "c_atom" }, loaded.completeMissionsWithCheats);
