@@ -10,6 +10,7 @@ namespace Solar2.Tests
     /// The pause menu's screens as the player uses them with the mouse. The font is TextBoxTests' one, made in code:
     /// every character is 10 wide and lines are 20 high.
     /// </summary>
+    [Collection("Main.CurrentSaveGame")]
     public class PauseMenuTests
     {
         [Fact]

@@ -13,6 +13,7 @@ namespace Solar2.Tests
     /// records a save game starts with, and the mission trees that unlock god mode. Main is a Game: it is made on
     /// the graphics thread, under Xvfb.
     /// </summary>
+    [Collection("Main.CurrentSaveGame")]
     public class SaveGameTests
     {
         static readonly string saveFolder = Path.GetFullPath("UserData");
